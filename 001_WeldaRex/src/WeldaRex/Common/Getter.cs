@@ -1,0 +1,9 @@
+using LantaDex.Serialization;
+
+namespace WeldaRex.Common
+{
+    /// <summary>
+    /// Event handler signature carrying an Order argument.
+    /// </summary>
+    public delegate void Getter(object sender, Order e);
+}
