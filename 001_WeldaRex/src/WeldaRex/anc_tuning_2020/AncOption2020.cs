@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.IO;
 using WeldaRex.audio_tuning;
 using WeldaRex.anc_tuning_2020;
-using WeldaRex.anc_tuning_2020.file;
 using WeldaRex.anc_tuning_2020.anc_prj;
 using WeldaRex.eq_tuning.filter;
 using WeldaRex.anc_tuning_2020.manual;

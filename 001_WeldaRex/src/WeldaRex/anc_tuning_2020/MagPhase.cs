@@ -1,5 +1,3 @@
-using MyChart;
-using MyTools;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms.DataVisualization.Charting;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.IO;
 
-using WeldaRex.tools;
 using WeldaRex.ota_rd;
 using WeldaRex.ble112;
 using WeldaRex.ble267;

@@ -5,7 +5,6 @@ using WeldaRex.eq_tuning;
 using System.IO;
 using WeldaRex.eq_tuning.filter;
 using WeldaRex.eq_tuning.peak_filter;
-using WeldaRex.anc_tuning_2020.bes_algorithm;
 
 namespace WeldaRex.audio_tuning
 {

@@ -1,4 +1,3 @@
-using TWSInterface;
 
 namespace WeldaRex.ble267
 {

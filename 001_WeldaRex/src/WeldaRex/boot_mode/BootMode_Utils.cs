@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WeldaRex.enum_struct;
 using ExcelDataReader;
-using WeldaRex.Ui;
 
 namespace WeldaRex.boot_mode
 {

@@ -5,9 +5,6 @@ using System.Text;
 using WeldaRex.anc_tuning_2020;
 using WeldaRex.anc_tuning_2020.manual;
 using WeldaRex.audio_tuning;
-using WeldaRex.audio_tuning.ymodem;
-using WeldaRex.common;
-using WeldaRex.control;
 using WeldaRex.eq_tuning.filter;
 
 namespace WeldaRex.enum_struct {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using WeldaRex.ota_rd;
-using static WeldaRex.enum_struct.FileSystemTable;
+using static WeldaRex.FileSystemTable;
 
 namespace WeldaRex.enum_struct
 {

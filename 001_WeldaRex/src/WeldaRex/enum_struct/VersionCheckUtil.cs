@@ -1,5 +1,4 @@
 using System;
-using WeldaRex.dsp;
 using WeldaRex.mmi_db.dao;
 
 namespace WeldaRex.enum_struct

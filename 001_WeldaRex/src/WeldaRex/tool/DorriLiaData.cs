@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
-using WeldaRex.util.excel;
-using WeldaRex.ui;
 using System.Text;
 using WeldaRex.util.crypto;
 

@@ -1,4 +1,3 @@
-using MyChart;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using TinyJson;
 using WeldaRex.enum_struct.efuse;
-using WeldaRex.manual_conn.dut;
-using WeldaRex.manual_conn.error;
 using WeldaRex.mmi_excel2xml;
 
 namespace WeldaRex.enum_struct.efuse

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using WeldaRex.audio_tuning;
-using WeldaRex.i_chip;
 
 namespace WeldaRex.eq_tuning.filter
 {
