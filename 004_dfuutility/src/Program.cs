@@ -21,8 +21,8 @@ namespace dfu_utility {
         [STAThread]
         private static void Main() {
             // SetProcessDPIAware exists only from Windows Vista (major version 6) onward, so it is
-            // called only there.
-            if (System.Environment.OSVersion.Version.Major >= 6) {
+            // called only there (and not on other systems, whose user32 has none).
+            if (System.Environment.OSVersion.Platform == PlatformID.Win32NT && System.Environment.OSVersion.Version.Major >= 6) {
                 SetProcessDPIAware();
             }
 

@@ -349,5 +349,25 @@ namespace dfu_utility.Resources {
                 return ((byte[])(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap ARCTIS_VIRTUAL_SURROUND_442 {
+            get {
+                object obj = ResourceManager.GetObject("ARCTIS_VIRTUAL_SURROUND_442", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap IMG_HEADSET_SMALL {
+            get {
+                object obj = ResourceManager.GetObject("IMG_HEADSET_SMALL", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }

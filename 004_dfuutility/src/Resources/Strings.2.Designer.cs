@@ -146,5 +146,41 @@ namespace dfu_utility.Resources
                 return ResourceManager.GetString("IDS_UP_TO_DATE", resourceCulture);
             }
         }
+
+        public static string IDS_DEVICE_NOT_READY {
+            get {
+                return ResourceManager.GetString("IDS_DEVICE_NOT_READY", resourceCulture);
+            }
+        }
+
+        public static string IDS_FWU_NOTICE {
+            get {
+                return ResourceManager.GetString("IDS_FWU_NOTICE", resourceCulture);
+            }
+        }
+
+        public static string IDS_PRODUCT_NAME__ARCTIS_1 {
+            get {
+                return ResourceManager.GetString("IDS_PRODUCT_NAME__ARCTIS_1", resourceCulture);
+            }
+        }
+
+        public static string IDS_PRODUCT_NAME__ARCTIS_7V1 {
+            get {
+                return ResourceManager.GetString("IDS_PRODUCT_NAME__ARCTIS_7V1", resourceCulture);
+            }
+        }
+
+        public static string IDS_PRODUCT_NAME__ARCTIS_7V2 {
+            get {
+                return ResourceManager.GetString("IDS_PRODUCT_NAME__ARCTIS_7V2", resourceCulture);
+            }
+        }
+
+        public static string IDS_PRODUCT_NAME__ARCTIS_9 {
+            get {
+                return ResourceManager.GetString("IDS_PRODUCT_NAME__ARCTIS_9", resourceCulture);
+            }
+        }
     }
 }
