@@ -1,0 +1,37 @@
+using System;
+
+namespace WeldaRex
+{
+    /// <summary>
+    /// The library's shared log: one instance, lines written through ConsoleX with a time stamp.
+    /// </summary>
+    public class LogBinMsg
+    {
+        private static readonly LogBinMsg _instance = new LogBinMsg();
+
+        public static LogBinMsg getLog()
+        {
+            return _instance;
+        }
+
+        public void log(string msg)
+        {
+            ConsoleX.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + msg);
+        }
+
+        public void writeText(string msg)
+        {
+            log(msg);
+        }
+
+        public void writeError(string msg)
+        {
+            log("[ERROR] " + msg);
+        }
+
+        public void writeError(Exception ex)
+        {
+            log("[ERROR] " + ex);
+        }
+    }
+}
