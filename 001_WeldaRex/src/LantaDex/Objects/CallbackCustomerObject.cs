@@ -1,14 +1,11 @@
-using LantaDex.Adapter;
-using LantaDex.Connections;
-using LantaDex.Models;
-using LantaDex.Readers;
+using Bluegiga.BLE.Events.ATTClient;
+using Bluegiga.BLE.Events.Connection;
+using Bluegiga.BLE.Events.GAP;
+using Bluegiga.BLE.Responses.Connection;
 using System;
 using System.IO.Ports;
 using System.Linq;
-using WeldaRex.Common;
-using WeldaRex.Maps;
 using WeldaRex.Resolver;
-using WeldaRex.Services;
 
 namespace LantaDex.Objects
 {
@@ -752,12 +749,12 @@ namespace LantaDex.Objects
         }
 
 
-        private event InvocationErrorAdapter _Thread;
-        private event RequestAnnotationModel annotation;
-        private event IndexerAnnotationModel role;
-        private event RuleListenerMap customer;
-        private event ReponsePublisherConnector consumer;
-        private event MethodPublisherConnector _Helper;
+        private event DisconnectEventHandler _Thread;
+        private event StatusEventHandler annotation;
+        private event ProcedureCompletedEventHandler role;
+        private event FindInformationFoundEventHandler customer;
+        private event AttributeValueEventHandler consumer;
+        private event ScanResponseEventHandler _Helper;
         private byte[] _Candidate;
         private int m_State;
         private int adapter;
@@ -780,51 +777,51 @@ namespace LantaDex.Objects
         /// The events are private, so handlers can only be attached and detached through these
         /// method pairs. VisitResolver raises each one with this object as the sender.
         /// </summary>
-        public void PostResolver(InvocationErrorAdapter i)
+        public void PostResolver(DisconnectEventHandler i)
         {
             this._Thread += i;
         }
-        public void RunResolver(InvocationErrorAdapter var1)
+        public void RunResolver(DisconnectEventHandler var1)
         {
             this._Thread -= var1;
         }
-        public void StopResolver(RequestAnnotationModel ident)
+        public void StopResolver(StatusEventHandler ident)
         {
             this.annotation += ident;
         }
-        public void ConcatResolver(RequestAnnotationModel param)
+        public void ConcatResolver(StatusEventHandler param)
         {
             this.annotation -= param;
         }
-        public void AssetResolver(IndexerAnnotationModel i)
+        public void AssetResolver(ProcedureCompletedEventHandler i)
         {
             this.role += i;
         }
-        public void DefineResolver(IndexerAnnotationModel last)
+        public void DefineResolver(ProcedureCompletedEventHandler last)
         {
             this.role -= last;
         }
-        public void LogoutResolver(RuleListenerMap item)
+        public void LogoutResolver(FindInformationFoundEventHandler item)
         {
             this.customer += item;
         }
-        public void CountResolver(RuleListenerMap def)
+        public void CountResolver(FindInformationFoundEventHandler def)
         {
             this.customer -= def;
         }
-        public void OrderResolver(ReponsePublisherConnector reference)
+        public void OrderResolver(AttributeValueEventHandler reference)
         {
             this.consumer += reference;
         }
-        public void RestartResolver(ReponsePublisherConnector item)
+        public void RestartResolver(AttributeValueEventHandler item)
         {
             this.consumer -= item;
         }
-        public void ConnectResolver(MethodPublisherConnector config)
+        public void ConnectResolver(ScanResponseEventHandler config)
         {
             this._Helper += config;
         }
-        public void ComputeResolver(MethodPublisherConnector key)
+        public void ComputeResolver(ScanResponseEventHandler key)
         {
             this._Helper -= key;
         }
@@ -917,7 +914,7 @@ namespace LantaDex.Objects
                                 case 0:
                                     // The payload is byte 4, then a little-endian ushort from
                                     // bytes 5 and 6. For example, 0x34 and 0x12 give 0x1234.
-                                    _Thread?.Invoke(this, new MerchantObserverService(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8))));
+                                    _Thread?.Invoke(this, new DisconnectEventArgs(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8))));
                                     break;
                             }
                         }
@@ -947,7 +944,7 @@ namespace LantaDex.Objects
                                     // The offsets run up to byte 19, so a full reply carries a
                                     // 16-byte payload. The declared length is not compared with
                                     // these offsets.
-                                    annotation?.Invoke(this, new RegistryPublisherConnector(_Candidate[4], _Candidate[5], _Candidate.Skip(6).Take(6).ToArray(), _Candidate[12], (ushort)((_Candidate[13]) + (_Candidate[14] << 8)), (ushort)((_Candidate[15]) + (_Candidate[16] << 8)), (ushort)((_Candidate[17]) + (_Candidate[18] << 8)), _Candidate[19]));
+                                    annotation?.Invoke(this, new StatusEventArgs(_Candidate[4], _Candidate[5], _Candidate.Skip(6).Take(6).ToArray(), _Candidate[12], (ushort)((_Candidate[13]) + (_Candidate[14] << 8)), (ushort)((_Candidate[15]) + (_Candidate[16] << 8)), (ushort)((_Candidate[17]) + (_Candidate[18] << 8)), _Candidate[19]));
                                     break;
                             }
                         }
@@ -958,18 +955,18 @@ namespace LantaDex.Objects
                                 case 1:
                                     // Byte 4 is followed by two little-endian ushorts, one in
                                     // bytes 5 and 6 and one in bytes 7 and 8.
-                                    role?.Invoke(this, new AlgoAnnotationModel(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8)), (ushort)((_Candidate[7]) + (_Candidate[8] << 8))));
+                                    role?.Invoke(this, new ProcedureCompletedEventArgs(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8)), (ushort)((_Candidate[7]) + (_Candidate[8] << 8))));
                                     break;
                                 case 4:
                                     // Byte 7 counts the data bytes that start at byte 8. Take
                                     // stops at the end of the 65-byte buffer, so a count above 57
                                     // still yields at most 57 bytes.
-                                    customer?.Invoke(this, new Product(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8)), _Candidate.Skip(8).Take(_Candidate[7]).ToArray()));
+                                    customer?.Invoke(this, new FindInformationFoundEventArgs(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8)), _Candidate.Skip(8).Take(_Candidate[7]).ToArray()));
                                     break;
                                 case 5:
                                     // Byte 8 counts the data bytes that start at byte 9, so at
                                     // most 56 bytes come back.
-                                    consumer?.Invoke(this, new Broadcaster(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8)), _Candidate[7], _Candidate.Skip(9).Take(_Candidate[8]).ToArray()));
+                                    consumer?.Invoke(this, new AttributeValueEventArgs(_Candidate[4], (ushort)((_Candidate[5]) + (_Candidate[6] << 8)), _Candidate[7], _Candidate.Skip(9).Take(_Candidate[8]).ToArray()));
                                     break;
                             }
                         }
@@ -980,7 +977,7 @@ namespace LantaDex.Objects
                                 case 0:
                                     // Byte 4 is read as signed, so 0xF6 becomes -10. Byte 14
                                     // counts the data bytes from byte 15, so at most 50 come back.
-                                    _Helper?.Invoke(this, new Process((sbyte)_Candidate[4], _Candidate[5], _Candidate.Skip(6).Take(6).ToArray(), _Candidate[12], _Candidate[13], _Candidate.Skip(15).Take(_Candidate[14]).ToArray()));
+                                    _Helper?.Invoke(this, new ScanResponseEventArgs((sbyte)_Candidate[4], _Candidate[5], _Candidate.Skip(6).Take(6).ToArray(), _Candidate[12], _Candidate[13], _Candidate.Skip(15).Take(_Candidate[14]).ToArray()));
                                     break;
                             }
                         }

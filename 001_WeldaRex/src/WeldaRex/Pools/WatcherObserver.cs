@@ -151,11 +151,11 @@ namespace WeldaRex.Pools
             btnok.Text = _PredicateObserver[0];
             btnok.Name = "btnok";
 
-            btnyes.Text = _PredicateObserver[1];
+            btnyes.Text = _PredicateObserver[2];
             btnyes.Name = "btnyes";
-            btnno.Text = _PredicateObserver[2];
+            btnno.Text = _PredicateObserver[3];
             btnno.Name = "btnno";
-            btncancel.Text = _PredicateObserver[3];
+            btncancel.Text = _PredicateObserver[1];
             btncancel.Name = "btncancel";
             switch (info)
             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using System.Threading;
-using DALVORA.misc;
+using LantaDex.Definitions;
 
 namespace WeldaRex.hc05
 {
@@ -60,7 +60,7 @@ namespace WeldaRex.hc05
                 _listTmp.Clear();
                 // The scan body updates the UI only through showResult, which marshals itself to
                 // the UI thread.
-                WaitForm2.waiting(new Thread(() => {
+                ImporterResolver.SetupListener(new Thread(() => {
                     this.scanning();
                 }
                 ),this);
@@ -76,9 +76,9 @@ namespace WeldaRex.hc05
 
             try
             {
-                WeldaRex.hc05.DeviceObj.Hc05Manager.resetList();
+                DeviceObj.Hc05Manager.resetList();
                 List<WeldaRex.hc05.HC05ScanResult> listR = _dev.sendAT_INQ();
-                listR.AddRange(WeldaRex.hc05.DeviceObj.Hc05Manager.getAllWaitingList());
+                listR.AddRange(DeviceObj.Hc05Manager.getAllWaitingList());
                 foreach (WeldaRex.hc05.HC05ScanResult r in listR)
                 {
                     String name = "";
@@ -110,7 +110,7 @@ namespace WeldaRex.hc05
                         dr["name"] = r.NAME;
                         _listTmp.Add(dr);
                         // Only devices that pass both filters are removed from the manager's list.
-                        WeldaRex.hc05.DeviceObj.Hc05Manager.removeBdAddr(r.BD_ADDR);
+                        DeviceObj.Hc05Manager.removeBdAddr(r.BD_ADDR);
                     }
 
 
@@ -126,7 +126,7 @@ namespace WeldaRex.hc05
             finally
             {
                 // Placed in finally so the wait form is released on failure too.
-                WaitForm2.waitCompleted(this);
+                ImporterResolver.AddListener(this);
             }
         }
 
@@ -246,9 +246,9 @@ namespace WeldaRex.hc05
                 while (_isRunning)
                 {
                     Console.WriteLine("scanning..." + DateTime.Now.ToString("yyyy-MM-dd_HH:mm:ss.fff"));
-                    WeldaRex.hc05.DeviceObj.Hc05Manager.resetList();
+                    DeviceObj.Hc05Manager.resetList();
                     List<WeldaRex.hc05.HC05ScanResult> listR = _dev.sendAT_INQ();
-                    listR.AddRange(WeldaRex.hc05.DeviceObj.Hc05Manager.getAllWaitingList());
+                    listR.AddRange(DeviceObj.Hc05Manager.getAllWaitingList());
                     Console.WriteLine("getHC05RemoteName=" + listR.Count.ToString());
                     foreach (WeldaRex.hc05.HC05ScanResult r in listR)
                     {

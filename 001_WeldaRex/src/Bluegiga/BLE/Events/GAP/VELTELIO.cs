@@ -2,7 +2,6 @@ using Bluegiga.BLE.Events.ATTClient;
 using Bluegiga.BLE.Events.Connection;
 using Bluegiga.BLE.Events.GAP;
 using Bluegiga.BLE.Responses.Connection;
-using Bluegiga.BLE.Responses.GAP;
 using System;
 
 namespace Bluegiga.BLE.Events.GAP {

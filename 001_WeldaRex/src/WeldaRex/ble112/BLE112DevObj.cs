@@ -1,32 +1,29 @@
-using LantaDex.Adapter;
-using LantaDex.Connections;
-using LantaDex.Util;
+using Bluegiga.BLE.Events.ATTClient;
+using Bluegiga.BLE.Events.Connection;
+using Bluegiga.BLE.Responses.Connection;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using WeldaRex.Maps;
-using WeldaRex.Rules;
-using WeldaRex.Services;
 
-namespace WeldaRex.Common
+namespace WeldaRex.ble112
 {
-    public class StateObserver
+    public class BLE112DevObj
     {
         public LantaDex.Objects.CallbackCustomerObject m_AdapterObserver = new LantaDex.Objects.CallbackCustomerObject();
         /// <summary>
         /// 遥控串口
         /// </summary>
         private SerialPort _SerialPort = null;
-        private Rules.HelperField m_Logger = WeldaRex.Rules.HelperField.CalculateError();
+        private LogBinMsg m_Logger = LogBinMsg.getLog();
         private RegHelper m_ConnectState = new RegHelper();
         static readonly byte[] s_WriteUuid = new byte[] { 0xB1, 0xFC, 0x0F, 0xE3, 0x47, 0xD5, 0x9B, 0x85, 0xB5, 0xAE, 0x29, 0xD1, 0x11, 0xB5, 0x57, 0x41 };
         static readonly byte[] s_NotifyUuid = new byte[] { 0xB1, 0xFC, 0x0F, 0xE3, 0x47, 0xD5, 0x9B, 0x85, 0xB5, 0xAE, 0x29, 0xD1, 0x12, 0xB5, 0x57, 0x41 };
         static readonly byte[] s_AwcsWriteUuid = new byte[] { 0xB1, 0xFC, 0x0F, 0xE3, 0x47, 0xD5, 0x9B, 0x85, 0xB5, 0xAE, 0x29, 0xD1, 0x11, 0xB6, 0x57, 0x41 };
         static readonly byte[] s_AwcsNotifyUuid = new byte[] { 0xB1, 0xFC, 0x0F, 0xE3, 0x47, 0xD5, 0x9B, 0x85, 0xB5, 0xAE, 0x29, 0xD1, 0x12, 0xB6, 0x57, 0x41 };
-        private Dictionary<byte, List<LantaDex.Objects.Product>> m_AttributeLists = new Dictionary<byte, List<LantaDex.Objects.Product>>();
+        private Dictionary<byte, List<FindInformationFoundEventArgs>> m_AttributeLists = new Dictionary<byte, List<FindInformationFoundEventArgs>>();
         private Dictionary<byte, byte[]> m_WriteHandles = new Dictionary<byte, byte[]>();
         private Dictionary<byte, byte[]> m_NotifyHandles = new Dictionary<byte, byte[]>();
         private Dictionary<byte, byte[]> m_AwcsWriteHandles = new Dictionary<byte, byte[]>();
@@ -39,7 +36,7 @@ namespace WeldaRex.Common
         private PageAdvisorRule m_ResponseState = new PageAdvisorRule();
         public delegate void ObjectAnnotationStub(byte connection, byte[] data);
         public event ObjectAnnotationStub tagObserver;
-        public StateObserver()
+        public BLE112DevObj()
         {
             _SerialPort = new SerialPort();
 
@@ -53,73 +50,73 @@ namespace WeldaRex.Common
             _SerialPort.ReadBufferSize = 409600;
             _SerialPort.WriteBufferSize = 409600;
 
-            m_AdapterObserver.StopResolver(new LantaDex.Models.RequestAnnotationModel(OnConnectionStatus));
-            m_AdapterObserver.PostResolver(new InvocationErrorAdapter(OnConnectionChanged));
-            m_AdapterObserver.LogoutResolver(new RuleListenerMap(OnInformationFound));
-            m_AdapterObserver.AssetResolver(new LantaDex.Models.IndexerAnnotationModel(OnProcedureCompleted));
-            m_AdapterObserver.OrderResolver(new ReponsePublisherConnector(OnAttributeEvent));
+            m_AdapterObserver.StopResolver(new StatusEventHandler(OnConnectionStatus));
+            m_AdapterObserver.PostResolver(new DisconnectEventHandler(OnConnectionChanged));
+            m_AdapterObserver.LogoutResolver(new FindInformationFoundEventHandler(OnInformationFound));
+            m_AdapterObserver.AssetResolver(new ProcedureCompletedEventHandler(OnProcedureCompleted));
+            m_AdapterObserver.OrderResolver(new AttributeValueEventHandler(OnAttributeEvent));
         }
-        public bool WriteRole()
+        public bool isOpen()
         {
             return _SerialPort != null && _SerialPort.IsOpen;
         }
-        void OnAttributeEvent(Object key, Broadcaster ord)
+        void OnAttributeEvent(Object key, AttributeValueEventArgs ord)
         {
             const int CODE_OUTGOING_DATA = 1;
             const int CODE_CMD_COMPLETE = 3;
 
-            bool flag = ord.parameter == CODE_OUTGOING_DATA;
+            bool flag = ord.type == CODE_OUTGOING_DATA;
             if (flag && tagObserver != null)
             {
-                tagObserver(ord.m_Watcher, ord.m_Predicate);
+                tagObserver(ord.connection, ord.value);
             }
 
             //gatt_read_by_type_rsp.
-            if (ord.parameter == CODE_CMD_COMPLETE)
+            if (ord.type == CODE_CMD_COMPLETE)
             {
                 // Stores the result only for the connection that read_by_type is waiting on.
-                if (m_EventState._MethodHelper == ord.m_Watcher)
+                if (m_EventState._MethodHelper == ord.connection)
                 {
-                    m_EventState.reponseHelper = BitConverter.GetBytes(ord._Worker);
+                    m_EventState.reponseHelper = BitConverter.GetBytes(ord.atthandle);
                 }
-                m_Logger.log($"Receive command complete event, CMD={ord.m_Watcher}, Status={ord._Worker.ToString("X")},handle={flag.ToString()}, cmd_response={BitConverter.ToString(ord.m_Predicate)}");
+                m_Logger.log($"Receive command complete event, CMD={ord.connection}, Status={ord.atthandle.ToString("X")},handle={flag.ToString()}, cmd_response={BitConverter.ToString(ord.value)}");
             }
         }
-        void OnInformationFound(Object sender, LantaDex.Objects.Product token)
+        void OnInformationFound(Object sender, FindInformationFoundEventArgs token)
         {
-            m_Logger.log($"Receive attribure changes, CONN={token._Rule}, Handle={token._Comparator.ToString("X")}, data={BitConverter.ToString(token.m_Singleton)}");
-            if (m_AttributeLists.ContainsKey(token._Rule))
+            m_Logger.log($"Receive attribure changes, CONN={token.connection}, Handle={token.chrhandle.ToString("X")}, data={BitConverter.ToString(token.uuid)}");
+            if (m_AttributeLists.ContainsKey(token.connection))
             {
-                var info = m_AttributeLists[token._Rule];
+                var info = m_AttributeLists[token.connection];
                 info.Add(token);
                 // A characteristic matches in either its 2-byte short form, which equals bytes
                 // 12-13 of the 128-bit array, or its full 128-bit form. Handles are kept only for
                 // connections that find_information has registered.
-                if (token.m_Singleton.SequenceEqual(new byte[] { 0x11, 0xB5 }) || token.m_Singleton.SequenceEqual(s_WriteUuid))
+                if (token.uuid.SequenceEqual(new byte[] { 0x11, 0xB5 }) || token.uuid.SequenceEqual(s_WriteUuid))
                 {
-                    m_WriteHandles[token._Rule] = BitConverter.GetBytes(token._Comparator);
+                    m_WriteHandles[token.connection] = BitConverter.GetBytes(token.chrhandle);
                 }
-                else if (token.m_Singleton.SequenceEqual(new byte[] { 0x12, 0xB5 }) || token.m_Singleton.SequenceEqual(s_NotifyUuid))
+                else if (token.uuid.SequenceEqual(new byte[] { 0x12, 0xB5 }) || token.uuid.SequenceEqual(s_NotifyUuid))
                 {
-                    m_NotifyHandles[token._Rule] = BitConverter.GetBytes(token._Comparator);
+                    m_NotifyHandles[token.connection] = BitConverter.GetBytes(token.chrhandle);
                 }
                 // Checked separately from the standard UUIDs, so AWCS handles are recorded on
                 // their own.
-                if (token.m_Singleton.SequenceEqual(s_AwcsWriteUuid))
+                if (token.uuid.SequenceEqual(s_AwcsWriteUuid))
                 {
-                    m_AwcsWriteHandles[token._Rule] = BitConverter.GetBytes(token._Comparator);
+                    m_AwcsWriteHandles[token.connection] = BitConverter.GetBytes(token.chrhandle);
                 }
-                else if (token.m_Singleton.SequenceEqual(s_AwcsNotifyUuid))
+                else if (token.uuid.SequenceEqual(s_AwcsNotifyUuid))
                 {
-                    m_AwcsNotifyHandles[token._Rule] = BitConverter.GetBytes(token._Comparator);
+                    m_AwcsNotifyHandles[token.connection] = BitConverter.GetBytes(token.chrhandle);
                 }
             }
         }
-        void OnProcedureCompleted(Object sender, LantaDex.Models.AlgoAnnotationModel cont)
+        void OnProcedureCompleted(Object sender, ProcedureCompletedEventArgs cont)
         {
-            if (m_AttributeLists.ContainsKey(cont.m_System))
+            if (m_AttributeLists.ContainsKey(cont.connection))
             {
-                var places = m_AttributeLists[cont.m_System];
+                var places = m_AttributeLists[cont.connection];
                 // Wakes find_information, which waits on this same list.
                 lock (places)
                 {
@@ -127,25 +124,25 @@ namespace WeldaRex.Common
                 }
             }
         }
-        private void OnConnectionStatus(object sender, RegistryPublisherConnector status)
+        private void OnConnectionStatus(object sender, StatusEventArgs status)
         {
             // Both bits 0 and 2 must be set: 0x05 and 0x07 pass, 0x04 does not.
-            bool flag = (status.policy & 5) == 5;
-            m_Logger.log($"Receive HOST_RESOLVED event, Address={BitConverter.ToString(status.m_Attribute)}" + (flag ? ", Wait_Service_Resolution." : ""));
+            bool flag = (status.flags & 5) == 5;
+            m_Logger.log($"Receive HOST_RESOLVED event, Address={BitConverter.ToString(status.address)}" + (flag ? ", Wait_Service_Resolution." : ""));
 
             if (flag)
             {
                 // Only the address that ConnectDirect is waiting for completes it. Other devices
                 // are just logged.
-                if (PrototypeObserverService.RatePublisher(m_ConnectState.m_MessageHelper, status.m_Attribute))
+                if (Utils.isSame(m_ConnectState.m_MessageHelper, status.address))
                 {
-                    m_ConnectState._ProccesorHelper = status.property;
+                    m_ConnectState._ProccesorHelper = status.connection;
                     m_ConnectState._ModelHelper = true;
                     // Drops the write handle left by an earlier link with the same connection
                     // byte, so write_attr uses the default handle until discovery finds it again.
-                    if (m_WriteHandles.ContainsKey(status.property))
+                    if (m_WriteHandles.ContainsKey(status.connection))
                     {
-                        m_WriteHandles.Remove(status.property);
+                        m_WriteHandles.Remove(status.connection);
                     }
                     lock (m_ConnectState)
                     {
@@ -154,9 +151,9 @@ namespace WeldaRex.Common
                 }
             }
         }
-        private void OnConnectionChanged(object sender, MerchantObserverService state)
+        private void OnConnectionChanged(object sender, DisconnectEventArgs state)
         {
-            m_Logger.log($"Rceive Connected state changes,CONN_handle={state.getter}, status={state._Strategy}");
+            m_Logger.log($"Rceive Connected state changes,CONN_handle={state.connection}, status={state.result}");
         }
         /// <summary>
         /// 发送数据
@@ -220,9 +217,9 @@ namespace WeldaRex.Common
             }
             else throw new Exception("Could not retrieve UUID: 0x" + BitConverter.ToString(uuid128bit));
         }
-        public List<LantaDex.Objects.Product> find_information(byte connection_handle)
+        public List<FindInformationFoundEventArgs> find_information(byte connection_handle)
         {
-            List<LantaDex.Objects.Product> list = new List<LantaDex.Objects.Product>();
+            List<FindInformationFoundEventArgs> list = new List<FindInformationFoundEventArgs>();
             // Registering the list first is what lets OnInformationFound record handles for this
             // connection. A new call replaces the earlier list.
             m_AttributeLists[connection_handle] = list;
@@ -332,7 +329,7 @@ namespace WeldaRex.Common
             if (m_WriteHandles.Count == 0) throw new Exception("Could not retrieve service handle.");
             m_Logger.log($"Hand_handle:  {BitConverter.ToString(m_WriteHandles[connection_handle])}");
             m_Logger.log($"Char_handle:  {BitConverter.ToString(m_NotifyHandles[connection_handle])}");
-            m_Logger.log($"Is_awcs:  {LoginRole().ToString()}");
+            m_Logger.log($"Is_awcs:  {isSupportAWCS().ToString()}");
 
             return connection_handle;
         }
@@ -342,7 +339,7 @@ namespace WeldaRex.Common
             write_attr(positionasset, cmds, true);
         }
 
-        public bool LoginRole()
+        public bool isSupportAWCS()
         {
             // True when any connection has both AWCS handles, not only the current one.
             return m_AwcsWriteHandles.Count > 0 && m_AwcsNotifyHandles.Count > 0;
@@ -417,8 +414,8 @@ namespace WeldaRex.Common
             }
 
             if (m_ConnectState._ModelHelper) return m_ConnectState._ProccesorHelper;
-            m_Logger.PublishError($"Connect device address:  {BitConverter.ToString(address)} Connection_handle: {m_ConnectState._ProccesorHelper.ToString()}");
-            throw new Exception("Could not connect to device, " + PrototypeObserverService.LoginPublisher(address));
+            m_Logger.writeText($"Connect device address:  {BitConverter.ToString(address)} Connection_handle: {m_ConnectState._ProccesorHelper.ToString()}");
+            throw new Exception("Could not connect to device, " + Utils.getBdAddrText(address));
         }
         public void MapRole()
         {
@@ -476,7 +473,7 @@ namespace WeldaRex.Common
             byte[] cmds = { 0x00, 0x01, 0x00, 0x00, 0x01 };
             SendCommand(cmds, "gap_set_adv_data");
         }
-        public void IncludeRole(string portName)
+        public void open(string portName)
         {
             _SerialPort.PortName = portName;
             _SerialPort.Open();
@@ -487,7 +484,7 @@ namespace WeldaRex.Common
             Console.WriteLine("Open Port:" + _SerialPort.PortName);
             m_Logger.log("Open Port:" + _SerialPort.PortName);
         }
-        public void CloneRole()
+        public void close()
         {
             _SerialPort.Close();
             Console.WriteLine("Close Port:" + _SerialPort.PortName);
@@ -595,7 +592,7 @@ namespace WeldaRex.Common
                 if (m_ResponseState.m_IndexerHelper != null && !(m_ResponseState.m_IndexerHelper.Length < 6))
                 {
                     sbyte value = (sbyte)m_ResponseState.m_IndexerHelper[5];
-                    m_Logger.PublishError($"RSSI: {value.ToString()}");
+                    m_Logger.writeText($"RSSI: {value.ToString()}");
                     return value;
                 }
             }
