@@ -1,13 +1,3 @@
-using DorriLia;
-using DorriLia2.util;
-using DorriLia2.win_form;
-using AWTWSInterlib6.InterLib;
-using BaseLib;
-using EarphoneTester.Anc.Pdl;
-using EarphoneTester.Custom;
-using EarphoneTester.Pdl;
-using EarphoneTester.Pdl.Anc;
-using EarphoneTester.Pdl.DspUtility;
 using WeldaRex.enum_struct.anc;
 using System;
 using System.Collections.Generic;
@@ -156,7 +146,7 @@ namespace WeldaRex.anc_tuning_2020
         private AncOption2020() { }
         public static AncOption2020 getAncOption2020() { return _option; }
 
-        public void applyMicGain(EarphoneTester.Pdl.DeviceObj dev)
+        public void applyMicGain(DeviceObj dev)
         {
             // Both tables hold the same codes, with each CH1 entry equal to its CH2 entry shifted
             // left 8 bits (6 becomes 0x600, 131078 becomes 0x2000600). The OR packs the two

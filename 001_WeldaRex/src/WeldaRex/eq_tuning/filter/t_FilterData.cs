@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Text;
 using System.Xml;
 using WeldaRex.audio_tuning;   //EQ_Data_Item,EQ_SettingUI
-using WeldaRex.i_chip;         //ANC_FW_FIlter
 
 namespace WeldaRex.eq_tuning.filter
 {
