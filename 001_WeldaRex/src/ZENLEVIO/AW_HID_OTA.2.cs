@@ -38,8 +38,16 @@ namespace ZENLEVIO
             _ota = new AW_SPP(_dev);
         }
 
-        public ushort VID { get; private set; }
-        public ushort PID { get; private set; }
+        public ushort VID
+        {
+            get { return _hid.VID; }
+        }
+
+        public ushort PID
+        {
+            get { return _hid.PID; }
+        }
+
         public bool IsUpdateFailHeadset { get; private set; }
         public bool IsUpdateFailDongle { get; private set; }
 
@@ -79,8 +87,6 @@ namespace ZENLEVIO
                 {
                     throw new AW_Exception(AW_ErrorCode.no_response);
                 }
-                VID = vid;
-                PID = pid;
             }
             catch (Exception)
             {
@@ -277,6 +283,26 @@ namespace ZENLEVIO
                 message(side + " update fail: " + ex.Message);
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Writes the USB chip's image (AW_MXIC_Image.ImageData): out of APP mode for the write,
+        /// back to APP mode after it.
+        /// </summary>
+        public void update_usb_mxic(byte[] image)
+        {
+            setMxicApp(false);
+            _hid.MXIC_WriteImage(image);
+            setMxicApp(true);
+        }
+
+        private void setMxicApp(bool is_app)
+        {
+            if (_hid.MXIC_GetMode_IsAPP() == is_app)
+                return;
+            _hid.MXIC_SetMode_APP(is_app);
+            if (_hid.MXIC_GetMode_IsAPP() != is_app)
+                throw new AW_Exception(AW_ErrorCode.update_usb_fail);
         }
 
         private void message(string msg)
