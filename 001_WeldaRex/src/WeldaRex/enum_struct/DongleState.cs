@@ -28,6 +28,9 @@ namespace WeldaRex.enum_struct {
                 throw new Exception("read dongle_state fail : " + ex.Message);
             }
         }
+        public void loadImage(byte[] data) {
+            audio_dongle_state = read(data).audio_dongle_state;
+        }
         public int getDataCount() {
             return this.audio_dongle_state.Count();
         }

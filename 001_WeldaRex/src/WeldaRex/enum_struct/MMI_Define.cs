@@ -23,6 +23,14 @@ namespace WeldaRex.enum_struct
 		/// to bound the loop. A trailing partial record throws EndOfStreamException before the
 		/// position check can log.
 		/// </summary>
+		public void loadImage(byte[] data)
+		{
+			button_setting_s t = read(data);
+			button_gpio_map = t.button_gpio_map;
+			button_event_number = t.button_event_number;
+			button_event_table = t.button_event_table;
+		}
+
 		public static button_setting_s read(byte[] buf)
 		{
 			button_setting_s button_setting_s = new button_setting_s();
@@ -518,6 +526,21 @@ namespace WeldaRex.enum_struct
 		/// bytes each), state map (2), status map (2), create/cancel (2), tips (2). Leftover bytes
 		/// are only logged.
 		/// </summary>
+		public void loadImage(byte[] data)
+		{
+			MMI_LED t = read(data);
+			event_table_number = t.event_table_number;
+			read_event_table = t.read_event_table;
+			state_map_number = t.state_map_number;
+			read_state_mapping_table = t.read_state_mapping_table;
+			status_number = t.status_number;
+			read_status_mapping_table = t.read_status_mapping_table;
+			status_create_cancel_number = t.status_create_cancel_number;
+			read_status_create_cancel_table = t.read_status_create_cancel_table;
+			tip_number = t.tip_number;
+			read_tip_mapping_table = t.read_tip_mapping_table;
+		}
+
 		public static MMI_LED read(byte[] buf)
 		{
 			MMI_LED mmi_LED = new MMI_LED();

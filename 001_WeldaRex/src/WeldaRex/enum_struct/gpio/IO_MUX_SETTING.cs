@@ -173,6 +173,11 @@ namespace WeldaRex.enum_struct.gpio
             }
         }
 
+        public void loadImage(byte[] data)
+        {
+            SETTINGS = new IO_MUX_SETTING(data, _project_id).SETTINGS;
+        }
+
         public static IO_MUX_SETTING read(byte[] buf, byte project_id)
         {
             return new IO_MUX_SETTING(buf, project_id);
