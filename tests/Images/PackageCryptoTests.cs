@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using System.Text;
+using WeldaRex;
+using Xunit;
+
+namespace Tests.Images
+{
+    public class PackageCryptoTests
+    {
+        [Fact]
+        public void EncryptedZipFileReadsBack()
+        {
+            string fn = Path.GetTempFileName();
+            string xml = "<root><item id=\"1\">设置</item></root>";
+            Utils.zipEntrypt(fn, xml);
+
+            byte[] onDisk = File.ReadAllBytes(fn);
+            Assert.DoesNotContain("<root>", Encoding.UTF8.GetString(onDisk));
+            Assert.ThrowsAny<IOException>(() => Utils.unzipBytes(onDisk));
+            Assert.Equal(xml, Utils.unzipDecrypt(fn));
+
+            byte[] payload = { 0, 1, 2, 0xFF, 0x80 };
+            Assert.Equal(payload, Utils.unzipDecryptBytes(Utils.zipEntryptBytes(payload)));
+        }
+
+        [Fact]
+        public void MissingFileIsNamed()
+        {
+            var e = Assert.Throws<Exception>(() => Utils.unzipDecrypt(Path.Combine(Path.GetTempPath(), "no_such_pkg.bin")));
+            Assert.StartsWith("file not found : ", e.Message);
+        }
+    }
+}
