@@ -690,7 +690,7 @@ namespace WeldaRex.anc_tuning_2020
                             step = 1;
                         }
                     }
-                    series.Points.AddXY(x, y);
+                    series.Points.Add(new DataPoint(x, y));
                 }
             }
         }
@@ -727,7 +727,7 @@ namespace WeldaRex.anc_tuning_2020
                                 step = 1;
                             }
                         }
-                        series.Points.AddXY(x, y);
+                        series.Points.Add(new DataPoint(x, y));
                     }
                 }
             }
@@ -759,8 +759,8 @@ namespace WeldaRex.anc_tuning_2020
                 // grid_line_enable finds these series by this tag.
                 s.Tag = "grid_line";
                 // Endpoints at ±1000000 make each line span any Y range the axis is given.
-                s.Points.AddXY(x, -1000000);
-                s.Points.AddXY(x, 1000000);
+                s.Points.Add(new DataPoint(x, -1000000));
+                s.Points.Add(new DataPoint(x, 1000000));
                 s.ChartType = SeriesChartType.Line;
                 s.Color = Color.Gray;
                 s.ChartArea = ca.Name;

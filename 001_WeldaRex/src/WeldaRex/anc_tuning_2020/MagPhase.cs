@@ -267,7 +267,7 @@ namespace WeldaRex.anc_tuning_2020 {
                 if(double.IsNaN(x)) { continue; }
                 if(double.IsInfinity(y)) { continue; }
                 if(double.IsNaN(y)) { continue; }
-                series.Points.AddXY(x, y);
+                series.Points.Add(new DataPoint(x, y));
             }
         }
 
@@ -299,7 +299,7 @@ namespace WeldaRex.anc_tuning_2020 {
                 if(freq > 1000) {
                     skip = 4;
                 }
-                series.Points.AddXY(freq, phase);
+                series.Points.Add(new DataPoint(freq, phase));
             }
 
 
