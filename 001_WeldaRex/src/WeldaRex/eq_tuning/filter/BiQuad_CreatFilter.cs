@@ -97,7 +97,7 @@ namespace WeldaRex.eq_tuning.filter
                 A1 = 2 * (A - 1 - (A + 1) * alpha);
                 A2 = (A + 1) - (A - 1) * alpha - 2 * Math.Sqrt(A) * B;
             }
-            else if (type == EQ_ANC.FilterType.PEAKEQ)
+            else if (type == EQ_ANC.FilterType.PEAK)
             {
                 B0 = 1 + (B * A);
                 B1 = -2 * alpha;

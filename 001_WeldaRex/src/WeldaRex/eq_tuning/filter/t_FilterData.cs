@@ -96,7 +96,7 @@ namespace WeldaRex.eq_tuning.filter
 
             try
             {
-                // Matching ignores case, so "peakeq" and "PEAKEQ" both parse.
+                // Matching ignores case, so "peak" and "PEAK" both parse.
                 type_str = (EQ_ANC.FilterType)Enum.Parse(typeof(EQ_ANC.FilterType), xe.GetAttribute("type_str"), true);
             }
             catch (Exception)
