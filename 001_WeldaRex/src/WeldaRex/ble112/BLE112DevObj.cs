@@ -477,6 +477,7 @@ namespace WeldaRex.ble112
         {
             _SerialPort.PortName = portName;
             _SerialPort.Open();
+            util.SerialEvents.watch(_SerialPort);
 
             // Drops bytes left over from before opening so they are not taken as replies.
             _SerialPort.DiscardInBuffer();

@@ -56,6 +56,7 @@ namespace WeldaRex.cbc
                 clearData();//clear read/write buffer
 
                 _port.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
+                util.SerialEvents.watch(_port);
 
                 _portname = _port.PortName;
                 _baudrate = _port.BaudRate;

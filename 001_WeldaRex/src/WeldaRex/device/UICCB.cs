@@ -50,6 +50,7 @@ namespace WeldaRex.device
                 _port.DiscardInBuffer();
                 _port.DiscardOutBuffer();
                 _port.DataReceived += _port_DataReceived;
+                util.SerialEvents.watch(_port);
                 _log.log("open [" + portname + "] OK, baudrate=" + baudrate);
             }
             catch (Exception e)

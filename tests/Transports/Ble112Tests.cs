@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using WeldaRex.ble112;
+using Xunit;
+
+namespace Tests.Transports
+{
+    public class Ble112Tests
+    {
+        [Fact]
+        public void ConnectsFindsHandlesReadsAndMeasures()
+        {
+            var dev = new BLE112DevObj();
+            dev.open(Stub.Tty("BLE112"));
+            try
+            {
+                byte[] addr = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06 };
+                byte conn = dev.connect(addr, 0);
+                Assert.False(dev.isSupportAWCS());
+
+                List<Bluegiga.BLE.Events.ATTClient.FindInformationFoundEventArgs> found = dev.find_information(conn);
+                Assert.Contains(found, a => a.chrhandle == 0x0010 && a.uuid.Length == 16 && a.uuid[12] == 0x11);
+
+                Assert.Equal(new byte[] { 0x03, 0x00 }, dev.read_by_type(conn, 0x2A00));
+                Assert.Equal(-60, dev.CollectRole(conn));
+                dev.disconnect(conn);
+            }
+            finally
+            {
+                dev.close();
+            }
+        }
+    }
+}
