@@ -1,4 +1,5 @@
 using System;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using WeldaRex.mmi_excel2xml;

@@ -1,4 +1,5 @@
 using System;
+using System.IO.Compression;
 using WeldaRex.mmi_excel2xml;
 
 namespace WeldaRex.mmi_db

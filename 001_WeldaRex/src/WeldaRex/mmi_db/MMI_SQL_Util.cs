@@ -1,4 +1,4 @@
-using FileSystemTable;
+using static WeldaRex.FileSystemTable;
 using System;
 using System.Collections.Generic;
 using System.Data;

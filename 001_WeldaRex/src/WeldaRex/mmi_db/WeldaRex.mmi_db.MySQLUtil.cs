@@ -19,12 +19,17 @@ namespace WeldaRex.mmi_db
         private static bool IS_DEBUG = true;
 
         /// <summary>
-        /// Builds the connection string once. The connect timeout is in seconds, so an unreachable
+        /// Builds the connection string once, with the server from the mysql_server_ip setting
+        /// (this machine when unset). The connect timeout is in seconds, so an unreachable
         /// server fails after about 8 seconds.
         /// </summary>
         private static void initConnectionString()
         {
-            string server = "127.0.0.1";
+            string server = PrefUtil.getValue(PrefUtil.mysql_server_ip);
+            if (server.Length == 0)
+            {
+                server = "127.0.0.1";
+            }
             ConnectionString = "server=" + server + ";Connect Timeout=8;uid=mmi;pwd=DB_PASSWORD_PLACEHOLDER;database=mmi;SslMode=none";
         }
 

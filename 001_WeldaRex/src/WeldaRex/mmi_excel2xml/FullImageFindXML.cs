@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Windows.Forms;
 using WeldaRex.mmi_db;
+using WeldaRex.enum_struct;
 
 namespace WeldaRex.mmi_excel2xml
 {

@@ -208,7 +208,7 @@ namespace WeldaRex.mmi_excel2xml
                     listTmp.Add(item);
                 }
 
-                long d = Utils.imageVersion2Long(mi.cust_data_version) - Utils.imageVersion2Long(item.cust_data_version);
+                long d = (long)(Utils.imageVersion2Long(mi.cust_data_version) - Utils.imageVersion2Long(item.cust_data_version));
                 if (d == 0)
                 {
                     mi_near = item;
