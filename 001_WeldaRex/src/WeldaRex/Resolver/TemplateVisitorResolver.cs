@@ -4,9 +4,8 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using WeldaRex.Rules;
-using AWCBC;
-using WeldaRex.Services;
-using WeldaRex.Consumers;
+using DRABETRA;
+using WeldaRex.cbc;
 
 namespace WeldaRex.Resolver
 {
@@ -17,8 +16,8 @@ namespace WeldaRex.Resolver
     /// </summary>
     public class TemplateVisitorResolver : UserControl
     {
-        private HelperField _RefAnnotation;
-        private BaseAnnotation m_SystemAnnotation;
+        private LogBinMsg _RefAnnotation;
+        private ICBCParent m_SystemAnnotation;
         /// <summary>
         /// Cached results, two per row (the true and false variants). Worker threads write them,
         /// and SearchInstance copies all twelve into the boxes on the UI thread.
@@ -82,14 +81,14 @@ namespace WeldaRex.Resolver
         private TextBox m_AttrAnnotation;
         private CheckBox m_WrapperAnnotation;
 
-        public void InvokeInstance(BaseAnnotation item) { m_SystemAnnotation = item; }
+        public void InvokeInstance(ICBCParent item) { m_SystemAnnotation = item; }
 
         public TemplateVisitorResolver()
         {
             InvocationVisitorResolver.PopFilter();
             // Must be set before any worker can fail, because their catch blocks report through
             // it.
-            _RefAnnotation = HelperField.CalculateError();
+            _RefAnnotation = LogBinMsg.getLog();
             m_StatusAnnotation = "";
             _TagAnnotation = "";
             productAnnotation = "";
@@ -137,16 +136,16 @@ namespace WeldaRex.Resolver
         {
             try
             {
-                m_SystemAnnotation.AwakeBroadcaster("", false);
+                m_SystemAnnotation.showMsg("", false);
                 productAnnotation = "";
                 _RuleAnnotation = "";
-                // The thread is not started here; it is handed to PopBroadcaster.
+                // The thread is not started here; it is handed to the host's waiting.
                 Thread rh = new Thread(ConcatInstance);
-                m_SystemAnnotation.PopBroadcaster(rh);
+                m_SystemAnnotation.waiting(rh);
             }
             catch (Exception ex)
             {
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }
         }
 
@@ -183,15 +182,15 @@ namespace WeldaRex.Resolver
         {
             try
             {
-                m_SystemAnnotation.AwakeBroadcaster("", false);
+                m_SystemAnnotation.showMsg("", false);
                 m_ComparatorAnnotation = "";
                 _SingletonAnnotation = "";
                 Thread rh = new Thread(InitInstance);
-                m_SystemAnnotation.PopBroadcaster(rh);
+                m_SystemAnnotation.waiting(rh);
             }
             catch (Exception ex)
             {
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }
         }
 
@@ -202,15 +201,15 @@ namespace WeldaRex.Resolver
         {
             try
             {
-                m_SystemAnnotation.AwakeBroadcaster("", false);
+                m_SystemAnnotation.showMsg("", false);
                 m_StatusAnnotation = "";
                 _TagAnnotation = "";
                 Thread rh = new Thread(AssetInstance);
-                m_SystemAnnotation.PopBroadcaster(rh);
+                m_SystemAnnotation.waiting(rh);
             }
             catch (Exception ex)
             {
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }            
         }
 
@@ -225,32 +224,32 @@ namespace WeldaRex.Resolver
 
                 // The last argument is always true on this path; only Send Command takes it from
                 // the Arg hasData box.
-                CBC2_RX_DATA rx_data = m_SystemAnnotation.InterruptBroadcaster().WriteParser(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
+                CBC2_RX_DATA rx_data = m_SystemAnnotation.getDev().CMD_SEND_CBC2_RAW_MANUAL(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
                 // cbc_id[0] picks the command and also which fields receive the reply; any further
                 // bytes are arguments. With the default box, ReflectInstance sends {
-                // classAnnotation, 1 }.
-                if (cbc_id[0] == DispatcherAnnotation.m_MethodAnnotation)
+                // CBC2_READ_IMAGE_SUB_VERSION, 1 }.
+                if (cbc_id[0] == CBC_Commands.CBC2_READ_BD_ADDR)
                 {
                     // The true and false variants fill the left and right box of the same row.
                     m_StatusAnnotation = rx_data.getBdAddr(true);
                     _TagAnnotation = rx_data.getBdAddr(false);
                 }
-                else if (cbc_id[0] == DispatcherAnnotation._TokenAnnotation)
+                else if (cbc_id[0] == CBC_Commands.CBC2_GET_BAT_VOLTAGE)
                 {
                     productAnnotation = rx_data.getBatVoltage(true).ToString();
                     _RuleAnnotation = rx_data.getBatVoltage(false).ToString();
                 }
-                else if (cbc_id[0] == DispatcherAnnotation.m_ReponseAnnotation)
+                else if (cbc_id[0] == CBC_Commands.CBC2_READ_BD_NAME)
                 {
                     m_ComparatorAnnotation = rx_data.getDeviceName(true);
                     _SingletonAnnotation = rx_data.getDeviceName(false);
                 }
-                else if (cbc_id[0] == DispatcherAnnotation.classAnnotation)
+                else if (cbc_id[0] == CBC_Commands.CBC2_READ_IMAGE_SUB_VERSION)
                 {
                     _BroadcasterAnnotation = rx_data.getCustmerVersion(true);
                     watcherAnnotation = rx_data.getCustmerVersion(false);
                 }
-                else if (cbc_id[0] == DispatcherAnnotation.contextAnnotation)
+                else if (cbc_id[0] == CBC_Commands.CBC2_READ_MP_DATA_IDS)
                 {
                     workerAnnotation = rx_data.getDataHexStr(true);
                     parameterAnnotation = rx_data.getDataHexStr(false);
@@ -261,18 +260,18 @@ namespace WeldaRex.Resolver
             }
             catch (Exception ex)
             {
-                _RefAnnotation.CompareError(ex);
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                _RefAnnotation.writeError(ex);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }
             finally
             {
                 // Runs on every exit, including after an error has been logged.
-                m_SystemAnnotation.DeleteBroadcaster();
+                m_SystemAnnotation.waitCompleted();
             }
         }
 
         /// <summary>
-        /// Customer version row. It sends classAnnotation followed by the byte typed in the box
+        /// Customer version row. It sends CBC2_READ_IMAGE_SUB_VERSION followed by the byte typed in the box
         /// beside it.
         /// </summary>
         private void ReflectInstance(object setup, EventArgs visitor)
@@ -280,7 +279,7 @@ namespace WeldaRex.Resolver
             try
             {
                 byte _IdentifierAdapter = 0;
-                m_SystemAnnotation.AwakeBroadcaster("", false);
+                m_SystemAnnotation.showMsg("", false);
                 _BroadcasterAnnotation = "";
                 watcherAnnotation = "";
                 // Convert.ToByte takes decimal text from 0 to 255, so "256" or "ff" throws. The
@@ -289,12 +288,12 @@ namespace WeldaRex.Resolver
                 _IdentifierAdapter = Convert.ToByte(_ExporterAnnotation.Text);
                 // The lambda captures the parsed byte, so later edits to the box do not change
                 // what this thread sends.
-                Thread rh = new Thread(() => PublishInstance(DispatcherAnnotation.classAnnotation, _IdentifierAdapter));
-                m_SystemAnnotation.PopBroadcaster(rh);
+                Thread rh = new Thread(() => PublishInstance(CBC_Commands.CBC2_READ_IMAGE_SUB_VERSION, _IdentifierAdapter));
+                m_SystemAnnotation.waiting(rh);
             }
             catch (Exception ex)
             {
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }
         }
 
@@ -306,7 +305,7 @@ namespace WeldaRex.Resolver
         {
             try
             {                
-                m_SystemAnnotation.AwakeBroadcaster("", false); 
+                m_SystemAnnotation.showMsg("", false); 
                 InsertInstance();
                 CallInstance(true);
                 // Set only after InsertInstance, because InsertInstance ends in NewInstance, which
@@ -314,14 +313,14 @@ namespace WeldaRex.Resolver
                 // before its first request.
                 _AccountAnnotation = true;
                 Thread rh = new Thread(DefineInstance);
-                // Started directly instead of through PopBroadcaster, and never stored in
+                // Started directly instead of through the host's waiting, and never stored in
                 // m_PropertyAnnotation. The loop ends only when it sees the flag cleared or when a
                 // request throws.
                 rh.Start();                
             }
             catch (Exception ex)
             {
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true); 
+                m_SystemAnnotation.showMsg(ex.Message, true); 
             }
         }
 
@@ -347,11 +346,11 @@ namespace WeldaRex.Resolver
                     byte[] cbc_id = new byte[1];
                     CBC2_RX_DATA rx_data;
 
-                    cbc_id[0] = DispatcherAnnotation.m_MethodAnnotation;
-                    rx_data = m_SystemAnnotation.InterruptBroadcaster().WriteParser(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
+                    cbc_id[0] = CBC_Commands.CBC2_READ_BD_ADDR;
+                    rx_data = m_SystemAnnotation.getDev().CMD_SEND_CBC2_RAW_MANUAL(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
                     // Message pieces come from AwakeSingleton by number. Piece 171152 sits between
                     // the two values in each of the three lines.
-                    m_SystemAnnotation.AwakeBroadcaster(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171102) + rx_data.getBdAddr(true)
+                    m_SystemAnnotation.showMsg(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171102) + rx_data.getBdAddr(true)
                             + AnnotationAdvisorRule.AwakeSingleton(171152) + rx_data.getBdAddr(false), false);
                     // The flag is checked between requests, so Stop takes effect only after the
                     // request in progress. A request already sent still waits out its own timeouts
@@ -359,16 +358,16 @@ namespace WeldaRex.Resolver
                     if (!_AccountAnnotation) break;
 
                     //Power voltage
-                    cbc_id[0] = DispatcherAnnotation._TokenAnnotation;
-                    rx_data = m_SystemAnnotation.InterruptBroadcaster().WriteParser(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
-                    m_SystemAnnotation.AwakeBroadcaster(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171164)
+                    cbc_id[0] = CBC_Commands.CBC2_GET_BAT_VOLTAGE;
+                    rx_data = m_SystemAnnotation.getDev().CMD_SEND_CBC2_RAW_MANUAL(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
+                    m_SystemAnnotation.showMsg(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171164)
                         + rx_data.getBatVoltage(true).ToString() + AnnotationAdvisorRule.AwakeSingleton(171152) + rx_data.getBatVoltage(false).ToString(), false);
                     if (!_AccountAnnotation) break;
 
                     //Device name
-                    cbc_id[0] = DispatcherAnnotation.m_ReponseAnnotation;
-                    rx_data = m_SystemAnnotation.InterruptBroadcaster().WriteParser(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
-                    m_SystemAnnotation.AwakeBroadcaster(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171220)
+                    cbc_id[0] = CBC_Commands.CBC2_READ_BD_NAME;
+                    rx_data = m_SystemAnnotation.getDev().CMD_SEND_CBC2_RAW_MANUAL(cbc_id, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, true);
+                    m_SystemAnnotation.showMsg(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171220)
                         + rx_data.getDeviceName(true) + AnnotationAdvisorRule.AwakeSingleton(171152) + rx_data.getDeviceName(false), false);
 
                     // count is the number of finished rounds. Each log line therefore starts with
@@ -380,8 +379,8 @@ namespace WeldaRex.Resolver
             }
             catch (Exception ex)
             {
-                _RefAnnotation.CompareError(ex);
-                m_SystemAnnotation.AwakeBroadcaster(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171270) + ex.Message, true);
+                _RefAnnotation.writeError(ex);
+                m_SystemAnnotation.showMsg(AnnotationAdvisorRule.AwakeSingleton(171086) + count.ToString() + AnnotationAdvisorRule.AwakeSingleton(171270) + ex.Message, true);
                 // Keeps the flag in step with a loop that has just ended on an error.
                 _AccountAnnotation = false;
             }            
@@ -432,7 +431,7 @@ namespace WeldaRex.Resolver
             }
         }
         /// <summary>
-        /// TX command row. It sends contextAnnotation followed by the byte from its box, and the
+        /// TX command row. It sends CBC2_READ_MP_DATA_IDS followed by the byte from its box, and the
         /// reply is shown as hex.
         /// </summary>
         private void PostInstance(object def, EventArgs selection)
@@ -440,18 +439,18 @@ namespace WeldaRex.Resolver
             try
             {
                 byte attrAdapter = 0;
-                m_SystemAnnotation.AwakeBroadcaster("", false);
+                m_SystemAnnotation.showMsg("", false);
                 workerAnnotation = "";
                 parameterAnnotation = "";
                 // Same rule as the customer version row: decimal 0 to 255 only. Anything else is
                 // reported and nothing is sent.
                 attrAdapter = Convert.ToByte(m_ImporterAnnotation.Text);
-                Thread rh = new Thread(() => PublishInstance(DispatcherAnnotation.contextAnnotation, attrAdapter));
-                m_SystemAnnotation.PopBroadcaster(rh);
+                Thread rh = new Thread(() => PublishInstance(CBC_Commands.CBC2_READ_MP_DATA_IDS, attrAdapter));
+                m_SystemAnnotation.waiting(rh);
             }
             catch (Exception ex)
             {
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }
         }
 
@@ -464,19 +463,19 @@ namespace WeldaRex.Resolver
                 // call in between would show them again.
                 m_AttrAnnotation.Text = "";
                 _SchemaAnnotation.Text = "";
-                m_SystemAnnotation.AwakeBroadcaster("", false);
+                m_SystemAnnotation.showMsg("", false);
                 // Whitespace around the text is trimmed before conversion. A null or empty result
                 // is rejected on the next line, before any thread is created.
-                byte[] _PoolAdapter = PrototypeObserverService.RemovePublisher(m_ProducerAnnotation.Text.Trim());
+                byte[] _PoolAdapter = Utils.fromStr(m_ProducerAnnotation.Text.Trim());
                 // The message text comes from AwakeSingleton(32550); the catch shows it like any
                 // other error.
                 if (_PoolAdapter == null || _PoolAdapter.Length == 0) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(32550));
                 Thread rh = new Thread(() => SelectInstance(_PoolAdapter));
-                m_SystemAnnotation.PopBroadcaster(rh);
+                m_SystemAnnotation.waiting(rh);
             }
             catch (Exception ex)
             {
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }
         }
 
@@ -495,7 +494,7 @@ namespace WeldaRex.Resolver
                 // from the Arg hasData box.
                 bool b_has_data = m_WrapperAnnotation.Checked;
 
-                CBC2_RX_DATA rx_data = m_SystemAnnotation.InterruptBroadcaster().WriteParser(raw_data, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, b_has_data);
+                CBC2_RX_DATA rx_data = m_SystemAnnotation.getDev().CMD_SEND_CBC2_RAW_MANUAL(raw_data, _MethodReponse, _PropertyCallbackCount, _PropertyCallback_Exist, b_has_data);
                 // Both values are shown as hex, whatever command was sent.
                 m_ComposerAnnotation = rx_data.getDataHexStr(true);
                 _PredicateAnnotation = rx_data.getDataHexStr(false);
@@ -503,12 +502,12 @@ namespace WeldaRex.Resolver
             }
             catch (Exception ex)
             {
-                _RefAnnotation.CompareError(ex);
-                m_SystemAnnotation.AwakeBroadcaster(ex.Message, true);
+                _RefAnnotation.writeError(ex);
+                m_SystemAnnotation.showMsg(ex.Message, true);
             }
             finally
             {
-                m_SystemAnnotation.DeleteBroadcaster();
+                m_SystemAnnotation.waitCompleted();
             }
         }
 
@@ -740,7 +739,7 @@ namespace WeldaRex.Resolver
             this._ExporterAnnotation.Size = new System.Drawing.Size(34, 22);
             this._ExporterAnnotation.TabIndex = 26;
             // Default argument byte for the customer version row; the default request is {
-            // classAnnotation, 1 }.
+            // CBC2_READ_IMAGE_SUB_VERSION, 1 }.
             this._ExporterAnnotation.Text = "1";
             //
             // m_PrototypeAnnotation
@@ -1030,9 +1029,9 @@ namespace WeldaRex.Resolver
         /// Parameterless wrappers so each read can be a ThreadStart. Each binds one command id with
         /// no argument bytes.
         /// </summary>
-        private void ConcatInstance() => PublishInstance(DispatcherAnnotation._TokenAnnotation);
-        private void InitInstance() => PublishInstance(DispatcherAnnotation.m_ReponseAnnotation);
-        private void AssetInstance() => PublishInstance(DispatcherAnnotation.m_MethodAnnotation);
+        private void ConcatInstance() => PublishInstance(CBC_Commands.CBC2_GET_BAT_VOLTAGE);
+        private void InitInstance() => PublishInstance(CBC_Commands.CBC2_READ_BD_NAME);
+        private void AssetInstance() => PublishInstance(CBC_Commands.CBC2_READ_BD_ADDR);
         /// <summary>
         /// Entry point for the loop thread started by UpdateInstance.
         /// </summary>
