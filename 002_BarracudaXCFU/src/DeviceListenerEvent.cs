@@ -1,6 +1,10 @@
 using System;
 
+#if EVVETIX
+namespace EvveTix
+#else
 namespace BarracudaXCFU
+#endif
 {
     /// <summary>
     /// Event data for a device arrival or removal. It holds the device's Common.VidPid and whether
