@@ -16,11 +16,11 @@ namespace BarracudaXCFU
     /// </summary>
     public class ConnHeadsetandUpdater : System.Windows.Forms.Form
     {
-        private Common.VidPid headsetVidPid = null;
-        private Common.VidPid headsetblVidPid = null;
-        private Common.VidPid dongleVidPid = null;
-        private Common.VidPid dongleCXVidPid = null;
-        private Common.VidPid dongleblVidPid = null;
+        private Common.VidPid headsetVidPid;
+        private Common.VidPid headsetblVidPid;
+        private Common.VidPid dongleVidPid;
+        private Common.VidPid dongleCXVidPid;
+        private Common.VidPid dongleblVidPid;
 
         private System.Drawing.Point lastPoint = System.Drawing.Point.Empty;
         private DeviceInterface device = null;

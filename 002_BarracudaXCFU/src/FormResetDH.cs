@@ -7,7 +7,6 @@ using System.Threading;
 using System.Diagnostics;
 
 using CustomerFirmwareUpdater;
-using Common;
 using BarracudaXCFU.Properties;
 using ZENLEVIO;
 namespace BarracudaXCFU
@@ -16,7 +15,7 @@ namespace BarracudaXCFU
     {
         DeviceListener deviceListener = new DeviceListener();
         AW_HID_OTA _AW_HID_OTA = new AW_HID_OTA();
-        private Common.VidPid AWdongleVidPid = null;
+        private Common.VidPid AWdongleVidPid;
 
         private const string YUI_HID_DOWNLOADER = "YST USB Image HID Downloader.exe";
 
