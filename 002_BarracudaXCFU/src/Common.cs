@@ -26,7 +26,7 @@ namespace BarracudaXCFU
         public static Int64 filelen = 0;
         public static UInt16 PACKLEN = 16;
         public static UInt16 PAGESIZE = 4096;
-        public static Color lightgray = Color.FromArgb(7763574);
+        public static Color lightgray = Color.FromArgb(255, Color.FromArgb(7763574));
         public static bool IsExiting = true;
 
         public static UInt32 StartAddr = 0;
@@ -140,9 +140,10 @@ namespace BarracudaXCFU
         public static Boolean updateawblfirst = false;
 
 
+        // Opaque: GDI on Windows ignores alpha, Mono draws a zero-alpha colour invisible.
         //color
-        public static Color btnfontcolor = Color.FromArgb(0x222222);
-        public static Color greendarktheme = Color.FromArgb(0x44D62C);
+        public static Color btnfontcolor = Color.FromArgb(255, Color.FromArgb(0x222222));
+        public static Color greendarktheme = Color.FromArgb(255, Color.FromArgb(0x44D62C));
 
         public static string AWDongleFWFile = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "AWDongleFW.img";
         public static string AWHeadsetFWFile = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "AWHeadsetFW.img";
