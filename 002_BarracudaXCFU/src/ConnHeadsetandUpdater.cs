@@ -926,8 +926,8 @@ namespace BarracudaXCFU
                     this.Refresh();
                 }
                 //无需更新的处理：配对状态
-                else if ((Common.updateInfo.HeadsetVerSame && !Common.updateInfo.UpdateCX && Common.updateInfo.DongleVerSame)||
-                    (Common.updateInfo.UpdateCX && Common.updateInfo.DongleCXVerSame))
+                else if (Common.updateInfo.HeadsetVerSame && Common.updateInfo.DongleVerSame &&
+                    (!Common.updateInfo.UpdateCX || Common.updateInfo.DongleCXVerSame))
                 {
                     // Nothing to update. Right after a reset this ends the update chain. Otherwise
                     // the two device IDs are compared to decide whether pairing is offered.

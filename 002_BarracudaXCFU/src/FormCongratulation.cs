@@ -22,9 +22,7 @@ namespace BarracudaXCFU
         public FormCongratulation(DeviceInterface device)
         {
             this.device = device;
-            AutoScaleDimensions = new SizeF(144F, 144F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            ClientSize = new Size(1095, 795);
+            SuspendLayout();
             FormBorderStyle = FormBorderStyle.None;
             BackgroundImageLayout = ImageLayout.Stretch;
             BackColor = Color.Black;
@@ -41,6 +39,10 @@ namespace BarracudaXCFU
             buttonClose.MouseLeave += (s, e) => buttonClose.BackgroundImage = Resources.button_update_normal;
             MouseDown += (s, e) => lastPoint = e.Location;
             MouseMove += (s, e) => { if (e.Button == MouseButtons.Left) { Left += e.X - lastPoint.X; Top += e.Y - lastPoint.Y; } };
+            AutoScaleDimensions = new SizeF(144F, 144F);
+            AutoScaleMode = AutoScaleMode.Dpi;
+            ClientSize = new Size(1095, 795);
+            ResumeLayout(false);
             Load += FormCongratulation_Load;
             Shown += (s, e) => Common.NextPage = PageIndex.Close;
         }

@@ -25,9 +25,7 @@ namespace BarracudaXCFU
         public FormGuider(DeviceInterface device)
         {
             this.device = device;
-            AutoScaleDimensions = new SizeF(144F, 144F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            ClientSize = new Size(1095, 795);
+            SuspendLayout();
             FormBorderStyle = FormBorderStyle.None;
             BackgroundImageLayout = ImageLayout.Stretch;
             BackColor = Color.Black;
@@ -48,6 +46,10 @@ namespace BarracudaXCFU
             buttonCancel.MouseLeave += (s, e) => buttonCancel.BackgroundImage = Resources.button_cancel_normal;
             MouseDown += (s, e) => lastPoint = e.Location;
             MouseMove += (s, e) => { if (e.Button == MouseButtons.Left) { Left += e.X - lastPoint.X; Top += e.Y - lastPoint.Y; } };
+            AutoScaleDimensions = new SizeF(144F, 144F);
+            AutoScaleMode = AutoScaleMode.Dpi;
+            ClientSize = new Size(1095, 795);
+            ResumeLayout(false);
             Load += FormGuider_Load;
             Shown += (s, e) => Common.NextPage = PageIndex.Close;
         }

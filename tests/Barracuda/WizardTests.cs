@@ -109,5 +109,24 @@ namespace Tests.Barracuda
             Assert.Equal(new[] { "FormGuider" }, pages);
             Assert.Equal(DeviceSolution.Avnera, Common.DevSolution);
         }
+
+        [Fact]
+        public void AvneraRunUpdatesCxDongleHeadsetThenPairs()
+        {
+            Plug("dongle", "1532", "0536", "1532", "0A36", "1.05", "200");
+            Plug("headset", "1532", "0537", "1532", "0A37", "1.05");
+            Plug("cx", "1532", "0A11");
+            var pages = Run((page, ctx) =>
+            {
+                if (page is FormGuider) Click(page, "buttonNext");
+                else if (page is ConnHeadsetandUpdater) { Click(page, "buttonUpdate"); Click(page, "buttonPair"); }
+                else if (page is FormCongratulation) ctx.ExitThread();
+            }, 120);
+            Assert.Equal(new[] { "FormGuider", "ConnHeadsetandUpdater", "FormCongratulation" }, pages);
+            Assert.Equal("1.10", File.ReadAllText(Path.Combine(bus, "dongle/flash")).Split('\0')[0]);
+            Assert.Equal("1.10", File.ReadAllText(Path.Combine(bus, "headset/flash")).Split('\0')[0]);
+            Assert.Equal("300", File.ReadAllText(Path.Combine(bus, "dongle/cxver")));
+            Assert.Equal("8194", File.ReadAllText(Path.Combine(bus, "dongle/paired")));
+        }
     }
 }
