@@ -35,7 +35,7 @@ namespace BarracudaXCFU
             labelHeader.Font = new Font("Microsoft Sans Serif", 12.75F);
             AddLabel(this, labelwelcome, 414, 180, 620, 80);
             AddLabel(this, labelrequire, 414, 290, 620, 120);
-            AddLabel(this, labelguide, 414, 440, 620, 120);
+            AddLabel(this, labelguide, 414, 440, 620, 200);
             AddButton(this, buttonNext, 893, 720, Resources.button_update_normal);
             AddButton(this, buttonCancel, 738, 720, Resources.button_cancel_normal);
             buttonNext.Click += buttonNext_Click;

@@ -70,7 +70,7 @@ namespace Tests.Barracuda
 
         /// <summary>
         /// Runs the wizard until it ends or the time is up; drive sees the page on screen every
-        /// 300 ms. Returns the pages in the order shown.
+        /// 300 ms. Returns the pages in the order shown, then "timeout" if the time ran out.
         /// </summary>
         private static List<string> Run(Action<Form, ApplicationContext> drive, int seconds)
         {
@@ -82,7 +82,7 @@ namespace Tests.Barracuda
                 var end = DateTime.Now.AddSeconds(seconds);
                 timer.Tick += (s, e) =>
                 {
-                    if (DateTime.Now > end) { timer.Stop(); ctx.ExitThread(); return; }
+                    if (DateTime.Now > end) { timer.Stop(); pages.Add("timeout"); ctx.ExitThread(); return; }
                     foreach (Form f in Application.OpenForms)
                     {
                         if (!f.Visible || f.IsDisposed) continue;
@@ -127,6 +127,21 @@ namespace Tests.Barracuda
             Assert.Equal("1.10", File.ReadAllText(Path.Combine(bus, "headset/flash")).Split('\0')[0]);
             Assert.Equal("300", File.ReadAllText(Path.Combine(bus, "dongle/cxver")));
             Assert.Equal("8194", File.ReadAllText(Path.Combine(bus, "dongle/paired")));
+        }
+
+        [Fact]
+        public void MissingDongleLandsOnConnDongleAndCancelEndsTheWizard()
+        {
+            Plug("headset", "1532", "0537", "1532", "0A37", "1.05");
+            bool plugged = false;
+            var pages = Run((page, ctx) =>
+            {
+                if (page is FormGuider) Click(page, "buttonNext");
+                else if (page is ConnDongle && !plugged) { plugged = true; Plug("dongle", "1532", "0536", "1532", "0A36", "1.05"); }
+                else if (page is ConnDongle) Click(page, "buttonNext");
+                else if (page is ConnHeadsetandUpdater) Click(page, "buttonCancel");
+            }, 30);
+            Assert.Equal(new[] { "FormGuider", "ConnDongle", "ConnHeadsetandUpdater" }, pages);
         }
     }
 }
