@@ -18,7 +18,7 @@ namespace WeldaRex
         {
             // The response slot is registered before the write, so a reply that comes back quickly
             // is not missed.
-            ResBinParser.ResReadInfo rri = rbParser.addRRI_OTA();
+            ResReadInfo rri = rbParser.addRRI_OTA();
 
             // Request frame: 0x50 0x41 prefix, 0x06 0x00, then a little-endian length of 2 (cmd
             // byte plus one argument), then cmd 0x46 and the id.
@@ -77,7 +77,7 @@ namespace WeldaRex
         //2015/12/28 加入讀取 MP data --------------------------------------MP DATA
         public byte[] send_OTA_CMD_READ_MP_DATA(byte mp_id)
         {
-            ResBinParser.ResReadInfo rri = rbParser.addRRI_OTA();
+            ResReadInfo rri = rbParser.addRRI_OTA();
 
             byte[] buf = new byte[] {
 
@@ -138,7 +138,7 @@ namespace WeldaRex
         public byte[] send_OTA_CMD_READ_CUST_INFO(byte cust_id)
         {
 
-            ResBinParser.ResReadInfo rri = rbParser.addRRI_OTA();
+            ResReadInfo rri = rbParser.addRRI_OTA();
 
             byte[] buf = new byte[] {
 
@@ -227,7 +227,7 @@ namespace WeldaRex
         public bool send_OTA_CMD_ECHOimp(byte[] buf)
         {
 
-            ResBinParser.ResReadInfo rri = rbParser.addRRI_OTA();
+            ResReadInfo rri = rbParser.addRRI_OTA();
 
             byte[] head = new byte[] { 0x50, 0x41, 
 
@@ -443,7 +443,7 @@ namespace WeldaRex
             uint chip_id = this.getChipID(); return WeldaRex.enum_struct.PartNameUtil.getPartName(chip_id, part_no);
         }
 
-        public ResBinParser.ResReadInfo send_OTA_CMD(byte val, string cmd_name = "", int timeout = 3000)
+        public ResReadInfo send_OTA_CMD(byte val, string cmd_name = "", int timeout = 3000)
         {
 
             // Locking on this serialises generic commands, so each one gets its own transmission
@@ -454,7 +454,7 @@ namespace WeldaRex
                    0x00, val };
 
                 byte trx = this.nextTransmission();
-                ResBinParser.ResReadInfo rri = rbParser.addRRI_OTA_transmission(trx);
+                ResReadInfo rri = rbParser.addRRI_OTA_transmission(trx);
                 this.write(buf, "[" + cmd_name + "]");
 
                 // The wait result is not checked here. Callers must test IS_OK and the result
@@ -468,7 +468,7 @@ namespace WeldaRex
         //For 327(CSRA 8675_15)
         public GRS_STATUS send_OTA_CMD_GRS_STATUS(int timeout = 3000)
         {
-            ResBinParser.ResReadInfo rri = this.send_OTA_CMD(0x33, "CMD_GRS_STATUS", timeout);
+            ResReadInfo rri = this.send_OTA_CMD(0x33, "CMD_GRS_STATUS", timeout);
             if (rri.IS_OK && rri.result.Length >= 14)
             {
                 byte d = rri.result[13];
@@ -482,7 +482,7 @@ namespace WeldaRex
         //For 327(CSRA 8675_15)
         public GRS_STATUS2 send_OTA_CMD_GRS_STATUS2(int timeout = 3000)
         {
-            ResBinParser.ResReadInfo rri = this.send_OTA_CMD(0x33, "CMD_GRS_STATUS", timeout);
+            ResReadInfo rri = this.send_OTA_CMD(0x33, "CMD_GRS_STATUS", timeout);
             if (rri.IS_OK && rri.result.Length >= 14)
             {
                 int d = (int)rri.result[13];
@@ -494,7 +494,7 @@ namespace WeldaRex
 
         public RSSI send_OTA_CMD_GET_RSSI(int timeout = 3000)
         {
-            ResBinParser.ResReadInfo rri = this.send_OTA_CMD(0x32, "GET_RSSI", timeout);
+            ResReadInfo rri = this.send_OTA_CMD(0x32, "GET_RSSI", timeout);
             RSSI r = new RSSI();
             // Four signed dBm-style bytes need a reply of at least 13+4 bytes. Otherwise the
             // default RSSI is returned.
@@ -511,7 +511,7 @@ namespace WeldaRex
 
         public int send_OTA_CMD_GET_BATTERY(int timeout = 3000)
         {
-            ResBinParser.ResReadInfo rri = this.send_OTA_CMD(0x31, "GET_BATTERY",timeout);
+            ResReadInfo rri = this.send_OTA_CMD(0x31, "GET_BATTERY",timeout);
             if (rri.IS_OK && rri.result.Length >= 15)
             {
                 // The battery value is a little-endian UInt16 at offset 13. The -1 return can
@@ -567,7 +567,7 @@ namespace WeldaRex
             }
 
 
-            ResBinParser.ResReadInfo rri = rbParser.addRRI_OTA();
+            ResReadInfo rri = rbParser.addRRI_OTA();
             byte[] buf = new byte[] { 0x50, 0x41, 0x06, 0x00, 0x01, 0x00, 0x3B };
             if (!this.write(buf, "[OTA_CMD_GET_FILESYSTEM_TABLE]"))
             { return null; }
@@ -761,7 +761,7 @@ namespace WeldaRex
 
         public void send_CMD_SET_LED_PWM(bool enable_pwm, byte led1, byte led2, byte led3)
         {
-            ResBinParser.ResReadInfo rri = rbParser.addRRI((byte)0x06);
+            ResReadInfo rri = rbParser.addRRI((byte)0x06);
 
             byte[] buf = new byte[] {
 
@@ -790,7 +790,7 @@ namespace WeldaRex
         }
         public void send_CMD_SET_LED_CURRENT(byte led1, byte led2, byte led3)
         {
-            ResBinParser.ResReadInfo rri = rbParser.addRRI((byte)0x06);
+            ResReadInfo rri = rbParser.addRRI((byte)0x06);
 
             //如果是 PWM 兩個欄位都要設置
             byte[] buf = new byte[] {
@@ -819,7 +819,7 @@ namespace WeldaRex
 
         public void send_OTA_CMD_SET_LED(byte mode)
         {
-            ResBinParser.ResReadInfo rri = rbParser.addRRI((byte)0x06);
+            ResReadInfo rri = rbParser.addRRI((byte)0x06);
 
             byte[] buf = new byte[] {
 
@@ -851,7 +851,7 @@ namespace WeldaRex
         //2014/07/09
         public byte[] send_OTA_CMD_GET_ATB_VALUE(byte gpio, int timeout = 2000)
         {
-            ResBinParser.ResReadInfo rri = rbParser.addRRI((byte)0x06);
+            ResReadInfo rri = rbParser.addRRI((byte)0x06);
 
             byte[] buf = new byte[] {
 
@@ -887,7 +887,7 @@ namespace WeldaRex
         public void send_OTA_CMD_SET_IO_LEVEL(byte gpio_pin, byte gpio_level)
         {
 
-            ResBinParser.ResReadInfo rri = rbParser.addRRI((byte)0x06);
+            ResReadInfo rri = rbParser.addRRI((byte)0x06);
 
             byte[] buf = new byte[] {
 
@@ -911,7 +911,7 @@ namespace WeldaRex
         //2016/07/20
         public byte[] send_OTA_CMD_GET_IO_LEVEL()
         {
-            ResBinParser.ResReadInfo rri = rbParser.addRRI((byte)0x06);
+            ResReadInfo rri = rbParser.addRRI((byte)0x06);
 
             byte[] buf = new byte[] {
 
@@ -953,7 +953,7 @@ namespace WeldaRex
             //OTA_CMD_TEST_MODE = 97,//0x61
 
             byte _bo = (byte)(is_enter_test_mode ? 0x01 : 0x00);
-            ResBinParser.ResReadInfo rri = rbParser.addRRI((byte)0x06 );
+            ResReadInfo rri = rbParser.addRRI((byte)0x06 );
 
             byte[] buf = new byte[] {
 
@@ -977,13 +977,6 @@ namespace WeldaRex
         /// The declared order makes always_on equal to 0. The "(int)mode == 0" branch below is
         /// therefore only reachable with the same value, and always_on is matched first.
         /// </summary>
-        public enum LED_MODE
-        {
-            always_on, 
-            off, 
-            flash_fast,
-            flash_led1
-        }
         public void flashLED(DeviceObj.LED_MODE mode)
         {
             uint chip_id = this.getChipID();
@@ -1297,7 +1290,7 @@ namespace WeldaRex
 
 
        
-            ResBinParser.ResReadInfo rri = send_OTA_CMD_GET_IMAGE_VERSION(OPCODE.Customer_Defined_Version, sign);
+            ResReadInfo rri = send_OTA_CMD_GET_IMAGE_VERSION(OPCODE.Customer_Defined_Version, sign);
 
             if (rri.IS_OK)
             {
