@@ -21,7 +21,7 @@ namespace WeldaRex
             }
             else
             {
-                ResReadInfo resReadInfo = send_OTA_CMD_GET_IMAGE_VERSION(enum_struct.OPCODE.Image_version, sign);
+                ResReadInfo resReadInfo = send_OTA_CMD_GET_IMAGE_VERSION(OPCODE.Image_version, sign);
                 if (resReadInfo.IS_OK)
                 {
                     StringBuilder sb = new StringBuilder();

@@ -552,6 +552,7 @@ namespace WeldaRex
             _port.DiscardInBuffer();
             _port.DiscardOutBuffer();
             _port.DataReceived += port_DataReceived;
+            util.SerialEvents.watch(_port);
         }
 
         public void hc05_offon()

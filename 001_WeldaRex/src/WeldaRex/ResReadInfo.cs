@@ -347,7 +347,10 @@ namespace WeldaRex
             return result[14] == 0x00;
         }
 
-        public bool isOTACmdOK(int timeout = 3000, bool is_response_fail_exception = false)
+        /// <summary>
+        /// need_release_event is taken for the callers that name it; the wait is the same.
+        /// </summary>
+        public bool isOTACmdOK(int timeout = 3000, bool is_response_fail_exception = false, bool need_release_event = false)
         {
             if (DefaultTimeout > timeout)
             {

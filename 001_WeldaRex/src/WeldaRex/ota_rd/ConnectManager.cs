@@ -52,7 +52,7 @@ namespace WeldaRex.ota_rd
             _dev.clearCacheData();
             _dev.ConnectType = _ct;
 
-            if (ct == ConnectionType.COM)
+            if (ct == ConnectionType.UART)
             {
                 _dev.open(com, baudrate, false, true, false, 409600);//每次開Com Port 都會把BLE cache data清空
                 ChangeConnectionStatus = true;
