@@ -18,7 +18,7 @@ namespace WeldaRex
         {
             MCU_CODE, DSP_CODE, AUDIO_DATA, DHA_CODE, MP_DATA, CUST_DEFAULT, DSP_PARAM,
             DSP1_DYNAMIC_CODE, Customer0, Customer1, HA_Parameter, Customer3, ANC_Parameter, MCU_XIP_Code, AP_Code, AP_Parameter,
-            ROM, NVDS, OTA_Tmp, UNKNOW, FF
+            ROM, NVDS, OTA_Tmp, UNKNOW, FF, USER_BOOT_CODE
         }
 
         public const byte VERSION1_16ELEMENTS = 1;

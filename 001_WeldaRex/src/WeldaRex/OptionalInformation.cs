@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using WeldaRex.enum_struct;
 using WeldaRex.enum_struct.ap;
 using WeldaRex.ota_rd;
 

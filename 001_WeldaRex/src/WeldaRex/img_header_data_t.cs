@@ -84,6 +84,21 @@ namespace WeldaRex
             get { return code_header != null ? (int)(code_header._size + code_header._image_offset) : DATA_HEADER_LENGTH; }
         }
 
+        /// <summary>Header and body.</summary>
+        public uint total_length
+        {
+            get { return (uint)HeaderLength + image_length; }
+        }
+
+        public string getVersionOptionalData()
+        {
+            if (code_header != null)
+            {
+                return code_header.getVersionOptionalData();
+            }
+            return ToVersionString() + Environment.NewLine + toCrcStr();
+        }
+
         /// <summary>Bytes the data-format checksum covers: from byte 8 to the end of the body.</summary>
         public int getLengthCRC()
         {

@@ -45,7 +45,7 @@ namespace WeldaRex.enum_struct
             rett.AddRange(code_image_binary);
 
             // The CRC is computed before padding, so the padding bytes are not covered by it.
-            ImageStruct.computeCRC_IMG_CODE(rett);
+            ImageStruct.computeCRC_IMG_CODE(rett, true);
             Utils.fourBytesAlignment(rett);
 
             return rett;
@@ -118,7 +118,7 @@ namespace WeldaRex.enum_struct
             }
             // The header length changed, so the CRC has to be computed again over the new header
             // and body.
-            listData = ImageStruct.computeCRC_IMG_CODE(listData);
+            listData = ImageStruct.computeCRC_IMG_CODE(listData, true);
             return listData;
         }
 

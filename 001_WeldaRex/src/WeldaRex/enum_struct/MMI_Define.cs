@@ -192,7 +192,7 @@ namespace WeldaRex.enum_struct
 		public byte getButtonValue(MMI_Mapping mm, string str)
 		{
 			List<string> list = Utils.toListString(str);
-			Dictionary<string, byte> dictionary = Utils.reverseKV<byte, string>(mm._dicGPIO);
+			Dictionary<string, byte> dictionary = Utils.reverseKV(mm._dicGPIO);
 			byte b = 0;
 			foreach (string text in list)
 			{
@@ -317,7 +317,7 @@ namespace WeldaRex.enum_struct
 			{
 				'\n'
 			});
-			Dictionary<string, byte> dictionary = Utils.reverseKV<byte, string>(dicMMI_State);
+			Dictionary<string, byte> dictionary = Utils.reverseKV(dicMMI_State);
 			// Builds a 32-character bit array with index = bit number. It is reversed before
 			// parsing because Convert expects the most significant bit first. Example: names for
 			// bits 0 and 3 give 0x9.

@@ -32,7 +32,7 @@ namespace WeldaRex.enum_struct
                 if (fe.is_code)
                 {
                     //get ap code header
-                    if (fe.name == ImageName.Unknown || fe.name == ImageName.AP_Code || fe.name == ImageName.AP_Parameter) 
+                    if (fe.name == ImageName.UNKNOW || fe.name == ImageName.AP_Code || fe.name == ImageName.AP_Parameter) 
                     {
                         // Unknown, AP code and AP parameter areas may hold several images back to
                         // back, so they are walked as a chain.

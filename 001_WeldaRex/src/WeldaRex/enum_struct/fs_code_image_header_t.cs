@@ -49,6 +49,10 @@ namespace WeldaRex.enum_struct
         /// <summary>Header, optional data and body as read from a file or built for writing.</summary>
         public byte[] image_data;
 
+        /// <summary>Display text of the optional data and its entry 7, set when they are read.</summary>
+        public string optional_data = "";
+        public uint customer_version;
+
         public static fs_code_image_header_t toDefault(string uuid)
         {
             var h = new fs_code_image_header_t();
@@ -100,6 +104,9 @@ namespace WeldaRex.enum_struct
             if (read_optional_data)
             {
                 h._optional_data = br.ReadBytes((int)h._image_offset);
+                var oi = new OptionalInformation(h._optional_data, false);
+                h.optional_data = oi.display_text;
+                h.customer_version = oi.getCustomerVersion();
             }
             return h;
         }
@@ -137,6 +144,53 @@ namespace WeldaRex.enum_struct
             return ms.ToArray();
         }
 
+        /// <summary>Header, optional data and body.</summary>
+        public uint total_length
+        {
+            get { return _size + _image_offset + _image_length; }
+        }
+
+        /// <summary>Encrypted by the crypto tool (CPT_Image marks byte 30 with 236).</summary>
+        public bool isCPT()
+        {
+            return _rsvd8 == 236;
+        }
+
+        /// <summary>The header carries the signature of the slot it was read from and fits in it.</summary>
+        public bool isImageCodeOK(FileSystemTable.FileElement fd)
+        {
+            return _image_signature == BitConverter.ToUInt16(ImageSignature.getImageSignature(fd), 0)
+                && total_length <= fd.size;
+        }
+
+        public bool is_AP_Table_Image()
+        {
+            return getUUID().Equals(ap.AP_Element_Table.UUID_Name.TABL.ToString())
+                && (_image_signature == BitConverter.ToUInt16(ImageSignature.AP_Code, 0)
+                    || _image_signature == BitConverter.ToUInt16(ImageSignature.AP_Parameter, 0));
+        }
+
+        /// <summary>Sets the six version bytes PRJ, MAIN, SUB, HWAIF, CT_DATA, RESOURCE.</summary>
+        public void changeImageVersion(byte[] v)
+        {
+            if (v.Length != 6) throw new Exception("image_version_length_should_be_6=" + Utils.toVersionText(v));
+            _image_version_PRJ = v[0];
+            _image_version_MAIN = v[1];
+            _image_version_SUB = v[2];
+            _image_version_HWAIF = v[3];
+            _image_version_CT_DATA = v[4];
+            _image_version_RESOURCE = v[5];
+        }
+
+        /// <summary>Version, optional data text and sums, one a line (as ImageInfo shows them).</summary>
+        public string getVersionOptionalData()
+        {
+            var sb = new StringBuilder(ToVersionString());
+            if (optional_data != null && optional_data.Trim().Length > 0) sb.Append(Environment.NewLine).Append(optional_data.Trim());
+            sb.Append(Environment.NewLine).Append(toCrcStr());
+            return sb.ToString();
+        }
+
         public string getUUID()
         {
             return Utils.getASCII(_uuid);
@@ -157,29 +211,6 @@ namespace WeldaRex.enum_struct
         public string ToVersionString()
         {
             return Utils.toVersionText(getImageVersion());
-        }
-
-        /// <summary>The display text of the optional data (commit, SDK, customer version).</summary>
-        public string optional_data
-        {
-            get
-            {
-                if (_optional_data_text != null) return _optional_data_text;
-                return _optional_data == null || _optional_data.Length == 0 ? "" : new OptionalInformation(_optional_data, false).display_text;
-            }
-            set { _optional_data_text = value; }
-        }
-        private string _optional_data_text;
-
-        /// <summary>Optional data entry 7; 0 when there is none.</summary>
-        public uint customer_version
-        {
-            get
-            {
-                if (_optional_data == null || _optional_data.Length == 0) return 0;
-                byte[] cv = new OptionalInformation(_optional_data, false).getData(OptionalInformation.ID_07_customer_version_type);
-                return cv != null && cv.Length >= 4 ? BitConverter.ToUInt32(cv, 0) : 0;
-            }
         }
 
         public string toCrcStr()
