@@ -149,7 +149,7 @@ namespace WeldaRex.mmi_db
         public DownloadCustXMLHTTP()
         {
             LogBinMsg.getLog().log("[DownloadCustXMLHTTP] start");
-            string url = "http://203.0.113.10/MMIUpdate//" + Filename;
+            string url = FullImageFindXML.MMI_UPDATE_URL + Filename;
             string filename = FullImageFindXML.output_dir + Filename;
             using (WebClient client = new WebClient())
             {

@@ -13,7 +13,7 @@ namespace WeldaRex.mmi_db
         public DownloadDspParamHTTP()
         {
             LogBinMsg.getLog().log("[DownloadDspParamHTTP] start");
-            String url_from = "http://203.0.113.10/MMIUpdate//" + Filename;
+            String url_from = FullImageFindXML.MMI_UPDATE_URL + Filename;
             String url_to = FullImageFindXML.output_dir + Filename;
 
             using (System.Net.WebClient client = new System.Net.WebClient())

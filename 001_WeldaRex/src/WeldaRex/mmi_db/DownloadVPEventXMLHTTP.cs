@@ -11,7 +11,7 @@ namespace WeldaRex.mmi_db
         public DownloadVPEventXMLHTTP()
         {
             LogBinMsg.getLog().log("[DownloadVPEventXMLHTTP] start");
-            String url_from = "http://203.0.113.10/MMIUpdate//" + Filename;
+            String url_from = FullImageFindXML.MMI_UPDATE_URL + Filename;
             String url_to = FullImageFindXML.output_dir + Filename;
 
             System.IO.FileInfo fileInfo = new System.IO.FileInfo(url_to);

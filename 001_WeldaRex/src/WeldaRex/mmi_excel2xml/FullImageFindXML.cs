@@ -14,6 +14,11 @@ namespace WeldaRex.mmi_excel2xml
         public const String _mapping_filename = "mapping_info.xml";
         public const String _product_info_filename_enc = "product_info.xml.enc";
         public static string BASE_DIR = @"D:\mmi_folder";
+        /// <summary>
+        /// Where the HTTP downloads fetch the MMI_DB_*.zip packages from; the code names no server,
+        /// so this points at this machine.
+        /// </summary>
+        public static string MMI_UPDATE_URL = "http://127.0.0.1/MMIUpdate/";
 
         public static string _output_base = Environment.CurrentDirectory;
         public static string output_dir {
