@@ -60,7 +60,7 @@ namespace WeldaRex.mmi_db
                     if (DB2StructUtil.isUpdateToDate(setting_id, dr_lm_time, encFilename))
                     {
                         Console.WriteLine("updateToDate=" + encFilename);
-                        list_image_version.Add(encFilename);
+                        list_image_version.Add(new FileInfo(encFilename).FullName);
                         continue;
                     }
                 }
@@ -68,15 +68,15 @@ namespace WeldaRex.mmi_db
                 // counted.
                 downloading(setting_id, encFilename);
                 UpdateCount++;
-                list_image_version.Add(encFilename);
+                list_image_version.Add(new FileInfo(encFilename).FullName);
             }
             // Deletes CUST_*_0.xml.enc files not produced or confirmed in this run. Matching uses
-            // the full path, so getCustDataXmlFilename has to return paths in the same form as
-            // Directory.GetFiles.
+            // the full path in FileInfo's form, which is the same whichever way the folder path
+            // was written.
             foreach (string s in Directory.GetFiles(FullImageFindXML.output_dir_config_cust))
             {
                 FileInfo fi = new FileInfo(s);
-                if (fi.Name.StartsWith("CUST_") && fi.Name.EndsWith("_0.xml.enc") && !list_image_version.Contains(s))
+                if (fi.Name.StartsWith("CUST_") && fi.Name.EndsWith("_0.xml.enc") && !list_image_version.Contains(fi.FullName))
                 {
                     File.Delete(s);
                 }

@@ -45,14 +45,14 @@ namespace WeldaRex.mmi_db
                 if (System.IO.File.Exists(filename) && DB2StructUtil.isUpdateToDate(ct_setting_id, lm_time, filename))
                 {
                     Console.WriteLine("updateToDate=" + filename);
-                    usedFilename.Add(filename);
+                    usedFilename.Add(new System.IO.FileInfo(filename).FullName);
                     continue; 
                 }
 
                 // 2. 重新產生
                 this.downloading(ct_setting_id, filename);
                 UpdateCount++;
-                usedFilename.Add(filename);
+                usedFilename.Add(new System.IO.FileInfo(filename).FullName);
 
             }
             #region 刪除多餘的檔案
@@ -60,7 +60,7 @@ namespace WeldaRex.mmi_db
             {
                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(fn);
                 if (fileInfo.Name.StartsWith("DSP_PARAM_") && fileInfo.Name.EndsWith(".xml.enc")
-                    && !usedFilename.Contains(fn))
+                    && !usedFilename.Contains(fileInfo.FullName))
                 {
                     System.IO.File.Delete(fn);
                 }
