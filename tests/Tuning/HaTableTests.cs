@@ -46,6 +46,15 @@ namespace Tests.Tuning
         }
 
         [Fact]
+        public void MeqTableLevelsRoundTrip()
+        {
+            byte[] data = Enumerable.Range(0, 8 * 27).Select(i => (byte)(i * 7)).ToArray();
+            var table = new HA_DSPParameter_MEQTable(data, 8, 27);
+            Assert.Equal(data, table.toImageData().ToArray());
+            Assert.Equal(8 * 27, new HA_DSPParameter_MEQTable().GetTableSize());
+        }
+
+        [Fact]
         public void FdsgParametersParseFromBytes()
         {
             byte[] data = { 1, 2, 3, 0x52, 0, 0, 0, 0x05, 0x03, 0x01, 7, 8, 2, 0, 0, 0, 0, 0, 0 };
