@@ -16,11 +16,11 @@ namespace BarracudaXCFU
     /// </summary>
     public class ConnHeadsetandUpdater : System.Windows.Forms.Form
     {
-        private Common.VidPid headsetVidPid = null;
-        private Common.VidPid headsetblVidPid = null;
-        private Common.VidPid dongleVidPid = null;
-        private Common.VidPid dongleCXVidPid = null;
-        private Common.VidPid dongleblVidPid = null;
+        private Common.VidPid headsetVidPid;
+        private Common.VidPid headsetblVidPid;
+        private Common.VidPid dongleVidPid;
+        private Common.VidPid dongleCXVidPid;
+        private Common.VidPid dongleblVidPid;
 
         private System.Drawing.Point lastPoint = System.Drawing.Point.Empty;
         private DeviceInterface device = null;
@@ -926,8 +926,8 @@ namespace BarracudaXCFU
                     this.Refresh();
                 }
                 //无需更新的处理：配对状态
-                else if ((Common.updateInfo.HeadsetVerSame && !Common.updateInfo.UpdateCX && Common.updateInfo.DongleVerSame)||
-                    (Common.updateInfo.UpdateCX && Common.updateInfo.DongleCXVerSame))
+                else if (Common.updateInfo.HeadsetVerSame && Common.updateInfo.DongleVerSame &&
+                    (!Common.updateInfo.UpdateCX || Common.updateInfo.DongleCXVerSame))
                 {
                     // Nothing to update. Right after a reset this ends the update chain. Otherwise
                     // the two device IDs are compared to decide whether pairing is offered.
