@@ -55,6 +55,24 @@ namespace Tests.Tuning
         }
 
         [Fact]
+        public void ApParametersRoundTripWithUserEqAndModes()
+        {
+            var ap = new HA_APParameter();
+            byte[] defaults = ap.toBinaryData();
+            Assert.Equal(100, defaults.Length);
+            Assert.Equal(new byte[] { 0x9F, 0, 0 }, ap.GetCommandModetable(1));
+
+            foreach (var band in ap.MCU_Param_User_EQ._EQ_L._vs)
+            {
+                band.SetValueUI(-2);
+            }
+            var back = new HA_APParameter(ap.toBinaryData());
+            Assert.All(back.MCU_Param_User_EQ._EQ_L._vs, b => Assert.Equal(-2, b.GetValueUI()));
+            Assert.Equal(ap.toBinaryData(), back.toBinaryData());
+            Assert.Equal(0x30, back.GetCommandModetable(0)[0]);
+        }
+
+        [Fact]
         public void FdsgParametersParseFromBytes()
         {
             byte[] data = { 1, 2, 3, 0x52, 0, 0, 0, 0x05, 0x03, 0x01, 7, 8, 2, 0, 0, 0, 0, 0, 0 };

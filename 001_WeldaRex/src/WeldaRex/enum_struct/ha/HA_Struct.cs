@@ -48,8 +48,8 @@ namespace WeldaRex.enum_struct.ha
                 // * 2 = 216 MEQ bytes, then 198 * 16 = 3168 WDRC bytes. Input shorter than this
                 // gives the tables fewer bytes than those counts.
                 _HA_DSPParameter_Table = new HA_DSPParameter_Table(br.ReadBytes(48));
-                _HA_DSPParameter_MEQTable = new HA_DSPParameter_MEQTable(br.ReadBytes(108 * 2), 0x1B, 8);
-                _HA_DSPParameter_WDRCTable = new HA_DSPParameter_WDRCTable(br.ReadBytes(198 * 16), 198, 16);
+                _HA_DSPParameter_MEQTable = new HA_DSPParameter_MEQTable(br.ReadBytes(108 * 2), 8, 0x1B);
+                _HA_DSPParameter_WDRCTable = new HA_DSPParameter_WDRCTable(br.ReadBytes(198 * 16), 16, 198);
                 // The AP parameters take no bytes from the stream and always start from defaults.
                 _HA_APParameter = new HA_APParameter();
             }
