@@ -15,6 +15,8 @@ namespace DeviceStub
             SerialHost.Serve(Path.Combine(dir, "ttyCBC"), new CbcJig());
             SerialHost.Serve(Path.Combine(dir, "ttyUIC"), new UicBoard());
             SerialHost.Serve(Path.Combine(dir, "ttyBLE112"), new Ble112Dongle());
+            SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle());
+            SerialHost.Serve(Path.Combine(dir, "ttyBOOT"), new BootChip());
             Console.WriteLine("ready");
             Thread.Sleep(Timeout.Infinite);
         }
