@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Text;
 using System.Xml;
 using WeldaRex.audio_tuning;   //EQ_Data_Item,EQ_SettingUI
-using WeldaRex.i_chip;         //ANC_FW_FIlter
 
 namespace WeldaRex.eq_tuning.filter
 {
@@ -97,7 +96,7 @@ namespace WeldaRex.eq_tuning.filter
 
             try
             {
-                // Matching ignores case, so "peakeq" and "PEAKEQ" both parse.
+                // Matching ignores case, so "peak" and "PEAK" both parse.
                 type_str = (EQ_ANC.FilterType)Enum.Parse(typeof(EQ_ANC.FilterType), xe.GetAttribute("type_str"), true);
             }
             catch (Exception)
