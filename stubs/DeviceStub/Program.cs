@@ -17,6 +17,7 @@ namespace DeviceStub
             SerialHost.Serve(Path.Combine(dir, "ttyBLE112"), new Ble112Dongle());
             SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle());
             SerialHost.Serve(Path.Combine(dir, "ttyBOOT"), new BootChip());
+            SerialHost.Serve(Path.Combine(dir, "ttyHC05"), new Hc05Module());
             Console.WriteLine("ready");
             Thread.Sleep(Timeout.Infinite);
         }

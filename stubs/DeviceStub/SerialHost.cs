@@ -37,6 +37,7 @@ namespace DeviceStub
             if (File.Exists(link) || Directory.Exists(link)) File.Delete(link);
             File.Delete(link);
             Mono.Unix.UnixFileSystemInfo.GetFileSystemEntry(slave).CreateSymbolicLink(link);
+            protocol.Slave = slave;
             protocol.Send = b => { lock (protocol) write(master, b, (IntPtr)b.Length); };
             new Thread(() =>
             {

@@ -8,6 +8,10 @@ namespace DeviceStub
     public abstract class SerialProtocol
     {
         public Action<byte[]> Send = b => { };
+        /// <summary>
+        /// The pty slave the host opens (/dev/pts/N), set by SerialHost.
+        /// </summary>
+        public string Slave = "";
         protected readonly List<byte> Buf = new List<byte>();
 
         public abstract void Receive(byte[] data);
