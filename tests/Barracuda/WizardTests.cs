@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -23,9 +24,11 @@ namespace Tests.Barracuda
         public WizardTests()
         {
             Directory.CreateDirectory(bus);
-            // The runner may load 002 from a shadow copy: the stand-in goes beside that copy.
-            File.Copy(Path.Combine(Root, "stubs/HeadsetDll/libHeadsetDll.so"),
-                Path.Combine(Path.GetDirectoryName(typeof(Common).Assembly.Location), "libHeadsetDll.so"), true);
+            // The runner may load 002 from a shadow copy: the stand-in goes beside that copy, once
+            // (overwriting a loaded library would change code in use).
+            string lib = Path.Combine(Path.GetDirectoryName(typeof(Common).Assembly.Location), "libHeadsetDll.so");
+            if (!File.Exists(lib))
+                File.Copy(Path.Combine(Root, "stubs/HeadsetDll/libHeadsetDll.so"), lib);
             Environment.SetEnvironmentVariable("USB_DEVICES_DIR", bus);
             string data = bus + ".data";
             Sh(Path.Combine(Root, "002_BarracudaXCFU/tools/sample/make_sample.sh"), data);
@@ -72,40 +75,61 @@ namespace Tests.Barracuda
         /// Runs the wizard until it ends or the time is up; drive sees the page on screen every
         /// 300 ms. Returns the pages in the order shown, then "timeout" if the time ran out.
         /// </summary>
-        private static List<string> Run(Action<Form, ApplicationContext> drive, int seconds)
+        private static List<string> Run(Action<Form> drive, int seconds)
         {
             var pages = new List<string>();
-            var t = new Thread(() =>
+            var done = new ManualResetEvent(false);
+            UiThread.Add(() =>
             {
                 var ctx = (ApplicationContext)Activator.CreateInstance(typeof(Common).Assembly.GetType("BarracudaXCFU.appContextDevice"), true);
                 var timer = new System.Windows.Forms.Timer { Interval = 300 };
                 var end = DateTime.Now.AddSeconds(seconds);
                 timer.Tick += (s, e) =>
                 {
-                    if (DateTime.Now > end) { timer.Stop(); pages.Add("timeout"); ctx.ExitThread(); return; }
+                    if (DateTime.Now > end)
+                    {
+                        timer.Stop();
+                        pages.Add("timeout");
+                        Common.NextPage = PageIndex.Close;
+                        foreach (Form f in new List<Form>(Application.OpenForms.Cast<Form>())) f.Close();
+                        return;
+                    }
                     foreach (Form f in Application.OpenForms)
                     {
                         if (!f.Visible || f.IsDisposed) continue;
                         if (pages.Count == 0 || pages[pages.Count - 1] != f.GetType().Name) pages.Add(f.GetType().Name);
-                        drive(f, ctx);
+                        drive(f);
                         break;
                     }
                 };
                 timer.Start();
                 Application.Run(ctx);
                 timer.Dispose();
+                done.Set();
             });
+            done.WaitOne();
+            return pages;
+        }
+
+        /// <summary>
+        /// Mono's Windows Forms keeps to the thread that first ran it, so every run uses this one.
+        /// </summary>
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> UiThread = StartUiThread();
+
+        private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
+        {
+            var queue = new System.Collections.Concurrent.BlockingCollection<Action>();
+            var t = new Thread(() => { foreach (var a in queue.GetConsumingEnumerable()) a(); }) { IsBackground = true };
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
-            t.Join();
-            return pages;
+            return queue;
         }
 
         [Fact]
         public void StartsOnGuiderWithTheAvneraDongleFound()
         {
             Plug("dongle", "1532", "0536", "1532", "0A36", "1.05");
-            var pages = Run((page, ctx) => ctx.ExitThread(), 20);
+            var pages = Run(page => Click(page, "buttonCancel"), 20);
             Assert.Equal(new[] { "FormGuider" }, pages);
             Assert.Equal(DeviceSolution.Avnera, Common.DevSolution);
         }
@@ -116,11 +140,11 @@ namespace Tests.Barracuda
             Plug("dongle", "1532", "0536", "1532", "0A36", "1.05", "200");
             Plug("headset", "1532", "0537", "1532", "0A37", "1.05");
             Plug("cx", "1532", "0A11");
-            var pages = Run((page, ctx) =>
+            var pages = Run(page =>
             {
                 if (page is FormGuider) Click(page, "buttonNext");
                 else if (page is ConnHeadsetandUpdater) { Click(page, "buttonUpdate"); Click(page, "buttonPair"); }
-                else if (page is FormCongratulation) ctx.ExitThread();
+                else if (page is FormCongratulation) Click(page, "buttonClose");
             }, 120);
             Assert.Equal(new[] { "FormGuider", "ConnHeadsetandUpdater", "FormCongratulation" }, pages);
             Assert.Equal("1.10", File.ReadAllText(Path.Combine(bus, "dongle/flash")).Split('\0')[0]);
@@ -134,7 +158,7 @@ namespace Tests.Barracuda
         {
             Plug("headset", "1532", "0537", "1532", "0A37", "1.05");
             bool plugged = false;
-            var pages = Run((page, ctx) =>
+            var pages = Run(page =>
             {
                 if (page is FormGuider) Click(page, "buttonNext");
                 else if (page is ConnDongle && !plugged) { plugged = true; Plug("dongle", "1532", "0536", "1532", "0A36", "1.05"); }
