@@ -102,13 +102,15 @@ namespace BarracudaXCFU
                 pollTimer.Dispose();
                 return;
             }
+            // Removals first, as Windows reports a device leaving before one arriving.
             List<string> present = PresentDevices();
-            for (int i = 0; i < devices.Count; i++)
-            {
-                string key = Key(devices[i].GetVID(), devices[i].GetPID());
-                if (present.Contains(key) != devices[i].GetDevType())
-                    Changed(key, !devices[i].GetDevType());
-            }
+            foreach (bool arrived in new bool[] { false, true })
+                for (int i = 0; i < devices.Count; i++)
+                {
+                    string key = Key(devices[i].GetVID(), devices[i].GetPID());
+                    if (present.Contains(key) == arrived && devices[i].GetDevType() != arrived)
+                        Changed(key, arrived);
+                }
         }
 
         private void Changed(string key, bool connected)

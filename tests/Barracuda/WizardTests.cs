@@ -42,6 +42,7 @@ namespace Tests.Barracuda
         public void Dispose()
         {
             Directory.Delete(bus, true);
+            Directory.Delete(bus + ".data", true);
         }
 
         private static string FindRoot()
