@@ -1,5 +1,7 @@
 // Device stand-in: starts every serial protocol on its own pty, linked as tty<Name> in the folder
-// DEVICE_STUB_DIR (default /tmp/devicestub), and runs until killed.
+// DEVICE_STUB_DIR (default /tmp/devicestub), serves the USB HID devices on hid.sock there, and runs
+// until killed. ttyHeadset is a headset on its serial port (or SPP port), ttyDongle a receiver on
+// its UART, linked to that headset; the same receiver is on USB as a HID device.
 using System;
 using System.IO;
 using System.Threading;
@@ -15,6 +17,16 @@ namespace DeviceStub
             SerialHost.Serve(Path.Combine(dir, "ttyCBC"), new CbcJig());
             SerialHost.Serve(Path.Combine(dir, "ttyUIC"), new UicBoard());
             SerialHost.Serve(Path.Combine(dir, "ttyBLE112"), new Ble112Dongle());
+            var headset = new Headset("headset", new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 });
+            var dongle = new Dongle(headset);
+            SerialHost.Serve(Path.Combine(dir, "ttyHeadset"), new PaSerial(() => headset));
+            SerialHost.Serve(Path.Combine(dir, "ttyDongle"), new PaSerial(() => dongle));
+            HidHost.Devices.Add(new HidDevice
+            {
+                Path = @"\\?\HID#VID_046D&PID_0ACB&MI_00#7&1a2b3c&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}",
+                Vid = 0x046D, Pid = 0x0ACB, Chip = dongle,
+            });
+            HidHost.Serve(Path.Combine(dir, "hid.sock"));
             SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle());
             SerialHost.Serve(Path.Combine(dir, "ttyBOOT"), new BootChip());
             SerialHost.Serve(Path.Combine(dir, "ttyHC05"), new Hc05Module());
