@@ -268,6 +268,44 @@ namespace WeldaRex
         }
        
         /// <summary>
+        /// Saves the project: saveAsXml, then every collected item as one entry of the zip file fn.
+        /// </summary>
+        public void save(header_media_fs_t fs, string fn)
+        {
+            _listWavFn.Clear();
+            saveAsXml(fs, fn + ".xml");
+            using (ZipArchive zip = ZipFile.Open(fn, ZipArchiveMode.Create))
+            {
+                foreach (ZipItemInfo zii in _listWavFn)
+                {
+                    using (Stream s = zip.CreateEntry(zii.Name).Open())
+                    {
+                        if (zii.Data != null) s.Write(zii.Data, 0, zii.Data.Length);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens a project saved by save: unpacks its items into _dicUnzipBuf and loads the XML into fs.
+        /// </summary>
+        public void load(header_media_fs_t fs, string fn)
+        {
+            _dicUnzipBuf.Clear();
+            using (ZipArchive zip = ZipFile.OpenRead(fn))
+            {
+                foreach (ZipArchiveEntry e in zip.Entries)
+                {
+                    MemoryStream ms = new MemoryStream();
+                    using (Stream s = e.Open()) s.CopyTo(ms);
+                    _dicUnzipBuf[e.Name] = ms.ToArray();
+                }
+            }
+            string path = new FileInfo(fn).DirectoryName;
+            loadFromXml(fs, Encoding.UTF8.GetString(_dicUnzipBuf[ZIP_ENTRY_XML]), path, path);
+        }
+
+        /// <summary>
         /// Replaces all tables in fs; the old content is cleared first. A zip_id with no matching
         /// "buf" or "wav" item leaves that buffer null. Event fields use Convert.ToByte or ToSByte,
         /// which throw on text that is out of range or not numeric.

@@ -301,9 +301,9 @@ namespace WeldaRex.enum_struct
 				{
 					event_rom_button_tag event_rom_button_tag = array[i];
 					Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-					dictionary2["event"] = mm.Event((int)event_rom_button_tag.Event);
+					dictionary2["event"] = mm.Event(event_rom_button_tag.Event);
 					dictionary2["button"] = this.getButtonText(mm, event_rom_button_tag.Button);
-					dictionary2["action"] = mm.ButtonTriggle((int)event_rom_button_tag.Action);
+					dictionary2["action"] = mm.ButtonTriggle(event_rom_button_tag.Action);
 					dictionary2["statemask"] = button_setting_s.toButtonStatus(event_rom_button_tag.StateMask, mm._dicButtonStatus);
 					compareData._listData.Add(dictionary2);
 				}
@@ -474,9 +474,9 @@ namespace WeldaRex.enum_struct
 					num++;
 					DataRow dataRow = dataTable.NewRow();
 					dataRow["no"] = num;
-					dataRow["event"] = mm.Event((int)event_rom_button_tag.Event);
+					dataRow["event"] = mm.Event(event_rom_button_tag.Event);
 					dataRow["button"] = this.getButtonText(mm, event_rom_button_tag.Button);
-					dataRow["action"] = mm.ButtonTriggle((int)event_rom_button_tag.Action);
+					dataRow["action"] = mm.ButtonTriggle(event_rom_button_tag.Action);
 					dataRow["statemask"] = button_setting_s.toButtonStatus(event_rom_button_tag.StateMask, mm._dicButtonStatus);
 					dataTable.Rows.Add(dataRow);
 				}
@@ -694,14 +694,14 @@ namespace WeldaRex.enum_struct
 				for (int j = 0; j < array2.Length; j++)
 				{
 					led_state_id_map_rom_table_tag led_state_id_map_rom_table_tag = array2[j];
-					dictionary2[led_state_id_map_rom_table_tag.LedID] = mm.LED_State((int)led_state_id_map_rom_table_tag.LedState);
+					dictionary2[led_state_id_map_rom_table_tag.LedID] = mm.LED_State(led_state_id_map_rom_table_tag.LedState);
 					dictionary3[led_state_id_map_rom_table_tag.LedID] = "state(1)";
 				}
 				led_status_id_map_rom_table_tag[] array3 = this.read_status_mapping_table;
 				for (int k = 0; k < array3.Length; k++)
 				{
 					led_status_id_map_rom_table_tag led_status_id_map_rom_table_tag = array3[k];
-					dictionary2[led_status_id_map_rom_table_tag.LedID] = mm.LED_Status((int)led_status_id_map_rom_table_tag.LedStatus.Status);
+					dictionary2[led_status_id_map_rom_table_tag.LedID] = mm.LED_Status(led_status_id_map_rom_table_tag.LedStatus.Status);
 					Dictionary<byte, string> dictionary4 = dictionary3;
 					byte ledID = led_status_id_map_rom_table_tag.LedID;
 					string str = "status (";
@@ -715,7 +715,7 @@ namespace WeldaRex.enum_struct
 				for (int l = 0; l < array4.Length; l++)
 				{
 					led_event_id_map_rom_table_tag led_event_id_map_rom_table_tag = array4[l];
-					dictionary2[led_event_id_map_rom_table_tag.LedID] = mm.LED_Tip((int)led_event_id_map_rom_table_tag.LedEvent);
+					dictionary2[led_event_id_map_rom_table_tag.LedID] = mm.LED_Tip(led_event_id_map_rom_table_tag.LedEvent);
 					dictionary3[led_event_id_map_rom_table_tag.LedID] = "tip(6)";
 				}
 				event_rom_led_tag[] array5 = this.read_event_table;
@@ -728,19 +728,19 @@ namespace WeldaRex.enum_struct
 					// priority cells instead of failing.
 					dictionary5["LEDEvent"] = (dictionary2.ContainsKey(event_rom_led_tag.Id) ? dictionary2[event_rom_led_tag.Id] : "");
 					dictionary5["LEDPrority"] = (dictionary3.ContainsKey(event_rom_led_tag.Id) ? dictionary3[event_rom_led_tag.Id] : "");
-					dictionary5["LED1OnTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led1_tag.OnTime);
-					dictionary5["LED1OffTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led1_tag.OffTime);
-					dictionary5["LED1IdleTime"] = mm.LEDIdle((int)event_rom_led_tag.led_table_led1_tag.IdleTime);
-					dictionary5["LED1Flash"] = mm.LED_flash_mode((int)event_rom_led_tag.led_table_led1_tag.FlashMode);
-					dictionary5["LED2OnTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led2_tag.OnTime);
-					dictionary5["LED2OffTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led2_tag.OffTime);
-					dictionary5["LED2IdleTime"] = mm.LEDIdle((int)event_rom_led_tag.led_table_led2_tag.IdleTime);
-					dictionary5["LED2Flash"] = mm.LED_flash_mode((int)event_rom_led_tag.led_table_led2_tag.FlashMode);
+					dictionary5["LED1OnTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led1_tag.OnTime);
+					dictionary5["LED1OffTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led1_tag.OffTime);
+					dictionary5["LED1IdleTime"] = mm.LEDIdle(event_rom_led_tag.led_table_led1_tag.IdleTime);
+					dictionary5["LED1Flash"] = mm.LED_flash_mode(event_rom_led_tag.led_table_led1_tag.FlashMode);
+					dictionary5["LED2OnTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led2_tag.OnTime);
+					dictionary5["LED2OffTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led2_tag.OffTime);
+					dictionary5["LED2IdleTime"] = mm.LEDIdle(event_rom_led_tag.led_table_led2_tag.IdleTime);
+					dictionary5["LED2Flash"] = mm.LED_flash_mode(event_rom_led_tag.led_table_led2_tag.FlashMode);
 					dictionary5["LED2Follow"] = ((event_rom_led_tag.led_table_led2_tag.FollowLed1 == 1) ? "Y" : "N");
-					dictionary5["LED3OnTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led3_tag.OnTime);
-					dictionary5["LED3OffTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led3_tag.OffTime);
-					dictionary5["LED3IdleTime"] = mm.LEDIdle((int)event_rom_led_tag.led_table_led3_tag.IdleTime);
-					dictionary5["LED3Flash"] = mm.LED_flash_mode((int)event_rom_led_tag.led_table_led3_tag.FlashMode);
+					dictionary5["LED3OnTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led3_tag.OnTime);
+					dictionary5["LED3OffTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led3_tag.OffTime);
+					dictionary5["LED3IdleTime"] = mm.LEDIdle(event_rom_led_tag.led_table_led3_tag.IdleTime);
+					dictionary5["LED3Flash"] = mm.LED_flash_mode(event_rom_led_tag.led_table_led3_tag.FlashMode);
 					dictionary5["LED3Follow"] = ((event_rom_led_tag.led_table_led3_tag.FollowLed1 == 1) ? "Y" : "N");
 					compareData._listData.Add(dictionary5);
 				}
@@ -773,14 +773,14 @@ namespace WeldaRex.enum_struct
 					for (int j = 0; j < array2.Length; j++)
 					{
 						led_state_id_map_rom_table_tag led_state_id_map_rom_table_tag = array2[j];
-						dictionary2[led_state_id_map_rom_table_tag.LedID] = mm.LED_State((int)led_state_id_map_rom_table_tag.LedState);
+						dictionary2[led_state_id_map_rom_table_tag.LedID] = mm.LED_State(led_state_id_map_rom_table_tag.LedState);
 						dictionary3[led_state_id_map_rom_table_tag.LedID] = "state(1)";
 					}
 					led_status_id_map_rom_table_tag[] array3 = this.read_status_mapping_table;
 					for (int k = 0; k < array3.Length; k++)
 					{
 						led_status_id_map_rom_table_tag led_status_id_map_rom_table_tag = array3[k];
-						dictionary2[led_status_id_map_rom_table_tag.LedID] = mm.LED_Status((int)led_status_id_map_rom_table_tag.LedStatus.Status);
+						dictionary2[led_status_id_map_rom_table_tag.LedID] = mm.LED_Status(led_status_id_map_rom_table_tag.LedStatus.Status);
 						Dictionary<byte, string> dictionary4 = dictionary3;
 						byte ledID = led_status_id_map_rom_table_tag.LedID;
 						string str = "status (";
@@ -799,7 +799,7 @@ namespace WeldaRex.enum_struct
 					for (int l = 0; l < array4.Length; l++)
 					{
 						led_event_id_map_rom_table_tag led_event_id_map_rom_table_tag = array4[l];
-						dictionary2[led_event_id_map_rom_table_tag.LedID] = mm.LED_Tip((int)led_event_id_map_rom_table_tag.LedEvent);
+						dictionary2[led_event_id_map_rom_table_tag.LedID] = mm.LED_Tip(led_event_id_map_rom_table_tag.LedEvent);
 						dictionary3[led_event_id_map_rom_table_tag.LedID] = "tip(6)";
 					}
 					dataTable.Columns.Add("ID");
@@ -828,19 +828,19 @@ namespace WeldaRex.enum_struct
 						dataRow["ID"] = "0x" + event_rom_led_tag.Id.ToString("X").PadLeft(2, '0');
 						dataRow["LEDEvent"] = (dictionary2.ContainsKey(event_rom_led_tag.Id) ? dictionary2[event_rom_led_tag.Id] : "");
 						dataRow["LEDPrority"] = (dictionary3.ContainsKey(event_rom_led_tag.Id) ? dictionary3[event_rom_led_tag.Id] : "");
-						dataRow["LED1OnTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led1_tag.OnTime);
-						dataRow["LED1OffTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led1_tag.OffTime);
-						dataRow["LED1IdleTime"] = mm.LEDIdle((int)event_rom_led_tag.led_table_led1_tag.IdleTime);
-						dataRow["LED1Flash"] = mm.LED_flash_mode((int)event_rom_led_tag.led_table_led1_tag.FlashMode);
-						dataRow["LED2OnTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led2_tag.OnTime);
-						dataRow["LED2OffTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led2_tag.OffTime);
-						dataRow["LED2IdleTime"] = mm.LEDIdle((int)event_rom_led_tag.led_table_led2_tag.IdleTime);
-						dataRow["LED2Flash"] = mm.LED_flash_mode((int)event_rom_led_tag.led_table_led2_tag.FlashMode);
+						dataRow["LED1OnTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led1_tag.OnTime);
+						dataRow["LED1OffTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led1_tag.OffTime);
+						dataRow["LED1IdleTime"] = mm.LEDIdle(event_rom_led_tag.led_table_led1_tag.IdleTime);
+						dataRow["LED1Flash"] = mm.LED_flash_mode(event_rom_led_tag.led_table_led1_tag.FlashMode);
+						dataRow["LED2OnTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led2_tag.OnTime);
+						dataRow["LED2OffTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led2_tag.OffTime);
+						dataRow["LED2IdleTime"] = mm.LEDIdle(event_rom_led_tag.led_table_led2_tag.IdleTime);
+						dataRow["LED2Flash"] = mm.LED_flash_mode(event_rom_led_tag.led_table_led2_tag.FlashMode);
 						dataRow["LED2Follow"] = ((event_rom_led_tag.led_table_led2_tag.FollowLed1 == 1) ? "Y" : "N");
-						dataRow["LED3OnTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led3_tag.OnTime);
-						dataRow["LED3OffTime"] = mm.LEDOnff((int)event_rom_led_tag.led_table_led3_tag.OffTime);
-						dataRow["LED3IdleTime"] = mm.LEDIdle((int)event_rom_led_tag.led_table_led3_tag.IdleTime);
-						dataRow["LED3Flash"] = mm.LED_flash_mode((int)event_rom_led_tag.led_table_led3_tag.FlashMode);
+						dataRow["LED3OnTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led3_tag.OnTime);
+						dataRow["LED3OffTime"] = mm.LEDOnff(event_rom_led_tag.led_table_led3_tag.OffTime);
+						dataRow["LED3IdleTime"] = mm.LEDIdle(event_rom_led_tag.led_table_led3_tag.IdleTime);
+						dataRow["LED3Flash"] = mm.LED_flash_mode(event_rom_led_tag.led_table_led3_tag.FlashMode);
 						dataRow["LED3Follow"] = ((event_rom_led_tag.led_table_led3_tag.FollowLed1 == 1) ? "Y" : "N");
 						dataTable.Rows.Add(dataRow);
 					}
@@ -857,7 +857,7 @@ namespace WeldaRex.enum_struct
 						led_state_id_map_rom_table_tag led_state_id_map_rom_table_tag2 = array6[n];
 						DataRow dataRow2 = dataTable.NewRow();
 						dataRow2["LedState"] = led_state_id_map_rom_table_tag2.LedState;
-						dataRow2["LedState_Name"] = mm.LED_State((int)led_state_id_map_rom_table_tag2.LedState);
+						dataRow2["LedState_Name"] = mm.LED_State(led_state_id_map_rom_table_tag2.LedState);
 						dataRow2["LedID"] = "0x" + led_state_id_map_rom_table_tag2.LedID.ToString("X").PadLeft(2, '0');
 						dataTable.Rows.Add(dataRow2);
 					}
@@ -877,7 +877,7 @@ namespace WeldaRex.enum_struct
 						DataRow dataRow3 = dataTable.NewRow();
 						dataRow3["LedID"] = "0x" + led_status_id_map_rom_table_tag2.LedID.ToString("X").PadLeft(2, '0');
 						dataRow3["Status"] = led_status_id_map_rom_table_tag2.LedStatus.Status;
-						dataRow3["Status_Name"] = mm.LED_Status((int)led_status_id_map_rom_table_tag2.LedStatus.Status);
+						dataRow3["Status_Name"] = mm.LED_Status(led_status_id_map_rom_table_tag2.LedStatus.Status);
 						dataRow3["Priority"] = led_status_id_map_rom_table_tag2.LedStatus.Priority;
 						dataRow3["Create"] = led_status_id_map_rom_table_tag2.LedStatus.Create;
 						dataTable.Rows.Add(dataRow3);
@@ -899,11 +899,11 @@ namespace WeldaRex.enum_struct
 						led_event_status_map_rom_table_tag led_event_status_map_rom_table_tag2 = array8[num2];
 						DataRow dataRow4 = dataTable.NewRow();
 						dataRow4["LedEvent"] = "0x" + led_event_status_map_rom_table_tag2.LedEvent.ToString("X").PadLeft(2, '0');
-						dataRow4["LedEvent_Name"] = mm.LED_Event((int)led_event_status_map_rom_table_tag2.LedEvent);
+						dataRow4["LedEvent_Name"] = mm.LED_Event(led_event_status_map_rom_table_tag2.LedEvent);
 						dataRow4["Status"] = led_event_status_map_rom_table_tag2.LedStatus.Status;
 						// Status names in this table come from OLD_LED_Status, while the status
 						// map uses LED_Status.
-						dataRow4["Status_Name"] = mm.OLD_LED_Status((int)led_event_status_map_rom_table_tag2.LedStatus.Status);
+						dataRow4["Status_Name"] = mm.OLD_LED_Status(led_event_status_map_rom_table_tag2.LedStatus.Status);
 						dataRow4["Priority"] = led_event_status_map_rom_table_tag2.LedStatus.Priority;
 						dataRow4["Create"] = led_event_status_map_rom_table_tag2.LedStatus.Create;
 						dataTable.Rows.Add(dataRow4);
@@ -921,7 +921,7 @@ namespace WeldaRex.enum_struct
 						led_event_id_map_rom_table_tag led_event_id_map_rom_table_tag2 = array9[num3];
 						DataRow dataRow5 = dataTable.NewRow();
 						dataRow5["LedEvent"] = "0x" + led_event_id_map_rom_table_tag2.LedEvent.ToString("X").PadLeft(2, '0');
-						dataRow5["LedEvent_Name"] = mm.LED_Tip((int)led_event_id_map_rom_table_tag2.LedEvent);
+						dataRow5["LedEvent_Name"] = mm.LED_Tip(led_event_id_map_rom_table_tag2.LedEvent);
 						dataRow5["LedID"] = "0x" + led_event_id_map_rom_table_tag2.LedID.ToString("X").PadLeft(2, '0');
 						dataTable.Rows.Add(dataRow5);
 					}

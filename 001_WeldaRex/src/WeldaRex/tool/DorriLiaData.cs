@@ -8,7 +8,7 @@ using WeldaRex.util.crypto;
 namespace WeldaRex.tool
 {
     /// <summary>
-    /// Bundle format: an 8-byte "VELROVIO_RD" marker followed by records of one id byte, a 4-byte
+    /// Bundle format: the "VELROVIO_RD" marker followed by records of one id byte, a 4-byte
     /// length and a payload; the whole buffer is zipped and then AES-encrypted.
     /// </summary>
     public class DorriLiaData
@@ -55,7 +55,7 @@ namespace WeldaRex.tool
             using (var ms = new MemoryStream(buf))
             {
                 var br = new BinaryReader(ms);
-                var head = br.ReadBytes(8);
+                var head = br.ReadBytes(Encoding.UTF8.GetBytes(_header).Length);
                 if (!Encoding.UTF8.GetString(head).Equals(_header))
                 {
                     throw new Exception("not_VELROVIO_data");
@@ -104,7 +104,7 @@ namespace WeldaRex.tool
             using (var ms = new MemoryStream())
             {
                 var bw = new BinaryWriter(ms);
-                // GetBytes writes the raw marker bytes with no length prefix, matching the 8 bytes
+                // GetBytes writes the raw marker bytes with no length prefix, matching the bytes
                 // that read checks for.
                 bw.Write(Encoding.UTF8.GetBytes(_header));
                 // Empty sections are not written, so after a round trip a null or empty value
