@@ -197,7 +197,7 @@ namespace WeldaRex.audio_tuning
             {
                 if (dpi.isExist(kv.Key))
                 {
-                    dpi.setValue(kv.Key, kv.Value.ToString());
+                    dpi.setValue(kv.Key, ((int)kv.Value).ToString());
                 }
             }
             return dpi.toImageData();
