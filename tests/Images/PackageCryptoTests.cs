@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using WeldaRex;
+using WeldaRex.tool;
 using Xunit;
 
 namespace Tests.Images
@@ -29,6 +30,20 @@ namespace Tests.Images
         {
             var e = Assert.Throws<Exception>(() => Utils.unzipDecrypt(Path.Combine(Path.GetTempPath(), "no_such_pkg.bin")));
             Assert.StartsWith("file not found : ", e.Message);
+        }
+
+        [Fact]
+        public void ReportPackageReadsBackAndForeignDataIsRefused()
+        {
+            var report = new DorriLiaData { _efuseBitStr = "0101100", _chip_id = 0x02791111 };
+            byte[] packed = report.toBinaryData();
+
+            var back = new DorriLiaData(packed);
+            Assert.Equal("0101100", back._efuseBitStr);
+            Assert.Equal(0x02791111u, back._chip_id);
+            Assert.Null(back._cid);
+
+            Assert.Equal("not_VELROVIO_data", Assert.Throws<Exception>(() => new DorriLiaData(Utils.zipEntryptBytes(new byte[16]))).Message);
         }
     }
 }

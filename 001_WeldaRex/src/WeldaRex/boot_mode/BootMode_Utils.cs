@@ -217,7 +217,7 @@ namespace WeldaRex.boot_mode
         {
             Dictionary<FileSystemTable.ImageName, WeldaRex.ota_rd.ReadImageFile.ImageInfo> dic_imageInfos = new Dictionary<FileSystemTable.ImageName, WeldaRex.ota_rd.ReadImageFile.ImageInfo>();
             FileSystemTable fst = dev.CommonRW.readFileSystemTable();
-            List<FileSystemTable.FileElement> listFileElement = fst.toFileElements();
+            List<FileSystemTable.FileElement> listFileElement = new List<FileSystemTable.FileElement>(fst.toFileElements());
             foreach (FileSystemTable.FileElement fe in listFileElement)
             {
                 //已經知道，尋找 OTA_Tmp 內的檔案，很耗時。也不太可能會有人要檢查 Boot Ram 內的檔案 , NVDS area 是 have no read address 
