@@ -12,6 +12,8 @@ namespace DeviceStub
         public readonly Headset Remote;
         public bool RemoteMode;
         public bool Linked = true;
+        // Profiles of the link (TX_DG_GET_CONNECT_STATUS_EX mask); TX_DG_CREATE_CONNECT_EX adds its flag.
+        public byte Profiles = 0x01;
 
         public Dongle(Headset remote) : base("dongle", new byte[] { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06 })
         {
@@ -43,9 +45,11 @@ namespace DeviceStub
             {
                 case 0xE1: RemoteMode = a[0] == 1; break;
                 case 0xE0: ev = new byte[] { (byte)(RemoteMode ? 1 : 0) }; break;
-                case 0xE2: case 0xE5: Linked = true; break;
-                case 0xE4: case 0xE7: Linked = false; RemoteMode = false; break;
-                case 0xE3: case 0xE6: ev = new byte[] { (byte)(Linked ? 0x01 : 0x00) }; break;
+                case 0xE2: Linked = true; break;
+                case 0xE5: Linked = true; Profiles |= a[1]; break;
+                case 0xE4: case 0xE7: Linked = false; RemoteMode = false; Profiles = 0x01; break;
+                case 0xE3: ev = new byte[] { (byte)(Linked ? 0x01 : 0x00) }; break;
+                case 0xE6: ev = new byte[] { (byte)(Linked ? Profiles : 0x00) }; break;
                 case 0x02: ev = Enumerable.Repeat((byte)0xFF, 10).ToArray(); break;
                 case 0x03: ev = new byte[] { 0x00, 0xD8, 0x00, 0x00 }; break;
                 case 0x04: ev = new byte[] { 0x00, 0x05 }; break;
