@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using EvveTix;
+using Xunit;
+
+namespace Tests
+{
+    public class EvveTixUSBUpdateTests
+    {
+        /// <summary>
+        /// Opens USBUpdate through the router, then clicks Update (or Next) whenever it is offered.
+        /// </summary>
+        private static System.Collections.Generic.List<string> RunUSBUpdate()
+        {
+            Wizard.LoadDataFile();
+            return Wizard.Run(() => new appContextDevice(), form =>
+            {
+                if (form is WelcomePage)
+                {
+                    Common.NextPage = PageIndex.USBUpdate;
+                    form.Close();
+                    // Close above ran the router's handler, which opened USBUpdate.
+                }
+                else if (form is USBUpdate)
+                    Wizard.Click(form, "buttonUpdate");
+                return form is Congratulation || form is FormSummary;
+            }, 90);
+        }
+
+        [Fact]
+        public void OutdatedDeviceIsFlashedAndKeepsItsSerial()
+        {
+            string dev = Wizard.PlugDevice("1.6.05", "0405", "SN-STANDIN-0001");
+            var pages = RunUSBUpdate();
+            Assert.Equal(new[] { "WelcomePage", "USBUpdate", "Congratulation" }, pages);
+            Assert.Equal("1.7.00", File.ReadAllText(Path.Combine(dev, "fwversion")).Trim());
+            Assert.Equal("0410", File.ReadAllText(Path.Combine(dev, "cmversion")).Trim());
+            Assert.Equal("SN-STANDIN-0001", File.ReadAllText(Path.Combine(dev, "serial")).Trim());
+        }
+
+        [Fact]
+        public void CurrentDeviceGoesToSummary()
+        {
+            Wizard.PlugDevice("1.7.00", "0410", "SN-STANDIN-0002");
+            var pages = RunUSBUpdate();
+            Assert.Equal(new[] { "WelcomePage", "USBUpdate", "FormSummary" }, pages);
+        }
+    }
+}
