@@ -22,6 +22,7 @@ namespace DeviceStub
         public byte LedMode = 0xFF;
         public readonly byte[] IoLevels = new byte[5];
         public readonly List<string> MmiCommands = new List<string>();
+        public readonly Dictionary<byte, byte[]> HaValues = new Dictionary<byte, byte[]>();
 
         /// <summary>Section signature (2 ASCII bytes) of the image each table slot holds, in slot order.</summary>
         static readonly string[] SlotSigns = { "MC", "DC", "AD", "D2", "MP", "CT", "DP", "D3", "C0", "C1", "C2", "C3", "AC", "AP", "", "" };
@@ -77,10 +78,7 @@ namespace DeviceStub
                 case 0x02: send(Pi(0x01, Cat(new byte[] { 0x02, 0x00 }, Encoding.ASCII.GetBytes("OK " + Encoding.ASCII.GetString(f, 5, f.Length - 5) + "\r\n")))); break;
                 case 0x08: send(Pi(0x08, f.Skip(5).ToArray())); break;
                 case 0x0A: send(Pi(0x01, 0x0A, 0x00, 0x00)); break;
-                case 0x0B:
-                    send(Pi(0x01, 0x0B, 0x00, 0x00));
-                    send(Pi(0x0B, f[5], f[6], f[7], 0x00));
-                    break;
+                case 0x0B: Ha(f, send); break;
                 case 0x11: send(Pi(0x01, 0x11, 0x00, 0x12)); break;
                 default: send(Pi(0x01, type, 0x00, 0xFF)); break;
             }
@@ -294,6 +292,20 @@ namespace DeviceStub
             if (cmd == 0x40) send(Pi(0x07, Cat(new byte[] { 0x80, 0x00, 0x00, 0x00 }, MpData[1])));
             else if (cmd == 0x42) send(Pi(0x07, 0x80, 0x00, 0x00, 0x00, 0x07, 0x05));
             else if (cmd == 0x41 || cmd == 0x71) send(Pi(0x07, 0x80, 0x00, 0x00, 0x00, 0x00, 0x00));
+        }
+
+        /// <summary>
+        /// Hearing-aid feature commands: a set (bit 7 of the group byte) keeps the payload under
+        /// the command id, a get answers with what was kept.
+        /// </summary>
+        void Ha(byte[] f, Action<byte[]> send)
+        {
+            byte seq = f[5], cmd = f[6];
+            if ((seq & 0x80) != 0) HaValues[cmd] = f.Skip(8).Take(f[7]).ToArray();
+            byte[] value;
+            if (!HaValues.TryGetValue(cmd, out value)) value = new byte[0];
+            send(Pi(0x01, 0x0B, 0x00, 0x00));
+            send(Pi(0x0B, Cat(new byte[] { seq, cmd, (byte)value.Length, 0x00 }, value)));
         }
 
         void Debug(byte[] f, Action<byte[]> send)
