@@ -36,6 +36,9 @@ namespace Tests.DeviceCore
             h._image_offset = 16;
             h._optional_data = new byte[] { 7, 4, ver[0], ver[1], ver[2], ver[3] };
             h._image_length = (uint)bodyLength;
+            h._image_version_PRJ = 1;
+            h._image_version_MAIN = 2;
+            h._image_version_SUB = 3;
             var l = new List<byte>(h.toBytes());
             l.AddRange(Enumerable.Range(0, bodyLength).Select(i => (byte)i));
             return l.ToArray();
@@ -86,6 +89,7 @@ namespace Tests.DeviceCore
             Assert.Equal("update_successfully", status[FileSystemTable.ImageName.MCU_CODE]);
             Assert.True(_dev.LoadedCount >= image.Length);
             Assert.Equal("3.1.1.14", _dev.readCustomer_Defined_Version(ImageSignature.MCU_Code));
+            Assert.Equal("1.2.3.0.0.0", _dev.readImageVersion(ImageSignature.MCU_Code));
             Assert.Equal("", _dev.readCustomer_Defined_Version(ImageSignature.DSP_Code));
         }
     }
