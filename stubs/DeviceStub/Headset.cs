@@ -84,6 +84,24 @@ namespace DeviceStub
             }
         }
 
+        readonly List<byte> _link = new List<byte>();
+
+        /// <summary>
+        /// The replies to the frames in bytes that came over a BLE link (PA writes), as the link
+        /// sends them back (PI notifications).
+        /// </summary>
+        public byte[] Answer(byte[] bytes)
+        {
+            var replies = new List<byte>();
+            lock (this)
+            {
+                _link.AddRange(bytes);
+                byte[] f;
+                while ((f = PaSerial.Next(_link)) != null) Handle(f, r => replies.AddRange(r));
+            }
+            return replies.ToArray();
+        }
+
         static byte _sn;
 
         /// <summary>

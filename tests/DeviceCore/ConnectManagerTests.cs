@@ -13,16 +13,21 @@ namespace Tests.DeviceCore
         [InlineData(ConnectionType.UART)]
         [InlineData(ConnectionType.SPP)]
         [InlineData(ConnectionType.HID)]
+        [InlineData(ConnectionType.BLE112)]
         public void OpensEachTransportAndReachesTheChip(ConnectionType ct)
         {
             string port = ct == ConnectionType.HID
                 ? HID_LIST.GetHidDeviceAllListInfo().Single(i => i.PID == 0x0ACB).Path
-                : Stub.Tty("Headset");
+                : Stub.Tty(ct == ConnectionType.BLE112 ? "BLE112" : "Headset");
             var cm = new ConnectManager();
             cm.IsEnterOTAMode = false;
             cm.openPort(ct, port, 115200, HID.VendorType.none);
             try
             {
+                if (ct == ConnectionType.BLE112)
+                {
+                    cm.connecting(new byte[] { 1, 2, 3, 4, 5, 6 }, 0);
+                }
                 Assert.True(cm.IsConnected);
                 Assert.Equal(0x02671222u, cm.Device.readChipID());
             }
