@@ -3,10 +3,14 @@
 // device's attributes, caps and strings, and its reports. A receiver with the Holtek bridge
 // (AWTXh: 65-byte reports) carries the 'P''A' frames in command 0x80 reports and answers each
 // command report with an 'O' status report; the frames its chip sends back arrive as input
-// reports [0x00][length][bytes].
+// reports [0x00][length][bytes]. One with the MXIC bridge (AWTXm: 64-byte reports) takes command
+// reports [0x01][command][arguments]: data (0x80: length, bytes) is acknowledged by an 'O' status
+// report, every other command by an input report [0x01][command][length][bytes]; it keeps its mode
+// (APP or DFU) and its MTP memory, so a USB chip image written to it reads back.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -22,6 +26,9 @@ namespace DeviceStub
         public string Serial = "SN0001", Manufacturer = "Stand-in", Product = "USB Receiver";
         public string Firmware = "1.0.25";
         public Headset Chip;
+        public bool Mxic;
+        public bool MxicApp = true;
+        public readonly byte[] Mtp = new byte[0x6000];
 
         readonly List<byte> _rx = new List<byte>();
         byte[] _status;
@@ -41,6 +48,11 @@ namespace DeviceStub
 
         void OutputLocked(byte[] r)
         {
+            if (Mxic)
+            {
+                MxicOutput(r);
+                return;
+            }
             byte id = r[0], cmd = r[1];
             int len = r[2];
             var reply = new byte[InLen];
@@ -65,9 +77,59 @@ namespace DeviceStub
             }
         }
 
+        void MxicOutput(byte[] r)
+        {
+            if (r[0] != 0x01) return;
+            byte cmd = r[1];
+            byte[] data = new byte[0];
+            if (cmd == 0x80)
+            {
+                var st = new byte[64];
+                st[0] = (byte)'O';
+                _status = st;
+                _rx.AddRange(r.Skip(3).Take(r[2]));
+                byte[] f;
+                while ((f = PaSerial.Next(_rx)) != null)
+                {
+                    lock (Chip) Chip.Handle(f, Input);
+                }
+                return;
+            }
+            ushort addr = BitConverter.ToUInt16(r, 3);
+            switch (cmd)
+            {
+                case 0x01: data = new byte[] { 1, 0, 7 }; break;
+                case 0x40: data = new byte[] { (byte)(MxicApp ? 1 : 0) }; break;
+                case 0x41: MxicApp = r[3] == 1; break;
+                case 0x42: MxicApp = r[3] == 0; break;
+                case 0xC1: Array.Copy(r, 5, Mtp, addr, r[2] - 2); break;
+                case 0xC2: data = Mtp.Skip(addr).Take(r[5]).ToArray(); break;
+            }
+            var rep = new byte[InLen];
+            rep[0] = 0x01;
+            rep[1] = cmd;
+            rep[2] = (byte)data.Length;
+            data.CopyTo(rep, 3);
+            _report(rep);
+        }
+
         /// <summary>Sends a frame of the chip to the host as input reports.</summary>
         void Input(byte[] frame)
         {
+            if (Mxic)
+            {
+                for (int i = 0; i < frame.Length; i += InLen - 3)
+                {
+                    var m = new byte[InLen];
+                    int k = Math.Min(InLen - 3, frame.Length - i);
+                    m[0] = 0x01;
+                    m[1] = 0x80;
+                    m[2] = (byte)k;
+                    Array.Copy(frame, i, m, 3, k);
+                    _report(m);
+                }
+                return;
+            }
             for (int i = 0; i < frame.Length; i += InLen - 2)
             {
                 var rep = new byte[InLen];

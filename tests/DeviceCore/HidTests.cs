@@ -45,5 +45,28 @@ namespace Tests.DeviceCore
             }
             Assert.False(hid.IsConnected);
         }
+    
+        [Fact]
+        public void MxicReceiverTakesFramesAndAUsbChipImage()
+        {
+            var hid = new HID();
+            hid.connect_auto_select(0x046D, 0x0ADF);
+            try
+            {
+                Assert.Equal(HID.VendorType.AWTXm, hid.getVendorType());
+                Assert.True(hid.MXIC_GetMode_IsAPP());
+                byte[] image = Enumerable.Range(0, 0x6000).Select(i => (byte)(i * 3)).ToArray();
+                hid.MXIC_WriteImage(image);
+                Assert.Equal(image.Skip(0x5F00).Take(16), hid.MXIC_ISP_MTP_Read(0x5F00, 16));
+
+                var dev = new DeviceObj();
+                dev.enableHIDMode(hid);
+                Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, dev.send_OTA_CMD_READ_MP_DATA(1));
+            }
+            finally
+            {
+                hid.close();
+            }
+        }
     }
 }
