@@ -62,5 +62,24 @@ namespace Tests.Images
             Assert.Equal(0x0200, again.get_RF_XCTL_calibrate());
             Assert.Equal(mp.getBD_ADDR(), again.getBD_ADDR());
         }
+
+        [Fact]
+        public void DspParameterImageParsesIntoParametersAndWritesAChangeBack()
+        {
+            // A 279C DSP_PARAM code image: 170 24-bit registers laid out by the dsp_tuning_params table.
+            byte[] body = Enumerable.Range(0, 512).Select(i => i < 510 ? (byte)(i * 37) : (byte)0).ToArray();
+            body[0] = 13;
+            byte[] img = FirmwareImageTests.CodeImage(ImageSignature.DSP_Parameter, new byte[] { 2, 2, 0, 1, 0, 0 }, body, 0);
+
+            var dpi = new DSP_Param_Image(img);
+            Assert.Equal("13", dpi.getValue("TblVer"));
+            Assert.Equal("1", dpi.getValue("A_IIREQEna"));
+            Assert.True(dpi.setValue("A_IIREQEna", "0"));
+
+            var again = new DSP_Param_Image(dpi.toImageData().ToArray());
+            Assert.Equal("0", again.getValue("A_IIREQEna"));
+            Assert.Equal("13", again.getValue("TblVer"));
+            Assert.Equal(dpi.getParamCount(), again.getParamCount());
+        }
     }
 }
