@@ -105,5 +105,22 @@ namespace Tests.Images
             full[0x20 + 0x2000 + 60] ^= 1;
             Assert.ThrowsAny<Exception>(() => new ReadImageFile(full));
         }
+
+        [Fact]
+        public void EncryptedFullImageFromTheBuilderReadsBack()
+        {
+            byte[] mcu = CodeImage(ImageSignature.MCU_Code, new byte[] { 3, 1, 0, 1, 0, 0 }, Body(128, 5), 0);
+            var builder = new BuilderFullImage { _eco = 1, _project_id = C_PROJECT.project_id_281 };
+            builder.putImage(FileSystemTable.ImageName.MCU_CODE, mcu);
+            byte[] full;
+            FunctionFlag.IS_ENCRYPTION_IMAGE = true;
+            try { full = builder.build(0x30); } finally { FunctionFlag.IS_ENCRYPTION_IMAGE = false; }
+            Assert.NotEqual(0x100020, full.Length);
+
+            var back = new ReadImageFile(full);
+            Assert.Equal(0x30, back.PA);
+            Assert.Equal(C_PROJECT.project_id_281, back.Project_ID);
+            Assert.Equal("3.1.0.1.0.0", back.getImageInfo(FileSystemTable.ImageName.MCU_CODE).image_version);
+        }
     }
 }
