@@ -12,14 +12,13 @@ using Xunit;
 
 namespace Tests.Mmi
 {
-    /// <summary>Runs against the MariaDB that .ci/start-mariadb.sh starts (database and user mmi).</summary>
+    /// <summary>Runs against the MariaDB that .ci/start-mariadb.sh starts (database and user mmi; mysql_server_ip unset, so this machine).</summary>
     public class MmiDatabaseTests
     {
         const int Project = 90;
 
         static MmiDatabaseTests()
         {
-            PrefUtil.setValue(PrefUtil.mysql_server_ip, "127.0.0.1");
             using (MySqlConnection conn = MySQLUtil.getConn())
             {
                 var cmd = new MySqlCommand("replace into c_project (project_id, project_name, image_version_prj, is_visible) values (@id, 'TEST_PRJ', '3', 'Y')", conn);
