@@ -120,6 +120,18 @@ namespace Tests.Mmi
                 Assert.Equal(new List<string> { "TPL", "TPL2" }, MMI_SQL_Util.query_display_template_name(Project));
                 Assert.True(MMI_SQL_Util.has_display_tree_new_version(Project));
 
+                // The DSP parameter XML of the active DP setting is written once under its table version.
+                string baseDir = Path.Combine(Path.GetTempPath(), "mmi_dsp_" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(baseDir);
+                FullImageFindXML._output_base = baseDir;
+                Assert.True(new DownloadDspParam().UpdateCount >= 1);
+                Assert.Equal(0, new DownloadDspParam().UpdateCount);
+                var xml = new XmlDocument();
+                xml.LoadXml(WeldaRex.Utils.unzipDecrypt(DB2StructUtil.getDspParamXmlFilename(33)));
+                Assert.Equal(dp.ct_setting_id.ToString(), ((XmlElement)xml.SelectSingleNode("ConfigSet/header")).GetAttribute("ct_setting_id"));
+                Assert.Equal("33", ((XmlElement)xml.SelectSingleNode("ConfigSet/DefineData/DefineOut[@ID='30']/OutList[@Name='TblVer']")).GetAttribute("DefValue"));
+                Directory.Delete(baseDir, true);
+
                 var mi = new R_MAPPING_INFO
                 {
                     ct_setting_id = cdm, project_id = Project, part_id = 1, pa = 0x21, eco = 0x02, pa_name = "PA01", eco_name = "ECO_A",
