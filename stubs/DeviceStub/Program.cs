@@ -16,8 +16,8 @@ namespace DeviceStub
             Directory.CreateDirectory(dir);
             SerialHost.Serve(Path.Combine(dir, "ttyCBC"), new CbcJig());
             SerialHost.Serve(Path.Combine(dir, "ttyUIC"), new UicBoard());
-            SerialHost.Serve(Path.Combine(dir, "ttyBLE112"), new Ble112Dongle());
             var headset = new Headset("headset", new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 });
+            SerialHost.Serve(Path.Combine(dir, "ttyBLE112"), new Ble112Dongle { Headset = HeadsetLink.To(headset) });
             var dongle = new Dongle(headset);
             SerialHost.Serve(Path.Combine(dir, "ttyHeadset"), new PaSerial(() => headset));
             SerialHost.Serve(Path.Combine(dir, "ttyDongle"), new PaSerial(() => dongle));
@@ -27,9 +27,9 @@ namespace DeviceStub
                 Vid = 0x046D, Pid = 0x0ACB, Chip = dongle,
             });
             HidHost.Serve(Path.Combine(dir, "hid.sock"));
-            SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle());
+            SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle { Headset = HeadsetLink.To(headset) });
             SerialHost.Serve(Path.Combine(dir, "ttyBOOT"), new BootChip());
-            SerialHost.Serve(Path.Combine(dir, "ttyHC05"), new Hc05Module());
+            SerialHost.Serve(Path.Combine(dir, "ttyHC05"), new Hc05Module { Headset = HeadsetLink.To(headset) });
             Console.WriteLine("ready");
             Thread.Sleep(Timeout.Infinite);
         }

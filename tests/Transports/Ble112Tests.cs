@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using WeldaRex.ble112;
 using Xunit;
 
@@ -23,6 +24,14 @@ namespace Tests.Transports
 
                 Assert.Equal(new byte[] { 0x03, 0x00 }, dev.read_by_type(conn, 0x2A00));
                 Assert.Equal(-60, dev.CollectRole(conn));
+
+                // A PA battery query written to the write handle comes back as a PI notification.
+                var notified = new List<byte>();
+                dev.tagObserver += (c, data) => { lock (notified) { notified.AddRange(data); Monitor.PulseAll(notified); } };
+                dev.write_attr(conn, new byte[] { 0x50, 0x41, 0x06, 0x01, 0x01, 0x00, 0x31 });
+                lock (notified) { if (notified.Count < 15) Monitor.Wait(notified, 3000); }
+                Assert.Equal(new byte[] { 0x50, 0x49, 0x01 }, notified.GetRange(0, 3).ToArray());
+                Assert.Equal(85, BitConverter.ToUInt16(notified.ToArray(), 13));
                 dev.disconnect(conn);
             }
             finally
