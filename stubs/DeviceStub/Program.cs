@@ -35,7 +35,7 @@ namespace DeviceStub
             HidHost.Serve(Path.Combine(dir, "hid.sock"));
             SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle { Headset = headset.Answer });
             SerialHost.Serve(Path.Combine(dir, "ttyBOOT"), new BootChip());
-            SerialHost.Serve(Path.Combine(dir, "ttyHC05"), new Hc05Module());
+            SerialHost.Serve(Path.Combine(dir, "ttyHC05"), new Hc05Module { Headset = headset.Answer });
             Console.WriteLine("ready");
             Thread.Sleep(Timeout.Infinite);
         }
