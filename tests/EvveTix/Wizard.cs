@@ -57,16 +57,33 @@ namespace Tests
             return true;
         }
 
-        // Mono's Windows Forms keeps posting to the first UI thread, so every run shares one.
+        // One UI thread for every run. Mono's WindowsFormsSynchronizationContext posts to the first
+        // thread that made it, which may be another test's: each run posts through its own control
+        // instead, and the thread pumps messages while idle in case it is that first thread.
         private static readonly System.Collections.Concurrent.BlockingCollection<Action> Queue = StartUIThread();
+
+        private class ControlContext : SynchronizationContext
+        {
+            private readonly Control control;
+            public ControlContext(Control control) { this.control = control; }
+            public override void Post(SendOrPostCallback d, object state) { control.BeginInvoke(d, state); }
+            public override void Send(SendOrPostCallback d, object state) { control.Invoke(d, state); }
+            public override SynchronizationContext CreateCopy() { return this; }
+        }
 
         private static System.Collections.Concurrent.BlockingCollection<Action> StartUIThread()
         {
             var queue = new System.Collections.Concurrent.BlockingCollection<Action>();
             var t = new Thread(() =>
             {
-                foreach (Action run in queue.GetConsumingEnumerable())
-                    run();
+                while (true)
+                {
+                    Action run;
+                    if (queue.TryTake(out run, 20))
+                        run();
+                    else
+                        Application.DoEvents();
+                }
             });
             t.SetApartmentState(ApartmentState.STA);
             t.IsBackground = true;
@@ -91,8 +108,13 @@ namespace Tests
             var done = new ManualResetEvent(false);
             Queue.Add(() =>
             {
+                bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
                 try
                 {
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
+                    var poster = new Control();
+                    poster.CreateControl();
+                    SynchronizationContext.SetSynchronizationContext(new ControlContext(poster));
                     ApplicationContext ctx = start();
                     var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -131,6 +153,7 @@ namespace Tests
                 {
                     error = ex;
                 }
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
                 done.Set();
             });
             done.WaitOne(TimeSpan.FromSeconds(seconds + 30));

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using EvveTix;
+using Tests.Transports;
+using VELROVIO;
+using WeldaRex;
+using WeldaRex.enum_struct;
+using Xunit;
+
+namespace Tests
+{
+    public class EvveTixWizardTests
+    {
+        /// <summary>
+        /// Lists the device stand-in's headset (ttyHeadset) as the paired speaker, connected or not.
+        /// </summary>
+        private static void Pair(bool connected)
+        {
+            AW_WIN_SPP.PairedDevicesFile = Path.Combine(Path.GetTempPath(), "evvetix_paired.txt");
+            File.WriteAllText(AW_WIN_SPP.PairedDevicesFile, "Ixtelin Leviathan V2=" + (connected ? Stub.Tty("Headset") : "/nonexistent/ttyGone") + "\n");
+        }
+
+        /// <summary>
+        /// Writes one code image per signature, with its customer version, into the headset.
+        /// </summary>
+        private static void LoadHeadset(string mcuVersion)
+        {
+            var versions = new Dictionary<byte[], string>
+            {
+                { ImageSignature.MCU_Code, mcuVersion }, { ImageSignature.DSP_Code, "2.1.0.1" }, { ImageSignature.Audio_Data, "2.1.0.1" },
+                { ImageSignature.DSP2_Code, "2.1.0.1" }, { ImageSignature.CUST_DATA, "2.1.0.1" }, { ImageSignature.DSP_Parameter, "2.1.0.1" },
+            };
+            var spp = new AW_WIN_SPP();
+            spp.open(AW_WIN_SPP.GetPairedDevices()[0]);
+            try
+            {
+                string file = Path.Combine(Path.GetTempPath(), "evvetix_image.img");
+                foreach (var v in versions)
+                {
+                    var h = new fs_code_image_header_t();
+                    h._image_signature = BitConverter.ToUInt16(v.Key, 0);
+                    h._image_offset = 16;
+                    h._optional_data = new byte[] { 7, 4 }.Concat(v.Value.Split('.').Select(byte.Parse)).ToArray();
+                    // The customer image is read as records: TWS setting (stereo) and the device name.
+                    var body = new List<byte> { 15, 1, 0, 0, 0x0C, 52, 0 };
+                    body.AddRange(new byte[52]);
+                    while (body.Count % 4 != 0)
+                        body.Add(0xFF);
+                    if (v.Key != ImageSignature.CUST_DATA)
+                        body = Enumerable.Repeat((byte)0, 64).ToList();
+                    h._image_length = (uint)body.Count;
+                    var l = new List<byte>(h.toBytes());
+                    l.AddRange(body);
+                    File.WriteAllBytes(file, ImageStruct.computeCRC_IMG_CODE(l, true).ToArray());
+                    spp.setAWHeadsetImage1(file);
+                    spp.update();
+                }
+            }
+            finally
+            {
+                spp.close();
+            }
+        }
+
+        private static string HeadsetMcuVersion()
+        {
+            var spp = new AW_WIN_SPP();
+            spp.open(AW_WIN_SPP.GetPairedDevices()[0]);
+            try { return spp.AW_GET_CUST_VERSION(AW_SPP.IMAGE_NAME_MCU_CODE); }
+            finally { spp.close(); }
+        }
+
+        [Fact]
+        public void StartShowsWelcomeAndExitEndsTheWizard()
+        {
+            Wizard.LoadDataFile();
+            Assert.Equal("2.1.0", Common.updateInfo.strTarBTFWVer);
+            Assert.Equal(0x0410, Common.updateInfo.uTarCMFWVer);
+            var pages = Wizard.Run(() => new appContextDevice(), form =>
+            {
+                Wizard.Click(form, "buttonCancel");
+                return false;
+            }, 20);
+            Assert.Equal(new[] { "WelcomePage" }, pages);
+            Assert.Equal(PageIndex.Close, Common.NextPage);
+        }
+
+        [Fact]
+        public void ConnectBTWaitsForThePairedSpeaker()
+        {
+            Wizard.LoadDataFile();
+            Pair(false);
+            DateTime? connectedAt = null;
+            bool enabledEarly = false;
+            var pages = Wizard.Run(() => new appContextDevice(), form =>
+            {
+                if (form is WelcomePage || form is PowerOn)
+                    Wizard.Click(form, "buttonNext");
+                else if (form is ConectBT)
+                {
+                    if (connectedAt == null)
+                    {
+                        connectedAt = DateTime.Now;
+                        return false;
+                    }
+                    if (DateTime.Now - connectedAt < TimeSpan.FromSeconds(2))
+                        enabledEarly |= Wizard.Find<Button>(form, "buttonNext").Enabled;
+                    else
+                    {
+                        Pair(true);
+                        Wizard.Click(form, "buttonNext");
+                    }
+                }
+                return form is BTUpdate;
+            }, 40);
+            Assert.False(enabledEarly);
+            Assert.Equal(new[] { "WelcomePage", "PowerOn", "ConectBT", "BTUpdate" }, pages);
+        }
+
+        /// <summary>
+        /// The whole wizard as a user runs it: Bluetooth update of the outdated speaker, then the USB
+        /// update of an outdated device, ending on Congratulation.
+        /// </summary>
+        [Fact]
+        public void RunThroughThePagesReachesCongratulation()
+        {
+            Wizard.LoadDataFile();
+            Pair(true);
+            LoadHeadset("2.0.0.1");
+            string dev = Wizard.PlugDevice("1.6.05", "0405", "SN-STANDIN-0003");
+            var pages = Wizard.Run(() => new appContextDevice(), form =>
+            {
+                if (form is WelcomePage || form is PowerOn || form is ConectBT)
+                    Wizard.Click(form, "buttonNext");
+                else if (form is BTUpdate || form is USBUpdate)
+                    Wizard.Click(form, "buttonUpdate");
+                return form is Congratulation;
+            }, 180);
+            Assert.Equal(new[] { "WelcomePage", "PowerOn", "ConectBT", "BTUpdate", "USBUpdate", "Congratulation" }, pages);
+            Assert.Equal("2.1.0.2", HeadsetMcuVersion());
+            Assert.Equal("1.7.00", File.ReadAllText(Path.Combine(dev, "fwversion")).Trim());
+        }
+    }
+}
