@@ -14,11 +14,12 @@ namespace Tests.DeviceCore
         [InlineData(ConnectionType.SPP)]
         [InlineData(ConnectionType.HID)]
         [InlineData(ConnectionType.BLE112)]
+        [InlineData(ConnectionType.AWSPP2)]
         public void OpensEachTransportAndReachesTheChip(ConnectionType ct)
         {
             string port = ct == ConnectionType.HID
                 ? HID_LIST.GetHidDeviceAllListInfo().Single(i => i.PID == 0x0ACB).Path
-                : Stub.Tty(ct == ConnectionType.BLE112 ? "BLE112" : "Headset");
+                : Stub.Tty(ct == ConnectionType.BLE112 ? "BLE112" : ct == ConnectionType.AWSPP2 ? "Dongle" : "Headset");
             var cm = new ConnectManager();
             cm.IsEnterOTAMode = false;
             cm.openPort(ct, port, 115200, HID.VendorType.none);

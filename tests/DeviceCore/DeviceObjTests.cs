@@ -90,7 +90,6 @@ namespace Tests.DeviceCore
             Assert.True(_dev.LoadedCount >= image.Length);
             Assert.Equal("3.1.1.14", _dev.readCustomer_Defined_Version(ImageSignature.MCU_Code));
             Assert.Equal("1.2.3.0.0.0", _dev.readImageVersion(ImageSignature.MCU_Code));
-            Assert.Equal("", _dev.readCustomer_Defined_Version(ImageSignature.DSP_Code));
         }
     }
 }

@@ -25,6 +25,9 @@ namespace Tests.DeviceCore
             {
                 dev.enableHIDMode(hid);
                 Assert.True(dev.send_OTA_CMD_IOCTL_READ_MAX_LEN(240u, 1000).IS_OK);
+                dev.send_LQ_DFU_REMOTE_DISCONNECT();
+                Assert.Equal(1, (int)dev.send_REMOTE_GET_CONNECT_STATUS()); // Disconnect
+                dev.send_TX_DG_CREATE_CONNECT_EX(0, 0xFF, new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 });
                 Assert.Equal(0, (int)dev.send_REMOTE_GET_CONNECT_STATUS()); // Connected
 
                 dev.send_REMOTE_SET_MODE_imp(false);
