@@ -128,6 +128,7 @@ namespace WeldaRex.ble267
 
             serialport.PortName = portName;
             serialport.Open();
+            util.SerialEvents.watch(serialport);
             serialport.DiscardInBuffer();
             serialport.DiscardOutBuffer();
 

@@ -169,6 +169,7 @@ namespace WeldaRex.boot_mode
                 _isHCI_Mode = false;
                 //啟用每當有收到訊息，去判斷訊息是否合法
                 _port.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
+                util.SerialEvents.watch(_port);
                 _port.ErrorReceived += new SerialErrorReceivedEventHandler(_port_ErrorReceived);
 
                 _portname = _port.PortName;

@@ -67,6 +67,7 @@ namespace WeldaRex.boot_mode
                 clearData();
 
                 _port.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
+                util.SerialEvents.watch(_port);
                 // The port's own name and baud rate are stored again after Open, so they replace
                 // the values given by the caller.
                 _portname = _port.PortName;
