@@ -20,6 +20,9 @@ namespace DeviceStub
         private byte _storType;
         private uint _storAddr, _storLeft;
         private bool _storRead;
+        private int _cryptMode;
+        private ushort _nonce;
+        private uint _cryptPos;
 
         public BootChip()
         {
@@ -69,6 +72,14 @@ namespace DeviceStub
 
         private void Command(byte cmd, byte[] p)
         {
+            if (cmd == 0x26 && _cryptMode != 0 && p.Length > 0)
+            {
+                // Crypto test: the frame comes back through a keystream of the nonce, so
+                // encrypting and decrypting are the same transform.
+                byte[] outp = p.Select(x => (byte)(x ^ (byte)((_nonce >> 8) ^ _nonce ^ (_cryptPos++ * 7)))).ToArray();
+                Send(Cat(0x70, 0x78, 0x26, BitConverter.GetBytes((ushort)outp.Length), outp));
+                return;
+            }
             switch (cmd)
             {
                 case 0x00:                                            // sync: one answer per burst
@@ -79,6 +90,7 @@ namespace DeviceStub
                 case 0x20: Hci.Registers[BitConverter.ToUInt32(p, 1)] = BitConverter.ToUInt32(p, 5); Reply(0x20, 0); break;
                 case 0x22:
                 case 0x23:
+                    _cryptMode = 0;
                     _storRead = cmd == 0x23;
                     _storType = p[0];
                     _storAddr = BitConverter.ToUInt32(p, 1);
@@ -116,7 +128,8 @@ namespace DeviceStub
                 case 0x30: _modeSwitch = true; Reply(0x30, 0); break;
                 case 0xFC: Reply(0xFC, Cat(p[0], Reg(0x4001E688))); break;
                 case 0xFD: Reply(0xFD, p[0]); break;
-                case 0x4F: case 0xF0: case 0xE0: Reply(cmd, 0); break;
+                case 0xE0: _cryptMode = p[0]; _nonce = BitConverter.ToUInt16(p, 1); _cryptPos = 0; Reply(cmd, 0); break;
+                case 0x4F: case 0xF0: Reply(cmd, 0); break;
                 case 0x90: Reply(0x90, (byte)Hci.Otp.Length, 0x00, 0x01); break;
                 case 0x91: Reply(0x91, Hci.Otp[p[0]].Skip(BitConverter.ToUInt16(p, 1)).Take(p[3]).ToArray()); break;
                 case 0x92: Array.Copy(p, 3, Hci.Otp[p[0]], BitConverter.ToUInt16(p, 1), p.Length - 3); Reply(0x92, 0); break;
