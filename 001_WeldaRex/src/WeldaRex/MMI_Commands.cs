@@ -111,7 +111,7 @@ namespace WeldaRex
             MemberInfo[] ms = null;
             if (IS_279)
             {
-                ms = typeof(MMI_Commands).GetMembers();
+                ms = typeof(MMI_Commands_279).GetMembers();
             }
             else
             {
@@ -139,7 +139,7 @@ namespace WeldaRex
             MemberInfo[] ms = null;
             if (IS_279)
             {
-                ms = typeof(MMI_Commands).GetMembers();
+                ms = typeof(MMI_Commands_279).GetMembers();
             }
             else
             {
@@ -155,7 +155,7 @@ namespace WeldaRex
                     {
                         // The cast assumes every public field of the table is a byte. A field of
                         // any other type would throw here.
-                        b = (byte)typeof(MMI_Commands).GetField(m.Name).GetValue(null);
+                        b = (byte)typeof(MMI_Commands_279).GetField(m.Name).GetValue(null);
                     }
                     else
                     {
@@ -178,7 +178,7 @@ namespace WeldaRex
             MemberInfo[] ms = null;
             if (IS_279)
             {
-                ms = typeof(MMI_Commands).GetMembers();
+                ms = typeof(MMI_Commands_279).GetMembers();
             }
             else
             {
@@ -194,7 +194,7 @@ namespace WeldaRex
 
                         // Every field is read and unboxed as a byte, so a non-byte public field in
                         // the table throws InvalidCastException.
-                        Byte b = (byte)typeof(MMI_Commands).GetField(m.Name).GetValue(null);
+                        Byte b = (byte)typeof(MMI_Commands_279).GetField(m.Name).GetValue(null);
                         if (b == cmd)
                         {
                             return m.Name;
