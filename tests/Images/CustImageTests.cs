@@ -19,6 +19,8 @@ namespace Tests.Images
             File.Delete(book);
             Cust_Image made = e2x.getCustImage(0);
             made.changeCodeHeaderFormat(0x01000000, new byte[] { 2, 2, 0, 7, 0, 0 }, true);
+            // A v3 LED table record: one entry, status 3, priority 2, three 10-byte LED patterns.
+            made._MMI_LEDV3 = MMI_LEDV3.read(new byte[] { 1, 3, 2 }.Concat(Enumerable.Range(1, 30).Select(i => (byte)i)).ToArray());
             byte[] img = made.toImageData().ToArray();
 
             // The mapping is looked up by the image's version: DB\config\cust\CUST_2_2_0_7_0_0.xml.enc.
@@ -34,6 +36,8 @@ namespace Tests.Images
             Assert.Equal(new byte[] { 7 }, back.getItem(12, "volume").value_u8);
             Assert.Equal(0x05, back._button_setting.button_event_table[0].Event);
             Assert.Equal(0x04, back._MMI_LEDV2.LEDV2_ITEMS[0].led1_on_time);
+            Assert.Equal(3, back._MMI_LEDV3.led_setting.Single().led_status);
+            Assert.Equal(17, back._MMI_LEDV3.led_setting[0].led2.breath_led_on);
             Assert.Equal(img, back.toImageData().ToArray());
 
             Assert.Equal("2.2.0.7.0.0", back._img_header_data_t.ToVersionString());
