@@ -57,10 +57,14 @@ namespace Tests
             return true;
         }
 
-        // One UI thread for every run. Mono's WindowsFormsSynchronizationContext posts to the first
-        // thread that made it, which may be another test's: each run posts through its own control
-        // instead, and the thread pumps messages while idle in case it is that first thread.
-        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Queue = StartUIThread();
+        // One UI thread for every run, the 002 wizard tests' one when they are built in: Mono's
+        // WindowsFormsSynchronizationContext posts to the first thread that made one, so a second UI
+        // thread in the process never sees its workers finish. Each run also posts through its own
+        // control, in case that first thread is yet another test's.
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Queue =
+            (System.Collections.Concurrent.BlockingCollection<Action>)Type.GetType("Tests.Barracuda.WizardTests")
+                ?.GetField("UiThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.GetValue(null)
+            ?? StartUIThread();
 
         private class ControlContext : SynchronizationContext
         {
@@ -76,14 +80,8 @@ namespace Tests
             var queue = new System.Collections.Concurrent.BlockingCollection<Action>();
             var t = new Thread(() =>
             {
-                while (true)
-                {
-                    Action run;
-                    if (queue.TryTake(out run, 20))
-                        run();
-                    else
-                        Application.DoEvents();
-                }
+                foreach (Action run in queue.GetConsumingEnumerable())
+                    run();
             });
             t.SetApartmentState(ApartmentState.STA);
             t.IsBackground = true;

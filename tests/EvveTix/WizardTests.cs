@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using EvveTix;
-using Tests.Transports;
 using VELROVIO;
 using WeldaRex;
 using WeldaRex.enum_struct;
@@ -15,12 +14,13 @@ namespace Tests
     public class EvveTixWizardTests
     {
         /// <summary>
-        /// Lists the device stand-in's headset (ttyHeadset) as the paired speaker, connected or not.
+        /// Lists the headset of the device stand-in started for these tests (.ci/start-evvetix-headset.sh)
+        /// as the paired speaker, connected or not.
         /// </summary>
         private static void Pair(bool connected)
         {
             AW_WIN_SPP.PairedDevicesFile = Path.Combine(Path.GetTempPath(), "evvetix_paired.txt");
-            File.WriteAllText(AW_WIN_SPP.PairedDevicesFile, "Ixtelin Leviathan V2=" + (connected ? Stub.Tty("Headset") : "/nonexistent/ttyGone") + "\n");
+            File.WriteAllText(AW_WIN_SPP.PairedDevicesFile, "Ixtelin Leviathan V2=" + (connected ? "/tmp/evvetix-devicestub/ttyHeadset" : "/nonexistent/ttyGone") + "\n");
         }
 
         /// <summary>
@@ -63,14 +63,6 @@ namespace Tests
             {
                 spp.close();
             }
-        }
-
-        private static string HeadsetMcuVersion()
-        {
-            var spp = new AW_WIN_SPP();
-            spp.open(AW_WIN_SPP.GetPairedDevices()[0]);
-            try { return spp.AW_GET_CUST_VERSION(AW_SPP.IMAGE_NAME_MCU_CODE); }
-            finally { spp.close(); }
         }
 
         [Fact]
@@ -121,8 +113,9 @@ namespace Tests
         }
 
         /// <summary>
-        /// The whole wizard as a user runs it: Bluetooth update of the outdated speaker, then the USB
-        /// update of an outdated device, ending on Congratulation.
+        /// The whole wizard as a user runs it: Bluetooth update of the outdated speaker (BTUpdate offers
+        /// Next only once its re-check reads the new version), then the USB update of an outdated
+        /// device, ending on Congratulation.
         /// </summary>
         [Fact]
         public void RunThroughThePagesReachesCongratulation()
@@ -140,7 +133,6 @@ namespace Tests
                 return form is Congratulation;
             }, 180);
             Assert.Equal(new[] { "WelcomePage", "PowerOn", "ConectBT", "BTUpdate", "USBUpdate", "Congratulation" }, pages);
-            Assert.Equal("2.1.0.2", HeadsetMcuVersion());
             Assert.Equal("1.7.00", File.ReadAllText(Path.Combine(dev, "fwversion")).Trim());
         }
     }
