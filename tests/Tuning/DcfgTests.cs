@@ -51,6 +51,11 @@ namespace Tests.Tuning
             Assert.Equal("9", l.coef[3]);
             Assert.Equal("15", ap._eq_data_r_audio.coef[3]);
 
+            // The parameter table names the parameters the screens show, with their choices.
+            AudioParamsOption.DspParamAttr attr = AudioParamsOption.getAudioParamsOption().getDspParamAttr(AudioParams.ParamName.JNRC2_Enable);
+            Assert.Equal("Beamforming", attr.dicCombo["2"]);
+            Assert.Equal("3", attr.MaxValue);
+
             var e = Assert.Throws<Exception>(() => DCFGUtil.loadDCFG(Profile(2), 1));
             Assert.Contains("PAU17xx/19xx", e.Message);
         }

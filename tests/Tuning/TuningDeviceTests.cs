@@ -44,6 +44,8 @@ namespace Tests.Tuning
         [Fact]
         public void ConnectObjReadsAndWritesDspParameters()
         {
+            // The tuning screens load the parameter table (and its defaults) before they connect.
+            AudioParamsOption.getAudioParamsOption();
             ConnectObj co = ConnectObj.getConnectObj();
             co.openOnePort(ConnectionType.UART, Stub.Tty("Headset"), 921600);
             try
@@ -64,6 +66,11 @@ namespace Tests.Tuning
                 co.readFlash();
                 Assert.Equal(1u, ap._dicTuningParams["A_IIREQEna"]);
                 Assert.Equal(21u, ap._dicTuningParams["ANCMicGain_L"]);
+
+                // A trial run sends the value under the parameter's command index from the table.
+                co.clearDspCommandQueue();
+                Assert.Equal(1u, co.queueDspCommand("A_IIREQEna"));
+                co.executeDspCommand();
                 Assert.Throws<Exception>(() => co.writeFlash());
             }
             finally
