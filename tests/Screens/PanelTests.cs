@@ -52,7 +52,7 @@ namespace Tests.Screens
                     Field<Button>(panel, "interpreterAnnotation").PerformClick();
                     right = Field<TextBox>(panel, "m_ServerAnnotation").Text;
                     left = Field<TextBox>(panel, "merchantAnnotation").Text;
-                    form.Close();
+                    form.Dispose();
                 });
             }
             finally

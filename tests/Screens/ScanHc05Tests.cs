@@ -45,6 +45,7 @@ namespace Tests.Screens
                     });
                     result = form.ShowDialog();
                     chosen = form.ScanResult;
+                    form.Dispose();
                 }, 60000);
             }
             finally

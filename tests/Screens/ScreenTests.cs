@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -11,15 +12,26 @@ namespace Tests.Screens
     public class ScreenTests
     {
         /// <summary>
-        /// Runs a forms body on its own UI thread and fails when it does not end in time.
+        /// Mono's Windows Forms keeps to the thread that first ran it, so every forms body here runs
+        /// on this one UI thread; a body that does not end in time fails the test.
         /// </summary>
+        private static readonly BlockingCollection<Action> UiThread = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var queue = new BlockingCollection<Action>();
+            var t = new Thread(() => { foreach (var a in queue.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+            return queue;
+        }
+
         internal static void OnUiThread(Action body, int timeoutMs = 20000)
         {
             Exception error = null;
-            var t = new Thread(() => { try { body(); } catch (Exception ex) { error = ex; } });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            Assert.True(t.Join(timeoutMs), "UI thread did not finish");
+            var done = new ManualResetEvent(false);
+            UiThread.Add(() => { try { body(); } catch (Exception ex) { error = ex; } done.Set(); });
+            Assert.True(done.WaitOne(timeoutMs), "UI thread did not finish");
             if (error != null) throw new Exception("UI thread failed", error);
         }
 
@@ -86,7 +98,7 @@ namespace Tests.Screens
                 }), button);
                 enabledAfter = button.Enabled;
                 tagAfter = button.Tag;
-                owner.Close();
+                owner.Dispose();
             });
             Assert.True(workDone);
             Assert.False(enabledDuringWork);
