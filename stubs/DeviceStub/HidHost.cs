@@ -161,7 +161,7 @@ namespace DeviceStub
             if (File.Exists(socketPath)) File.Delete(socketPath);
             var server = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
             server.Bind(new Mono.Unix.UnixEndPoint(socketPath));
-            server.Listen(16);
+            server.Listen(64);
             new Thread(() =>
             {
                 while (true)

@@ -9,6 +9,7 @@
  *   'S' set output report, 'W' an output report (WriteFile), 'O' opens the input report stream:
  *   after it, ReadFile takes [u16 length][report] frames off that connection. A handle is that
  *   connection's fd. */
+#include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -35,7 +36,10 @@ static int connect_stub(void)
     memset(&a, 0, sizeof a);
     a.sun_family = AF_UNIX;
     strncpy(a.sun_path, sock_path(), sizeof a.sun_path - 1);
-    if (fd < 0 || connect(fd, (struct sockaddr *)&a, sizeof a) != 0) {
+    int r;
+    /* The Mono runtime's signals (garbage collection) can interrupt these calls. */
+    while (fd >= 0 && (r = connect(fd, (struct sockaddr *)&a, sizeof a)) != 0 && errno == EINTR) ;
+    if (fd < 0 || r != 0) {
         if (fd >= 0) close(fd);
         return -1;
     }
@@ -47,6 +51,7 @@ static int full(int fd, void *b, size_t n, int rd)
     size_t done = 0;
     while (done < n) {
         ssize_t r = rd ? read(fd, (char *)b + done, n - done) : write(fd, (const char *)b + done, n - done);
+        if (r < 0 && errno == EINTR) continue;
         if (r <= 0) return 0;
         done += r;
     }
