@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BarracudaXCFU;
+using WeldaRex;
+using ZENLEVIO;
 using Xunit;
 
 namespace Tests.Barracuda
@@ -55,7 +57,8 @@ namespace Tests.Barracuda
 
         private static void Sh(string script, params string[] args)
         {
-            var p = Process.Start(new ProcessStartInfo("bash", "\"" + script + "\" " + string.Join(" ", args)) { UseShellExecute = false });
+            string shell = script.EndsWith(".py") ? "python3" : "bash";
+            var p = Process.Start(new ProcessStartInfo(shell, "\"" + script + "\" " + string.Join(" ", args)) { UseShellExecute = false });
             p.WaitForExit();
             Assert.Equal(0, p.ExitCode);
         }
@@ -73,57 +76,14 @@ namespace Tests.Barracuda
         }
 
         /// <summary>
-        /// Runs the wizard until it ends or the time is up; drive sees the page on screen every
-        /// 300 ms. Returns the pages in the order shown, then "timeout" if the time ran out.
+        /// Runs the wizard until it ends or the time is up, on the UI thread the EvveTix tests share
+        /// (Mono's Windows Forms keeps to one); drive sees the page on top. Returns the pages in
+        /// the order shown.
         /// </summary>
         private static List<string> Run(Action<Form> drive, int seconds)
         {
-            var pages = new List<string>();
-            var done = new ManualResetEvent(false);
-            UiThread.Add(() =>
-            {
-                var ctx = (ApplicationContext)Activator.CreateInstance(typeof(Common).Assembly.GetType("BarracudaXCFU.appContextDevice"), true);
-                var timer = new System.Windows.Forms.Timer { Interval = 300 };
-                var end = DateTime.Now.AddSeconds(seconds);
-                timer.Tick += (s, e) =>
-                {
-                    if (DateTime.Now > end)
-                    {
-                        timer.Stop();
-                        pages.Add("timeout");
-                        Common.NextPage = PageIndex.Close;
-                        foreach (Form f in new List<Form>(Application.OpenForms.Cast<Form>())) f.Close();
-                        return;
-                    }
-                    foreach (Form f in Application.OpenForms)
-                    {
-                        if (!f.Visible || f.IsDisposed) continue;
-                        if (pages.Count == 0 || pages[pages.Count - 1] != f.GetType().Name) pages.Add(f.GetType().Name);
-                        drive(f);
-                        break;
-                    }
-                };
-                timer.Start();
-                Application.Run(ctx);
-                timer.Dispose();
-                done.Set();
-            });
-            done.WaitOne();
-            return pages;
-        }
-
-        /// <summary>
-        /// Mono's Windows Forms keeps to the thread that first ran it, so every run uses this one.
-        /// </summary>
-        private static readonly System.Collections.Concurrent.BlockingCollection<Action> UiThread = StartUiThread();
-
-        private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
-        {
-            var queue = new System.Collections.Concurrent.BlockingCollection<Action>();
-            var t = new Thread(() => { foreach (var a in queue.GetConsumingEnumerable()) a(); }) { IsBackground = true };
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            return queue;
+            return Wizard.Run(() => (ApplicationContext)Activator.CreateInstance(typeof(Common).Assembly.GetType("BarracudaXCFU.appContextDevice"), true),
+                page => { drive(page); return false; }, seconds);
         }
 
         [Fact]
@@ -167,6 +127,61 @@ namespace Tests.Barracuda
                 else if (page is ConnHeadsetandUpdater) Click(page, "buttonCancel");
             }, 30);
             Assert.Equal(new[] { "FormGuider", "ConnDongle", "ConnHeadsetandUpdater" }, pages);
+        }
+
+        /// <summary>An MCU code image whose customer version reads "3.1.minor.1".</summary>
+        private static byte[] AwImage(byte minor)
+        {
+            return Tests.Images.FirmwareImageTests.CodeImage(ImageSignature.MCU_Code, new byte[] { 3, 1, 0, 0, 0, 0 },
+                Tests.Images.FirmwareImageTests.Body(2000, minor), BitConverter.ToUInt32(new byte[] { 3, 1, minor, 1 }, 0));
+        }
+
+        [Fact]
+        public void AudioWiseRunUpdatesReceiverHeadsetAndUsbChipThenResets()
+        {
+            // The receiver of the device stand-in (.ci/start-devicestub.sh) with 3.1.0.1 on both sides;
+            // the data file brings 3.1.5.1 and a USB-chip image 1.2.0.
+            var ota = new AW_HID_OTA();
+            ota.open(0x046D, 0x0ACB);
+            ota.setAWDongleImage(AwImage(0));
+            ota.setAWHeadsetImage1(AwImage(0));
+            ota.update();
+            ota.close();
+            string data = bus + ".data";
+            File.WriteAllBytes(Path.Combine(data, "awdongle.img"), AwImage(5));
+            File.WriteAllBytes(Path.Combine(data, "awheadset.img"), AwImage(5));
+            Sh(Path.Combine(Root, "002_BarracudaXCFU/tools/make_resources.py"), Path.Combine(data, "settings.txt"), Common.resfile);
+            Common.updateInfo = new UpdateInfo();
+            Plug("awdongle", "046D", "0ACB", "276D", "F002");
+            File.WriteAllText(Path.Combine(bus, "awdongle/usbcust"), "1.1.0");
+            File.WriteAllText(Path.Combine(bus, "awdongle/usbfw"), "0101");
+            // The program looks for the downloader beside the exe (here the runner) and runs it by
+            // name in the folder of its images (all one folder when it runs on its own).
+            string images = Path.GetDirectoryName(Common.AWUSBFWFile);
+            foreach (string dir in new[] { Path.GetDirectoryName(Application.ExecutablePath), images })
+                if (!File.Exists(Path.Combine(dir, "YST USB Image HID Downloader.exe")))
+                    File.Copy(Path.Combine(Root, "stubs/YSTDownloader/YST USB Image HID Downloader.exe"), Path.Combine(dir, "YST USB Image HID Downloader.exe"));
+            Environment.CurrentDirectory = images;
+
+            int resetTicks = 0;
+            var pages = Run(page =>
+            {
+                if (page is FormGuider) Click(page, "buttonNext");
+                else if (page is FormAWUpdate) Click(page, "buttonUpdate");
+                else if (page is FormResetDH && ++resetTicks == 2)
+                    Directory.Move(Path.Combine(bus, "awdongle"), bus + ".awdongle");   // replug the receiver
+                else if (page is FormResetDH && resetTicks == 5)
+                    Directory.Move(bus + ".awdongle", Path.Combine(bus, "awdongle"));
+                else if (page is FormResetDH) Click(page, "buttonNext");
+                else if (page is FormCongratulation) Click(page, "buttonClose");
+            }, 240);
+
+            Assert.Equal(new[] { "FormGuider", "FormAWUpdate", "FormResetDH", "FormCongratulation" }, pages);
+            ota.open(0x046D, 0x0ACB);
+            Assert.Equal("3.1.5.1", ota.AW_GET_CUST_VERSION(false, "MCU_CODE"));
+            Assert.Equal("3.1.5.1", ota.AW_GET_CUST_VERSION(true, "MCU_CODE"));
+            ota.close();
+            Assert.Equal("1.2.0", File.ReadAllText(Path.Combine(bus, "awdongle/usbcust")));
         }
     }
 }

@@ -13,14 +13,16 @@ namespace ZENLEVIO
         }
 
         /// <summary>
-        /// Connected and IS_CONNECT name the same value, as do Disconnect and HID_STATUS_Disconnected.
+        /// Connected, IS_CONNECT and HID_STATUS_Disconnected name the same value: 002, the only
+        /// user of HID_STATUS_Disconnected, takes it as "the headset answers" (FormAWUpdate goes on
+        /// to read the headset's version on it, FormResetDH waits for IS_CONNECT).
         /// </summary>
         public enum HID_Connection_Status : int
         {
             Connected = 0,
             IS_CONNECT = 0,
+            HID_STATUS_Disconnected = 0,
             Disconnect = 1,
-            HID_STATUS_Disconnected = 1,
         }
     }
 }
