@@ -57,8 +57,7 @@ namespace Tests.Barracuda
 
         private static void Sh(string script, params string[] args)
         {
-            string shell = script.EndsWith(".py") ? "python3" : "bash";
-            var p = Process.Start(new ProcessStartInfo(shell, "\"" + script + "\" " + string.Join(" ", args)) { UseShellExecute = false });
+            var p = Process.Start(new ProcessStartInfo("bash", "\"" + script + "\" " + string.Join(" ", args)) { UseShellExecute = false });
             p.WaitForExit();
             Assert.Equal(0, p.ExitCode);
         }
@@ -129,29 +128,20 @@ namespace Tests.Barracuda
             Assert.Equal(new[] { "FormGuider", "ConnDongle", "ConnHeadsetandUpdater" }, pages);
         }
 
-        /// <summary>An MCU code image whose customer version reads "3.1.minor.1".</summary>
-        private static byte[] AwImage(byte minor)
-        {
-            return Tests.Images.FirmwareImageTests.CodeImage(ImageSignature.MCU_Code, new byte[] { 3, 1, 0, 0, 0, 0 },
-                Tests.Images.FirmwareImageTests.Body(2000, minor), BitConverter.ToUInt32(new byte[] { 3, 1, minor, 1 }, 0));
-        }
 
         [Fact]
         public void AudioWiseRunUpdatesReceiverHeadsetAndUsbChipThenResets()
         {
             // The receiver of the device stand-in (.ci/start-devicestub.sh) with 3.1.0.1 on both sides;
-            // the data file brings 3.1.5.1 and a USB-chip image 1.2.0.
+            // the sample data file brings 3.1.5.1 and a USB-chip image 1.2.0.
+            byte[] old = Tests.Images.FirmwareImageTests.CodeImage(ImageSignature.MCU_Code, new byte[] { 3, 1, 0, 0, 0, 0 },
+                Tests.Images.FirmwareImageTests.Body(2000, 0), BitConverter.ToUInt32(new byte[] { 3, 1, 0, 1 }, 0));
             var ota = new AW_HID_OTA();
             ota.open(0x046D, 0x0ACB);
-            ota.setAWDongleImage(AwImage(0));
-            ota.setAWHeadsetImage1(AwImage(0));
+            ota.setAWDongleImage(old);
+            ota.setAWHeadsetImage1(old);
             ota.update();
             ota.close();
-            string data = bus + ".data";
-            File.WriteAllBytes(Path.Combine(data, "awdongle.img"), AwImage(5));
-            File.WriteAllBytes(Path.Combine(data, "awheadset.img"), AwImage(5));
-            Sh(Path.Combine(Root, "002_BarracudaXCFU/tools/make_resources.py"), Path.Combine(data, "settings.txt"), Common.resfile);
-            Common.updateInfo = new UpdateInfo();
             Plug("awdongle", "046D", "0ACB", "276D", "F002");
             File.WriteAllText(Path.Combine(bus, "awdongle/usbcust"), "1.1.0");
             File.WriteAllText(Path.Combine(bus, "awdongle/usbfw"), "0101");

@@ -9,8 +9,27 @@ img() { { printf '%s\0' "$2"; head -c $(( $3 - ${#2} - 1 )) /dev/zero | tr '\0' 
 img dongle.bin 1.10 1024
 img headset.bin 1.10 1024
 { printf '\054\001'; head -c 510 /dev/zero; } > cx.sfs
-img awdongle.img "AWDONGLE 2.1.0" 5000
-img awheadset.img "AWHEADSET 2.1.0" 5000
+# AudioWise receiver and headset images: one MCU code image each (48-byte header, optional data
+# item 7 = customer version 3.1.5.1, CRC-32/MPEG-2 low 16 bits as body and header sums).
+awimg() { python3 - "$1" <<'PY'
+import struct, sys
+def crc(b, c=0xFFFFFFFF):
+    for x in b:
+        c ^= x << 24
+        for _ in range(8):
+            c = ((c << 1) ^ 0x04C11DB7 if c & 0x80000000 else c << 1) & 0xFFFFFFFF
+    return c & 0xFFFF
+body = bytes((i * 7 + 5) & 0xFF for i in range(2000))
+h = bytearray(b"PXAT" + struct.pack("<H", 48) + b"MC" + struct.pack("<H", 5) + bytes(6) + b"NORMAL\0\0"
+              + bytes([3, 1, 0, 0, 0, 0]) + bytes(2) + struct.pack("<II", 16, len(body)) + bytes(8)
+              + bytes([7, 4, 3, 1, 5, 1]) + bytes(10))
+h[46:48] = struct.pack("<H", crc(body))
+h[14:16] = struct.pack("<H", crc(bytes(h[16:64])))
+open(sys.argv[1], "wb").write(bytes(h) + body)
+PY
+}
+awimg awdongle.img
+awimg awheadset.img
 img awusb.img "AWUSB 1.2.0" 24576
 cp "$here/settings.txt" .
 python3 "$here/../make_resources.py" settings.txt DeviceUpdater.resources
