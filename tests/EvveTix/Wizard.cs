@@ -57,8 +57,23 @@ namespace Tests
             return true;
         }
 
-        // Mono's Windows Forms keeps posting to the first UI thread, so every run shares one.
-        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Queue = StartUIThread();
+        // One UI thread for every run, the 002 wizard tests' one when they are built in: Mono's
+        // WindowsFormsSynchronizationContext posts to the first thread that made one, so a second UI
+        // thread in the process never sees its workers finish. Each run also posts through its own
+        // control, in case that first thread is yet another test's.
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Queue =
+            (System.Collections.Concurrent.BlockingCollection<Action>)Type.GetType("Tests.Barracuda.WizardTests")
+                ?.GetField("UiThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.GetValue(null)
+            ?? StartUIThread();
+
+        private class ControlContext : SynchronizationContext
+        {
+            private readonly Control control;
+            public ControlContext(Control control) { this.control = control; }
+            public override void Post(SendOrPostCallback d, object state) { control.BeginInvoke(d, state); }
+            public override void Send(SendOrPostCallback d, object state) { control.Invoke(d, state); }
+            public override SynchronizationContext CreateCopy() { return this; }
+        }
 
         private static System.Collections.Concurrent.BlockingCollection<Action> StartUIThread()
         {
@@ -91,8 +106,13 @@ namespace Tests
             var done = new ManualResetEvent(false);
             Queue.Add(() =>
             {
+                bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
                 try
                 {
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
+                    var poster = new Control();
+                    poster.CreateControl();
+                    SynchronizationContext.SetSynchronizationContext(new ControlContext(poster));
                     ApplicationContext ctx = start();
                     var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -131,6 +151,7 @@ namespace Tests
                 {
                     error = ex;
                 }
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
                 done.Set();
             });
             done.WaitOne(TimeSpan.FromSeconds(seconds + 30));
