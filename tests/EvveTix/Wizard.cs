@@ -116,10 +116,22 @@ namespace Tests
                     ApplicationContext ctx = start();
                     var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     DateTime end = DateTime.Now.AddSeconds(seconds);
-                    bool busy = false;
+                    bool busy = false, stopping = false;
                     timer.Tick += (s, e) =>
                     {
-                        Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                        List<Form> open = Application.OpenForms.Cast<Form>().ToList();
+                        Form top = open.LastOrDefault(f => f.Visible);
+                        if (stopping)
+                        {
+                            // Ends once the message boxes' loops have unwound.
+                            if (open.Any(f => f.GetType().Name == "MessageBoxForm"))
+                                return;
+                            timer.Stop();
+                            foreach (Form f in open)
+                                f.Dispose();
+                            ctx.ExitThread();
+                            return;
+                        }
                         if (top != null && (pages.Count == 0 || pages[pages.Count - 1] != Name(top)))
                             pages.Add(Name(top));
                         if (busy)
@@ -131,10 +143,9 @@ namespace Tests
                             // A message box ends the run: its text is the last page name.
                             if (top == null || DateTime.Now > end || top.GetType().Name == "MessageBoxForm" || step(top))
                             {
-                                timer.Stop();
-                                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                                    f.Dispose();
-                                ctx.ExitThread();
+                                stopping = true;
+                                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                                    f.Close();
                             }
                             busy = false;
                         };

@@ -13,13 +13,15 @@ namespace Tests
 {
     public class EvveTixWizardTests
     {
+        private static readonly string PairedFile = Path.Combine(Path.GetTempPath(), "evvetix_paired_" + Guid.NewGuid().ToString("N") + ".txt");
+
         /// <summary>
         /// Lists the headset of the device stand-in started for these tests (.ci/start-evvetix-headset.sh)
         /// as the paired speaker, connected or not.
         /// </summary>
         private static void Pair(bool connected)
         {
-            AW_WIN_SPP.PairedDevicesFile = Path.Combine(Path.GetTempPath(), "evvetix_paired.txt");
+            AW_WIN_SPP.PairedDevicesFile = PairedFile;
             File.WriteAllText(AW_WIN_SPP.PairedDevicesFile, "Ixtelin Leviathan V2=" + (connected ? "/tmp/evvetix-devicestub/ttyHeadset" : "/nonexistent/ttyGone") + "\n");
         }
 
@@ -37,7 +39,7 @@ namespace Tests
             spp.open(AW_WIN_SPP.GetPairedDevices()[0]);
             try
             {
-                string file = Path.Combine(Path.GetTempPath(), "evvetix_image.img");
+                string file = PairedFile + ".img";
                 foreach (var v in versions)
                 {
                     var h = new fs_code_image_header_t();
