@@ -29,8 +29,8 @@ namespace DeviceStub
             });
             HidHost.Devices.Add(new HidDevice
             {
-                Path = @"\\?\HID#VID_046D&PID_0ADF&MI_00#7&4d5e6f&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}",
-                Vid = 0x046D, Pid = 0x0ADF, InLen = 64, OutLen = 64, Mxic = true, Product = "USB Receiver MX", Chip = dongle,
+                Path = @"\\?\HID#VID_046D&PID_0AE1&MI_00#7&4d5e6f&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}",
+                Vid = 0x046D, Pid = 0x0AE1, InLen = 64, OutLen = 64, Mxic = true, Product = "USB Receiver MX", Chip = dongle,
             });
             HidHost.Serve(Path.Combine(dir, "hid.sock"));
             SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle { Headset = headset.Answer });

@@ -1,5 +1,6 @@
 using System.Linq;
 using Tests.Transports;
+using WeldaRex;
 using WeldaRex.audio_tuning;
 using WeldaRex.hid;
 using WeldaRex.ota_rd;
@@ -38,6 +39,15 @@ namespace Tests.DeviceCore
                 cm.closePort();
             }
             Assert.False(cm.IsConnected);
+            if (ct == ConnectionType.AWSPP2)
+            {
+                // Closing disconnected the receiver from the headset; the link is set up again.
+                var dongle = new DeviceObj();
+                dongle.open(Stub.Tty("Dongle"), 115200);
+                dongle.send_TX_DG_CREATE_CONNECT_EX(0, 0x01, new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 });
+                Assert.Equal(0, (int)dongle.send_REMOTE_GET_CONNECT_STATUS()); // Connected
+                dongle.close();
+            }
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Tests.DeviceCore
         public void MxicReceiverTakesFramesAndAUsbChipImage()
         {
             var hid = new HID();
-            hid.connect_auto_select(0x046D, 0x0ADF);
+            hid.connect_auto_select(0x046D, 0x0AE1);
             try
             {
                 Assert.Equal(HID.VendorType.AWTXm, hid.getVendorType());
