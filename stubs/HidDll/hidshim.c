@@ -16,6 +16,7 @@
 #include <string.h>
 #include <unistd.h>
 #include <sys/socket.h>
+#include <sys/time.h>
 #include <sys/un.h>
 
 typedef int BOOL;
@@ -51,7 +52,7 @@ static int full(int fd, void *b, size_t n, int rd)
     size_t done = 0;
     while (done < n) {
         ssize_t r = rd ? read(fd, (char *)b + done, n - done) : write(fd, (const char *)b + done, n - done);
-        if (r < 0 && errno == EINTR) continue;
+        if (r < 0 && (errno == EINTR || (rd && (errno == EAGAIN || errno == EWOULDBLOCK)))) continue;
         if (r <= 0) return 0;
         done += r;
     }
@@ -101,13 +102,21 @@ intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, uint32_t 
     if (fd < 0) return INVALID_HANDLE;
     if (!send_req(fd, 'O', name, NULL, 0) || !full(fd, &status, 1, 1) || !full(fd, &n, 2, 1) || status != 1) { close(fd); return INVALID_HANDLE; }
     for (int i = 0; i < 256; i++) if (!handles[i].path) { handles[i].fd = fd; handles[i].path = strdup(name); break; }
+    /* ReadFile waits at most this long, so a reading thread comes back to managed code now and then. */
+    struct timeval tv = { 0, 250000 };
+    setsockopt(fd, SOL_SOCKET, SO_RCVTIMEO, &tv, sizeof tv);
     return fd;
 }
 
+/* An input report, or none (TRUE, 0 bytes) when nothing came within the wait. */
 BOOL ReadFile(intptr_t h, void *buf, int n, int *read_n, void *ovl)
 {
     uint16_t len;
-    if (!full((int)h, &len, 2, 1)) return 0;
+    ssize_t got;
+    if (read_n) *read_n = 0;
+    while ((got = read((int)h, &len, 1)) < 0 && errno == EINTR) ;
+    if (got < 0 && (errno == EAGAIN || errno == EWOULDBLOCK)) return 1;
+    if (got != 1 || !full((int)h, (char *)&len + 1, 1, 1)) return 0;
     char *r = malloc(len ? len : 1);
     if (len && !full((int)h, r, len, 1)) { free(r); return 0; }
     memset(buf, 0, n);

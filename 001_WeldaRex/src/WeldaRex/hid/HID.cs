@@ -385,7 +385,12 @@ namespace WeldaRex.hid
             while (_isConnected && h == _h)
             {
                 int n;
-                if (!HID_WIN.ReadFile(h, buf, buf.Length, out n, IntPtr.Zero) || n <= 0)
+                bool ok = HID_WIN.ReadFile(h, buf, buf.Length, out n, IntPtr.Zero);
+                if (ok && n == 0)
+                {
+                    continue;
+                }
+                if (!ok || n < 0)
                 {
                     if (_isConnected && h == _h)
                     {
