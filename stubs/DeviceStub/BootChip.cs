@@ -32,6 +32,12 @@ namespace DeviceStub
         public override void Receive(byte[] data)
         {
             Hci.Send = Send;
+            // Sync frames reach the boot ROM again (as after a reset into boot mode).
+            if (HciMode && data.Length >= 4 && data[0] == 0x50 && data[1] == 0x58 && data[2] == 0 && data[3] == 0)
+            {
+                HciMode = false;
+                _modeSwitch = false;
+            }
             if (HciMode) { Hci.Receive(data); return; }
             Buf.AddRange(data);
             while (true)

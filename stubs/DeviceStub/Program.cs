@@ -36,6 +36,7 @@ namespace DeviceStub
             SerialHost.Serve(Path.Combine(dir, "ttyBLE267"), new Ble267Dongle { Headset = headset.Answer });
             SerialHost.Serve(Path.Combine(dir, "ttyBOOT"), new BootChip());
             SerialHost.Serve(Path.Combine(dir, "ttyHC05"), new Hc05Module { Headset = headset.Answer });
+            SerialHost.Serve(Path.Combine(dir, "ttyHC05Scan"), new Hc05Module { Headset = headset.Answer });
             Console.WriteLine("ready");
             Thread.Sleep(Timeout.Infinite);
         }

@@ -20,7 +20,7 @@ namespace Tests.Screens
         public void ScanDialogListsTheModulesFindsAndReturnsTheChosenOne()
         {
             var dev = new DeviceObj();
-            dev.openHC05(Stub.Tty("HC05"), 9600);
+            dev.openHC05(Stub.Tty("HC05Scan"), 9600);
             DialogResult result = DialogResult.None;
             HC05ScanResult chosen = null;
             int rows = 0;
