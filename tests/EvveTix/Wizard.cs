@@ -57,10 +57,14 @@ namespace Tests
             return true;
         }
 
-        // One UI thread for every run. Mono's WindowsFormsSynchronizationContext posts to the first
-        // thread that made it, which may be another test's: each run posts through its own control
-        // instead, and the thread pumps messages while idle in case it is that first thread.
-        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Queue = StartUIThread();
+        // One UI thread for every run, the 002 wizard tests' one when they are built in: Mono's
+        // WindowsFormsSynchronizationContext posts to the first thread that made one, so a second UI
+        // thread in the process never sees its workers finish. Each run also posts through its own
+        // control, in case that first thread is yet another test's.
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Queue =
+            (System.Collections.Concurrent.BlockingCollection<Action>)Type.GetType("Tests.Barracuda.WizardTests")
+                ?.GetField("UiThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.GetValue(null)
+            ?? StartUIThread();
 
         private class ControlContext : SynchronizationContext
         {
@@ -76,14 +80,8 @@ namespace Tests
             var queue = new System.Collections.Concurrent.BlockingCollection<Action>();
             var t = new Thread(() =>
             {
-                while (true)
-                {
-                    Action run;
-                    if (queue.TryTake(out run, 20))
-                        run();
-                    else
-                        Application.DoEvents();
-                }
+                foreach (Action run in queue.GetConsumingEnumerable())
+                    run();
             });
             t.SetApartmentState(ApartmentState.STA);
             t.IsBackground = true;
@@ -118,10 +116,22 @@ namespace Tests
                     ApplicationContext ctx = start();
                     var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     DateTime end = DateTime.Now.AddSeconds(seconds);
-                    bool busy = false;
+                    bool busy = false, stopping = false;
                     timer.Tick += (s, e) =>
                     {
-                        Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                        List<Form> open = Application.OpenForms.Cast<Form>().ToList();
+                        Form top = open.LastOrDefault(f => f.Visible);
+                        if (stopping)
+                        {
+                            // Ends once the message boxes' loops have unwound.
+                            if (open.Any(f => f.GetType().Name == "MessageBoxForm"))
+                                return;
+                            timer.Stop();
+                            foreach (Form f in open)
+                                f.Dispose();
+                            ctx.ExitThread();
+                            return;
+                        }
                         if (top != null && (pages.Count == 0 || pages[pages.Count - 1] != Name(top)))
                             pages.Add(Name(top));
                         if (busy)
@@ -133,10 +143,9 @@ namespace Tests
                             // A message box ends the run: its text is the last page name.
                             if (top == null || DateTime.Now > end || top.GetType().Name == "MessageBoxForm" || step(top))
                             {
-                                timer.Stop();
-                                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                                    f.Dispose();
-                                ctx.ExitThread();
+                                stopping = true;
+                                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                                    f.Close();
                             }
                             busy = false;
                         };
