@@ -13,9 +13,13 @@ namespace Tests.Screens
     {
         /// <summary>
         /// Mono's Windows Forms keeps to the thread that first ran it, so every forms body here runs
-        /// on this one UI thread; a body that does not end in time fails the test.
+        /// on one UI thread, the wizard tests' one when they are built in; a body that does not end
+        /// in time fails the test.
         /// </summary>
-        private static readonly BlockingCollection<Action> UiThread = StartUiThread();
+        private static readonly BlockingCollection<Action> UiThread =
+            (BlockingCollection<Action>)Type.GetType("Tests.Wizard")
+                ?.GetField("Queue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.GetValue(null)
+            ?? StartUiThread();
 
         private static BlockingCollection<Action> StartUiThread()
         {
