@@ -35,6 +35,7 @@ namespace Tests.AW
                 Assert.Equal(100, aw.getProgress());
                 Assert.Equal("3.1.1.14", aw.AW_GET_CUST_VERSION(true, AW_SPP.IMAGE_NAME_DHA_CODE));
                 Assert.Equal(AW_HID_OTA.HID_Mode.Remote, aw.AW_GET_REMOTE_MODE());
+                aw.AW_MMI_DELETE_PAIRED_INFO(true);
                 Assert.Equal(0x0A01010Cu, aw.AW_GET_CUST_VERSION_SMALLEST_UINT(false));
                 Assert.Equal(AW_HID_OTA.HID_Mode.Local, aw.AW_GET_REMOTE_MODE());
             }
