@@ -73,15 +73,13 @@ namespace Tests.Mmi
                 Assert.Equal("3", ((XmlElement)xml.SelectSingleNode("ConfigSet/DefineData/DefineOut[@ID='12']/*[@Name='volume_12']")).GetAttribute("DefValue"));
 
                 // The customer XML of every active CT setting is written encrypted, once, and found by image version.
-                string baseDir = Path.Combine(Path.GetTempPath(), "mmi_db_" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(baseDir);
-                FullImageFindXML._output_base = baseDir;
-                FullImageFindXML.clearCache();
-                Assert.True(new DownloadCustXML().UpdateCount >= 1);
-                Assert.Equal(0, new DownloadCustXML().UpdateCount);
-                xml.LoadXml(FullImageFindXML.findXML_cust_data("3.3.12.0.0.0"));
-                Assert.Equal(id.ToString(), ((XmlElement)xml.SelectSingleNode("ConfigSet/header")).GetAttribute("ct_setting_id"));
-                Directory.Delete(baseDir, true);
+                using (new OutputBase())
+                {
+                    Assert.True(new DownloadCustXML().UpdateCount >= 1);
+                    Assert.Equal(0, new DownloadCustXML().UpdateCount);
+                    xml.LoadXml(FullImageFindXML.findXML_cust_data("3.3.12.0.0.0"));
+                    Assert.Equal(id.ToString(), ((XmlElement)xml.SelectSingleNode("ConfigSet/header")).GetAttribute("ct_setting_id"));
+                }
             }
             finally
             {
@@ -121,16 +119,15 @@ namespace Tests.Mmi
                 Assert.True(MMI_SQL_Util.has_display_tree_new_version(Project));
 
                 // The DSP parameter XML of the active DP setting is written once under its table version.
-                string baseDir = Path.Combine(Path.GetTempPath(), "mmi_dsp_" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(baseDir);
-                FullImageFindXML._output_base = baseDir;
-                Assert.True(new DownloadDspParam().UpdateCount >= 1);
-                Assert.Equal(0, new DownloadDspParam().UpdateCount);
-                var xml = new XmlDocument();
-                xml.LoadXml(WeldaRex.Utils.unzipDecrypt(DB2StructUtil.getDspParamXmlFilename(33)));
-                Assert.Equal(dp.ct_setting_id.ToString(), ((XmlElement)xml.SelectSingleNode("ConfigSet/header")).GetAttribute("ct_setting_id"));
-                Assert.Equal("33", ((XmlElement)xml.SelectSingleNode("ConfigSet/DefineData/DefineOut[@ID='30']/OutList[@Name='TblVer']")).GetAttribute("DefValue"));
-                Directory.Delete(baseDir, true);
+                using (new OutputBase())
+                {
+                    Assert.True(new DownloadDspParam().UpdateCount >= 1);
+                    Assert.Equal(0, new DownloadDspParam().UpdateCount);
+                    var xml = new XmlDocument();
+                    xml.LoadXml(WeldaRex.Utils.unzipDecrypt(DB2StructUtil.getDspParamXmlFilename(33)));
+                    Assert.Equal(dp.ct_setting_id.ToString(), ((XmlElement)xml.SelectSingleNode("ConfigSet/header")).GetAttribute("ct_setting_id"));
+                    Assert.Equal("33", ((XmlElement)xml.SelectSingleNode("ConfigSet/DefineData/DefineOut[@ID='30']/OutList[@Name='TblVer']")).GetAttribute("DefValue"));
+                }
 
                 var mi = new R_MAPPING_INFO
                 {

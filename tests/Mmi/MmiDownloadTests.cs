@@ -57,27 +57,28 @@ namespace Tests.Mmi
         [Fact]
         public void HttpDownloadsUnpackTheServedPackages()
         {
-            string baseDir = Path.Combine(Path.GetTempPath(), "mmi_dl_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(baseDir);
-            FullImageFindXML._output_base = baseDir;
-            FullImageFindXML.checkFolderExist();
-            using (var server = new ZipServer(name =>
-                name == DownloadDspParamHTTP.Filename ? Zip("DSP_PARAM_21.xml.enc", "dsp", "notes.txt", "skip")
-                : name == DownloadVPEventXMLHTTP.Filename ? Zip("vp_event_4.csv", "1,POWER_ON")
-                : Zip("CUST_3_13_30_0_8_9.xml.enc", "cust")))
+            string url = FullImageFindXML.MMI_UPDATE_URL;
+            using (new OutputBase())
             {
-                FullImageFindXML.MMI_UPDATE_URL = server.Url;
-                new DownloadDspParamHTTP();
-                new DownloadVPEventXMLHTTP();
-                new DownloadCustXMLHTTP();
-            }
+                FullImageFindXML.checkFolderExist();
+                using (var server = new ZipServer(name =>
+                    name == DownloadDspParamHTTP.Filename ? Zip("DSP_PARAM_21.xml.enc", "dsp", "notes.txt", "skip")
+                    : name == DownloadVPEventXMLHTTP.Filename ? Zip("vp_event_4.csv", "1,POWER_ON")
+                    : Zip("CUST_3_13_30_0_8_9.xml.enc", "cust")))
+                {
+                    FullImageFindXML.MMI_UPDATE_URL = server.Url;
+                    new DownloadDspParamHTTP();
+                    new DownloadVPEventXMLHTTP();
+                    new DownloadCustXMLHTTP();
+                }
+                FullImageFindXML.MMI_UPDATE_URL = url;
 
-            Assert.Equal("dsp", File.ReadAllText(FullImageFindXML.output_dir_config_dsp + "DSP_PARAM_21.xml.enc"));
-            Assert.False(File.Exists(FullImageFindXML.output_dir_config_dsp + "notes.txt"));
-            Assert.Equal("1,POWER_ON", File.ReadAllText(FullImageFindXML.output_dir_config_vp_event + "vp_event_4.csv"));
-            Assert.Equal("cust", File.ReadAllText(FullImageFindXML.output_dir_config_cust + "CUST_3_13_30_0_8_9.xml.enc"));
-            Assert.False(File.Exists(FullImageFindXML.output_dir + DownloadDspParamHTTP.Filename));
-            Directory.Delete(baseDir, true);
+                Assert.Equal("dsp", File.ReadAllText(FullImageFindXML.output_dir_config_dsp + "DSP_PARAM_21.xml.enc"));
+                Assert.False(File.Exists(FullImageFindXML.output_dir_config_dsp + "notes.txt"));
+                Assert.Equal("1,POWER_ON", File.ReadAllText(FullImageFindXML.output_dir_config_vp_event + "vp_event_4.csv"));
+                Assert.Equal("cust", File.ReadAllText(FullImageFindXML.output_dir_config_cust + "CUST_3_13_30_0_8_9.xml.enc"));
+                Assert.False(File.Exists(FullImageFindXML.output_dir + DownloadDspParamHTTP.Filename));
+            }
         }
     }
 }

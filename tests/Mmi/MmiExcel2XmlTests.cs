@@ -90,25 +90,22 @@ namespace Tests.Mmi
             var e2x = new MMI_Excel2XML(book);
             string xml = e2x.toXML();
             File.Delete(book);
-            string baseDir = Path.Combine(Path.GetTempPath(), "mmi_map_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(baseDir);
-            FullImageFindXML._output_base = baseDir;
-            FullImageFindXML.checkFolderExist();
-            string rel = "config\\" + e2x._outXmlFileName + ".enc";
-            WeldaRex.Utils.zipEntrypt(FullImageFindXML.output_dir + rel, xml);
-
-            var mapping = new ImageXmlMapping(FullImageFindXML.output_dir + FullImageFindXML._mapping_filename_enc);
-            mapping.addMappingItem(new ImageXmlMapping.MappingItem
+            using (new OutputBase())
             {
-                project_id = "2", PA = e2x._PA, ECO = e2x._ECO, PA_NAME = e2x._PA_name, ECO_NAME = e2x._ECO_name,
-                mcu_version_info = "1.2.3_20201010", dsp_version_info = "4.5.6_20201010", xml_filename = rel
-            });
-            mapping.saveToDisk();
-
-            Assert.Equal(xml, FullImageFindXML.findXML(0x21, 0x02, "1.2.3_20201010", "4.5.6_20201010", ""));
-            Assert.NotEqual("", FullImageFindXML.get_last_time_stamp());
-            Assert.Throws<Exception>(() => FullImageFindXML.findXML(0x21, 0x02, "9.9.9_x", "4.5.6_20201010", ""));
-            Directory.Delete(baseDir, true);
+                FullImageFindXML.checkFolderExist();
+                string rel = "config\\" + e2x._outXmlFileName + ".enc";
+                WeldaRex.Utils.zipEntrypt(FullImageFindXML.output_dir + rel, xml);
+                var mapping = new ImageXmlMapping(FullImageFindXML.output_dir + FullImageFindXML._mapping_filename_enc);
+                mapping.addMappingItem(new ImageXmlMapping.MappingItem
+                {
+                    project_id = "2", PA = e2x._PA, ECO = e2x._ECO, PA_NAME = e2x._PA_name, ECO_NAME = e2x._ECO_name,
+                    mcu_version_info = "1.2.3_20201010", dsp_version_info = "4.5.6_20201010", xml_filename = rel
+                });
+                mapping.saveToDisk();
+                Assert.Equal(xml, FullImageFindXML.findXML(0x21, 0x02, "1.2.3_20201010", "4.5.6_20201010", ""));
+                Assert.NotEqual("", FullImageFindXML.get_last_time_stamp());
+                Assert.Throws<Exception>(() => FullImageFindXML.findXML(0x21, 0x02, "9.9.9_x", "4.5.6_20201010", ""));
+            }
         }
     
         [Fact]

@@ -6,6 +6,27 @@ using System.Text;
 
 namespace Tests.Mmi
 {
+    /// <summary>Points FullImageFindXML at a fresh temporary folder, and back (cache cleared, folder removed) on Dispose.</summary>
+    sealed class OutputBase : System.IDisposable
+    {
+        readonly string _old = WeldaRex.mmi_excel2xml.FullImageFindXML._output_base;
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "mmi_" + System.Guid.NewGuid().ToString("N"));
+
+        public OutputBase()
+        {
+            Directory.CreateDirectory(Dir);
+            WeldaRex.mmi_excel2xml.FullImageFindXML._output_base = Dir;
+            WeldaRex.mmi_excel2xml.FullImageFindXML.clearCache();
+        }
+
+        public void Dispose()
+        {
+            WeldaRex.mmi_excel2xml.FullImageFindXML._output_base = _old;
+            WeldaRex.mmi_excel2xml.FullImageFindXML.clearCache();
+            Directory.Delete(Dir, true);
+        }
+    }
+
     /// <summary>Writes a small .xlsx by hand: one worksheet per sheet, every cell an inline string.</summary>
     static class Workbook
     {
