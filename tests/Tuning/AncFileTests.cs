@@ -32,11 +32,6 @@ namespace Tests.Tuning
             return "ICType," + ic + ";\n" + string.Join("\n", dic.Select(kv => kv.Key + "," + (uint)kv.Value + ";"));
         }
 
-        static string WholeBlocks(string text)
-        {
-            return text.PadRight((text.Length / 16 + 2) * 16);
-        }
-
         [Fact]
         public void AncFilesPlainAndPackagedReadBackTheFilters()
         {
@@ -47,10 +42,8 @@ namespace Tests.Tuning
             try
             {
                 string plain = Path.Combine(dir, "plain.anc"), packed = Path.Combine(dir, "packed.anc");
-                // A plain file is tried as a package first. Mono's AES throws ArgumentException (not
-                // CryptographicException) on input that is not whole blocks, so the file is padded
-                // to whole blocks with a blank tail, which the KEY,value reader skips.
-                File.WriteAllText(plain, WholeBlocks(AncText(ff, fb)));
+                // A plain file is tried as a package first, then read as plain lines.
+                File.WriteAllText(plain, AncText(ff, fb) + "\n");
                 Utils.zipEntrypt(packed, AncText(ff, fb));
 
                 var fromPlain = new ANC_File(plain, ICType.PRU279, true);

@@ -31,6 +31,11 @@ namespace WeldaRex.util.crypto
 
         public static byte[] AesDecryptBytes(byte[] data)
         {
+            // Not IV plus whole blocks: refused as .NET refuses it (Mono would throw ArgumentException).
+            if (data.Length < 32 || data.Length % 16 != 0)
+            {
+                throw new CryptographicException("not AES data");
+            }
             using (Aes aes = Aes.Create())
             {
                 aes.Key = KEY;
