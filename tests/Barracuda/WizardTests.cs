@@ -166,12 +166,27 @@ namespace Tests.Barracuda
                 else if (page is FormCongratulation) Click(page, "buttonClose");
             }, 240);
 
-            Assert.Equal(new[] { "FormGuider", "FormAWUpdate", "FormResetDH", "FormCongratulation" }, pages);
-            ota.open(0x046D, 0x0ACB);
-            Assert.Equal("3.1.5.1", ota.AW_GET_CUST_VERSION(false, "MCU_CODE"));
-            Assert.Equal("3.1.5.1", ota.AW_GET_CUST_VERSION(true, "MCU_CODE"));
-            ota.close();
-            Assert.Equal("1.2.0", File.ReadAllText(Path.Combine(bus, "awdongle/usbcust")));
+            try
+            {
+                Assert.Equal(new[] { "FormGuider", "FormAWUpdate", "FormResetDH", "FormCongratulation" }, pages);
+                ota.open(0x046D, 0x0ACB);
+                Assert.Equal("3.1.5.1", ota.AW_GET_CUST_VERSION(false, "MCU_CODE"));
+                Assert.Equal("3.1.5.1", ota.AW_GET_CUST_VERSION(true, "MCU_CODE"));
+                ota.close();
+                Assert.Equal("1.2.0", File.ReadAllText(Path.Combine(bus, "awdongle/usbcust")));
+            }
+            finally
+            {
+                // The stand-in is shared: the receiver's MCU image slot is left blank again (in
+                // local mode, else the receiver hands the command on to the headset).
+                ota.open(0x046D, 0x0ACB);
+                ota.AW_SET_REMOTE_MODE(false);
+                ota.close();
+                var dev = new DeviceObj();
+                dev.open(Tests.Transports.Stub.Tty("Dongle"), 115200);
+                dev.common_flash_erase(0x010000, 0x1000);
+                dev.close();
+            }
         }
     }
 }
