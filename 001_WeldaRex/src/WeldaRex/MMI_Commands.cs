@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+// No file holds the 279 project's command numbering: its table is the 267 one.
+using MMI_Commands_279 = WeldaRex.MMI_Commands_267;
 
 namespace WeldaRex
 {
