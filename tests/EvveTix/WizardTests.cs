@@ -16,13 +16,13 @@ namespace Tests
         private static readonly string PairedFile = Path.Combine(Path.GetTempPath(), "evvetix_paired_" + Guid.NewGuid().ToString("N") + ".txt");
 
         /// <summary>
-        /// Lists the headset of the device stand-in started for these tests (.ci/start-evvetix-headset.sh)
-        /// as the paired speaker, connected or not.
+        /// Lists the headset of the device stand-in (.ci/start-devicestub.sh) as the paired speaker,
+        /// connected or not.
         /// </summary>
         private static void Pair(bool connected)
         {
             AW_WIN_SPP.PairedDevicesFile = PairedFile;
-            File.WriteAllText(AW_WIN_SPP.PairedDevicesFile, "Ixtelin Leviathan V2=" + (connected ? "/tmp/evvetix-devicestub/ttyHeadset" : "/nonexistent/ttyGone") + "\n");
+            File.WriteAllText(AW_WIN_SPP.PairedDevicesFile, "Ixtelin Leviathan V2=" + (connected ? Path.Combine(Environment.GetEnvironmentVariable("DEVICE_STUB_DIR") ?? "/tmp/devicestub", "ttyHeadset") : "/nonexistent/ttyGone") + "\n");
         }
 
         /// <summary>
