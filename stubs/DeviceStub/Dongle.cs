@@ -18,6 +18,7 @@ namespace DeviceStub
         public Dongle(Headset remote) : base("dongle", new byte[] { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06 })
         {
             Remote = remote;
+            MpData[0xC5] = System.Text.Encoding.ASCII.GetBytes("1A");   // edition ID, as hex text
         }
 
         public override void Handle(byte[] f, Action<byte[]> send)

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using VELROVIO;
 using WeldaRex;
+using WeldaRex.hid;
 using Xunit;
 using ZENLEVIO;
 
@@ -64,6 +66,49 @@ namespace Tests.AW
             finally
             {
                 aw.close();
+            }
+        }
+
+        [Fact]
+        public void EditionIdOfTheDongleReadsAsHexText()
+        {
+            var aw = new AW_HID_OTA();
+            aw.open(0x046D, 0x0ACB);
+            try
+            {
+                Assert.Equal(0x1A, Convert.ToByte(aw.AW_READ_EDITION_ID(false), 16));
+            }
+            finally
+            {
+                aw.close();
+            }
+        }
+
+        [Fact]
+        public void UsbChipImageOfAnMxicReceiverIsWrittenAfterTheUpdateClosed()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "aw-usb-" + Guid.NewGuid().ToString("N") + ".bin");
+            File.WriteAllBytes(file, Enumerable.Range(0, 0x6000).Select(i => (byte)(i * 7 + 1)).ToArray());
+            var img = new AW_MXIC_Image(file);
+            File.Delete(file);
+            var aw = new AW_HID_OTA();
+            aw.open(0x046D, 0x0AE1);
+            aw.close();
+            Assert.True(aw.IS_MXIC);
+            Assert.False(aw.IS_Holtek);
+            aw.update_usb_mxic(img.ImageData);
+
+            var hid = new HID();
+            hid.connect_auto_select(0x046D, 0x0AE1);
+            try
+            {
+                Assert.True(hid.MXIC_GetMode_IsAPP());
+                Assert.Equal(img.ImageData.Skip(0x1F00).Take(16), hid.MXIC_ISP_MTP_Read(0x1F00, 16));
+                Assert.Equal(img.ImageData.Skip(0x5FF0), hid.MXIC_ISP_MTP_Read(0x5FF0, 16));
+            }
+            finally
+            {
+                hid.close();
             }
         }
     }

@@ -287,10 +287,11 @@ namespace ZENLEVIO
 
         /// <summary>
         /// Writes the USB chip's image (AW_MXIC_Image.ImageData): out of APP mode for the write,
-        /// back to APP mode after it.
+        /// back to APP mode after it. 002 calls it after close, so a closed receiver is opened again.
         /// </summary>
         public void update_usb_mxic(byte[] image)
         {
+            if (!_hid.IsConnected) _hid.reconnect();
             setMxicApp(false);
             _hid.MXIC_WriteImage(image);
             setMxicApp(true);
