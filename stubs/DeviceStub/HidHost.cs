@@ -26,6 +26,8 @@ namespace DeviceStub
         public string Serial = "SN0001", Manufacturer = "Stand-in", Product = "USB Receiver";
         public string Firmware = "1.0.25";
         public Headset Chip;
+        /// <summary>When set, the device is listed only while this file exists (plugged in).</summary>
+        public string PluggedIf;
         public bool Mxic;
         public bool MxicApp = true;
         public readonly byte[] Mtp = new byte[0x6000];
@@ -187,7 +189,7 @@ namespace DeviceStub
                 {
                     case 'L':
                         var sb = new StringBuilder();
-                        foreach (HidDevice d in Devices) sb.Append(d.Path).Append('\n');
+                        foreach (HidDevice d in Devices.Where(x => x.PluggedIf == null || File.Exists(x.PluggedIf))) sb.Append(d.Path).Append('\n');
                         Reply(s, true, Encoding.ASCII.GetBytes(sb.ToString()));
                         break;
                     case 'A':

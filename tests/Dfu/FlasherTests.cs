@@ -26,7 +26,7 @@ namespace Tests.Dfu
         /// <summary>
         /// Writes the receiver's (and the headset's) image through AW_HID_OTA, as a earlier release would have.
         /// </summary>
-        private static void Flash(byte[] headset, byte[] dongle)
+        internal static void Flash(byte[] headset, byte[] dongle)
         {
             var aw = new AW_HID_OTA();
             aw.open(Flasher.vid, Flasher.rtPid);
