@@ -1,8 +1,10 @@
 // Stand-in for the voice-prompt codec programs the library starts from its AP folder
 // (AudioUtil: AP\encoder.exe, AP\decoder.exe, AP\ToneGenDecoder.exe). The real programs are not
 // available. This one program does their work in a plain form, picked by its own file name:
-//   encoder <pcm in> <bin out> <bit rate>   16-bit mono PCM to G.711 mu-law bytes, padded with
-//                                          silence to whole 6-byte groups (the image format's unit)
+//   encoder <pcm in> <bin out> <bit rate>   16-bit mono PCM to mu-law bytes without G.711's bit
+//                                          inversion (a zero byte, as AudioUtil's cleared flag byte,
+//                                          is silence), padded with silence to whole 6-byte groups
+//                                          (the image format's unit)
 //   decoder <bin in> <pcm out>              mu-law bytes back to 16-bit PCM
 //   ToneGenDecoder <tone bin> <pcm out>     12-byte tone records to 16 kHz 16-bit PCM: per record a
 //                                          sine of Duration ms at the record's
@@ -31,12 +33,11 @@ static class Codec
         int exp = 7;
         for (int mask = 0x4000; (v & mask) == 0 && exp > 0; mask >>= 1) exp--;
         int mant = (v >> (exp + 3)) & 0x0F;
-        return (byte)~(sign | (exp << 4) | mant);
+        return (byte)(sign | (exp << 4) | mant);
     }
 
     static short Linear(byte u)
     {
-        u = (byte)~u;
         int t = (((u & 0x0F) << 3) + 0x84) << ((u & 0x70) >> 4);
         return (short)((u & 0x80) != 0 ? 0x84 - t : t - 0x84);
     }
@@ -45,7 +46,7 @@ static class Codec
     {
         var list = new List<byte>();
         for (int i = 0; i + 1 < pcm.Length; i += 2) list.Add(MuLaw(BitConverter.ToInt16(pcm, i)));
-        while (list.Count % 6 != 0) list.Add(0xFF);
+        while (list.Count % 6 != 0) list.Add(0x00);
         return list.ToArray();
     }
 

@@ -106,5 +106,19 @@ namespace Tests.Images
             Assert.Equal(0x11, loaded.EVENT_TABLE_LANGUAGE[0]._element[1].event_id);
             Assert.Equal("RIFF", Encoding.ASCII.GetString(loaded.AUDIO_TABLE._element[0]._wav_data, 0, 4));
         }
+
+        [Fact]
+        public void Prompt32kDecodesWithoutAClickAtItsFlagByte()
+        {
+            var wav = new MemoryStream();
+            AudioUtil.playWav(AudioUtil.conver2imagebin(Wav(1600), "24000", AudioUtil.SampleRate32K), wav);
+            using (var r = new WaveFileReader(new MemoryStream(wav.ToArray())))
+            {
+                Assert.Equal(32000, r.WaveFormat.SampleRate);
+                float[] s = Enumerable.Range(0, (int)r.SampleCount).Select(i => r.ReadNextSampleFrame()[0]).ToArray();
+                // The input peaks at 0.5; the flag byte must not decode as a full-scale sample.
+                Assert.InRange(s.Max(Math.Abs), 0.4f, 0.6f);
+            }
+        }
     }
 }

@@ -46,5 +46,18 @@ namespace Tests.Transports
                 dev.close();
             }
         }
+
+        [Fact]
+        public void NotificationOnAHandleWithBit8IsRaised()
+        {
+            var parser = new HciBleParser();
+            parser._listConnectionHandle.Add(0x0101);
+            byte[] got = null;
+            parser.onDataNotification += (c, data) => got = data;
+            // ACL on handle 0x0101 (PB = 10, first fragment), L2CAP length 5 on the ATT channel:
+            // a Handle Value Notification on attribute 6.
+            parser.processing(new byte[] { 0x02, 0x01, 0x21, 0x09, 0x00, 0x05, 0x00, 0x04, 0x00, 0x1B, 0x06, 0x00, 0xAA, 0xBB });
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, got);
+        }
     }
 }

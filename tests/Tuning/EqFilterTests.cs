@@ -38,6 +38,15 @@ namespace Tests.Tuning
         }
 
         [Fact]
+        public void LowFrequencySampledResponseStopsBelowNyquist()
+        {
+            var rp = new FilterResponse(new List<t_FilterData> { Biquad(EQ_ANC.FilterType.PEAK, 6, 1000) }, true);
+            List<double[]> mp = rp.getMagnitudePhase(0, 48000);
+            Assert.InRange(mp.Last()[0], 23990, 24000);
+            Assert.Equal(6, mp.OrderBy(p => Math.Abs(p[0] - 1000)).First()[1], 1);
+        }
+
+        [Fact]
         public void AncFilterToFixedPointXmlAndImageBytes()
         {
             var eq = new EQ_Data { sample_rate = 203125 };

@@ -46,6 +46,14 @@ namespace Tests.Tuning
         }
 
         [Fact]
+        public void WdrcTableSizeCountsTheBytesHeld()
+        {
+            var table = new HA_DSPParameter_WDRCTable(new byte[16 * 198], 16, 198);
+            Assert.Equal(16 * 198, table.toImageData().Count);
+            Assert.Equal(16 * 198, table.GetTableSize());
+        }
+
+        [Fact]
         public void MeqTableLevelsRoundTrip()
         {
             byte[] data = Enumerable.Range(0, 8 * 27).Select(i => (byte)(i * 7)).ToArray();

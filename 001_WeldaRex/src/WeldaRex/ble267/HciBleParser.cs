@@ -220,9 +220,7 @@ namespace WeldaRex.ble267
                 }
 
 
-                // The mask keeps the 12-bit handle but also clears bit 8. Handles at 0x100 and
-                // above therefore alias lower ones.
-                UInt16 connection_handle = (UInt16)(A & 0x0EFF);
+                UInt16 connection_handle = (UInt16)(A & 0x0FFF);
 
                 if (!_listConnectionHandle.Contains(connection_handle))
                 {
@@ -330,7 +328,7 @@ namespace WeldaRex.ble267
 
             UInt16 PDU_length = br.ReadUInt16();
 
-            UInt16 connection_handle = (UInt16)(A & 0x0EFF);
+            UInt16 connection_handle = (UInt16)(A & 0x0FFF);
             byte[] brConnection_handle = BitConverter.GetBytes(connection_handle);
 
             if (IS_DEBUG) _log.log("\tconnection_handle=" + BitConverter.ToString(brConnection_handle));

@@ -1127,11 +1127,12 @@ namespace WeldaRex.enum_struct.ha
             }
 
             /// <summary>
-            /// Always reports 189, even when 198 bytes were set. GetTableSize then differs from the
-            /// 198 bytes that GetBytes returns.
+            /// Reports the length of the bytes set (189 or 198), as GetBytes returns them; 189
+            /// before any data is set.
             /// </summary>
             public override int GetByteSize()
             {
+                if (_raw != null) return _raw.Length;
                 return 1 + 11 * 17 + 1;
             }
 

@@ -19,9 +19,7 @@ namespace WeldaRex.eq_tuning.filter {
         /// <param name="sample_rate"></param>
         /// <returns></returns>
         public List<double[]> getMagnitudePhase(double global_gain, double sample_rate) {
-            // The step always uses 4096 points, even when the table is 10 times larger, so on a
-            // 40960-point table the reported frequencies reach ten times Nyquist.
-            double step_freq = (sample_rate / 2) / CUSTOM_EQ_FFT_SIZE;
+            double step_freq = (sample_rate / 2) / this._gaintbl_size;
             List<double[]> list = new List<double[]>();
             for (int i = 0; i < this._list_gaintbl.Count; i++) {
                 double noise_freq = step_freq * i;//频率从小到大
