@@ -13,7 +13,7 @@ namespace LantaDex.Authentication
     /// </summary>
     public class ServiceRoleAuth
     {
-        private WeldaRex.Rules.HelperField _ConfigurationThread;
+        private WeldaRex.LogBinMsg _ConfigurationThread;
         public VisitorRoleModel _PrototypeThread;    // Push to TWS
         public VisitorRoleModel m_WriterThread;    // Push from TWS
         public VisitorRoleModel _RecordThread;    // Select to TWS
@@ -26,7 +26,7 @@ namespace LantaDex.Authentication
         public ServiceRoleAuth()
         {
             InvocationVisitorResolver.PopFilter();
-            _ConfigurationThread = WeldaRex.Rules.HelperField.CalculateError();
+            _ConfigurationThread = WeldaRex.LogBinMsg.getLog();
             _ImporterThread = new byte[39];
 
             _PrototypeThread = new VisitorRoleModel();
@@ -52,7 +52,7 @@ namespace LantaDex.Authentication
         public ServiceRoleAuth(byte[] config)
         {
             InvocationVisitorResolver.PopFilter();
-            _ConfigurationThread = WeldaRex.Rules.HelperField.CalculateError();
+            _ConfigurationThread = WeldaRex.LogBinMsg.getLog();
             _ImporterThread = new byte[39];
 
             TestReader();

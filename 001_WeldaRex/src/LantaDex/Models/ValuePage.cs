@@ -19,7 +19,7 @@ namespace LantaDex.Models
     /// </summary>
     public class ValuePage
     {
-        HelperField producerPage;
+        WeldaRex.LogBinMsg producerPage;
 
         public byte m_IdentifierPage;
         public byte schemaPage;
@@ -36,7 +36,7 @@ namespace LantaDex.Models
         public ValuePage()
         {
             InvocationVisitorResolver.PopFilter();
-            producerPage = HelperField.CalculateError();
+            producerPage = WeldaRex.LogBinMsg.getLog();
             m_IdentifierPage = 0;
             schemaPage = 0;
             _AttrPage = 0;
@@ -57,7 +57,7 @@ namespace LantaDex.Models
         public ValuePage(byte[] task)
         {
             InvocationVisitorResolver.PopFilter();
-            producerPage = HelperField.CalculateError();
+            producerPage = WeldaRex.LogBinMsg.getLog();
             PublishObject();
             MemoryStream ms = new MemoryStream(task);
             BinaryReader bw = new BinaryReader(ms);

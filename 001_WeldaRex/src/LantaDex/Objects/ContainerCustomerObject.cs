@@ -13,7 +13,7 @@ namespace LantaDex.Objects
     /// </summary>
     public class ContainerCustomerObject
     {
-        private WeldaRex.Rules.HelperField attributeThread;
+        private WeldaRex.LogBinMsg attributeThread;
 
         public byte[] globalThread;       // 3 byte
 
@@ -23,7 +23,7 @@ namespace LantaDex.Objects
         public ContainerCustomerObject()
         {
             InvocationVisitorResolver.PopFilter();
-            attributeThread = WeldaRex.Rules.HelperField.CalculateError();
+            attributeThread = WeldaRex.LogBinMsg.getLog();
             globalThread = new byte[3];
 
 
@@ -40,7 +40,7 @@ namespace LantaDex.Objects
         public ContainerCustomerObject(byte[] param)
         {
             InvocationVisitorResolver.PopFilter();
-            attributeThread = WeldaRex.Rules.HelperField.CalculateError();
+            attributeThread = WeldaRex.LogBinMsg.getLog();
             globalThread = new byte[3];
             RemoveReader();
 

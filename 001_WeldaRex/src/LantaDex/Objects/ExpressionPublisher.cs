@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using System.IO;
 using System.Linq;
-using static WeldaRex.Common.ObjectThread;
+using static WeldaRex.enum_struct.ha.HA_Table;
 using WeldaRex.Rules;
 using WeldaRex.Resolver;
 
@@ -11,7 +11,7 @@ namespace LantaDex.Objects
 {
     /// <summary>
     /// Settings block of 37 bytes: a flag byte, then one byte plus 17 bytes, twice. Each
-    /// byte-plus-17 group is also kept wrapped in a HelperDatabasePool built by LoginReader.
+    /// byte-plus-17 group is also kept wrapped in an HA_Element_Group built by AddGroupElement.
     /// </summary>
     public class ExpressionPublisher
     {
@@ -23,8 +23,8 @@ namespace LantaDex.Objects
         public byte _ManagerPublisher;
         public byte[] m_TokenPublisher;
 
-        public HelperDatabasePool _UtilsPublisher;
-        public HelperDatabasePool m_MethodPublisher;
+        public HA_Element_Group _EQ_L;
+        public HA_Element_Group _EQ_R;
 
 
         public ExpressionPublisher()
@@ -34,8 +34,8 @@ namespace LantaDex.Objects
             // DeleteRules and LoginRules rely on it.
             _FacadePublisher = new byte[17];
             m_TokenPublisher = new byte[17];
-            _UtilsPublisher = null;
-            m_MethodPublisher = null;
+            _EQ_L = null;
+            _EQ_R = null;
 
             regPublisher = 0;
             _ModelPublisher = 0;
@@ -47,8 +47,8 @@ namespace LantaDex.Objects
 
             // Must run after the fields are set, because DeleteRules and LoginRules copy the
             // current field values.
-            _UtilsPublisher = DeleteRules() as HelperDatabasePool;
-            m_MethodPublisher = LoginRules() as HelperDatabasePool;
+            _EQ_L = DeleteRules() as HA_Element_Group;
+            _EQ_R = LoginRules() as HA_Element_Group;
 
         }
 
@@ -68,8 +68,8 @@ namespace LantaDex.Objects
 
             // Rebuilt after reading so the wrappers hold the values just read, not the
             // constructor's zeros.
-            rules._UtilsPublisher = rules.DeleteRules() as HelperDatabasePool;
-            rules.m_MethodPublisher = rules.LoginRules() as HelperDatabasePool;
+            rules._EQ_L = rules.DeleteRules() as HA_Element_Group;
+            rules._EQ_R = rules.LoginRules() as HA_Element_Group;
 
             return rules;
         }
@@ -81,8 +81,8 @@ namespace LantaDex.Objects
         public byte[] CustomizeRules()
         {
             //encode phase
-            PopRules(_UtilsPublisher);
-            AwakeRules(m_MethodPublisher);
+            PopRules(_EQ_L);
+            AwakeRules(_EQ_R);
 
             List<byte> arr = new List<byte>();
             byte k = (byte)(((regPublisher) & 1)
@@ -126,10 +126,10 @@ namespace LantaDex.Objects
         /// DestroyBroadcaster must return at least 18 bytes. Byte 0 goes to proccesorPublisher and
         /// bytes 1–17 go to _FacadePublisher, the layout DeleteRules builds.
         /// </summary>
-        public void PopRules(MappingAdapter adapter)
+        public void PopRules(HA_Element adapter)
         {
-            HelperDatabasePool raws = adapter as HelperDatabasePool;
-            byte[] out3 = raws.DestroyBroadcaster();
+            HA_Element_Group raws = adapter as HA_Element_Group;
+            byte[] out3 = raws.GetBytes();
             proccesorPublisher = out3[0];
             for (int i = 0; i < _FacadePublisher.Length; i++)
             {
@@ -141,12 +141,12 @@ namespace LantaDex.Objects
         /// Packs proccesorPublisher, then the 17 _FacadePublisher bytes, into 18 bytes, the layout
         /// PopRules unpacks.
         /// </summary>
-        MappingAdapter DeleteRules()
+        HA_Element DeleteRules()
         {
             byte[] arr = new byte[18];
             arr[0] = proccesorPublisher;
             Array.Copy(_FacadePublisher, 0, arr, 1, 17);
-            return LoginReader("Issuer.PoolPageException.PolicyConsumerWriter", "<ENCODING_KEY>", arr);
+            return AddGroupElement("Issuer.PoolPageException.PolicyConsumerWriter", "<ENCODING_KEY>", arr);
         }
 
 
@@ -155,10 +155,10 @@ namespace LantaDex.Objects
         /// Same unpacking as PopRules for the second group. Byte 0 goes to _ManagerPublisher and
         /// bytes 1–17 go to m_TokenPublisher.
         /// </summary>
-        public void AwakeRules(MappingAdapter v)
+        public void AwakeRules(HA_Element v)
         {
-            HelperDatabasePool raws = v as HelperDatabasePool;
-            byte[] out3 = raws.DestroyBroadcaster();
+            HA_Element_Group raws = v as HA_Element_Group;
+            byte[] out3 = raws.GetBytes();
             _ManagerPublisher = out3[0];
             for (int i = 0; i < m_TokenPublisher.Length; i++)
             {
@@ -169,12 +169,12 @@ namespace LantaDex.Objects
         /// <summary>
         /// Same packing as DeleteRules for _ManagerPublisher and m_TokenPublisher.
         /// </summary>
-        MappingAdapter LoginRules()
+        HA_Element LoginRules()
         {
             byte[] arr = new byte[18];
             arr[0] = _ManagerPublisher;
             Array.Copy(m_TokenPublisher, 0, arr, 1, 17);
-            return LoginReader("Issuer.PoolPageException.TransientConverterConsumer", "<ENCODING_KEY>", arr);
+            return AddGroupElement("Issuer.PoolPageException.TransientConverterConsumer", "<ENCODING_KEY>", arr);
         }
 
     }

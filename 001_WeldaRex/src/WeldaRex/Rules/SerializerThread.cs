@@ -12,7 +12,7 @@ namespace WeldaRex.Rules
     /// </summary>
     public class SerializerThread
     {
-        HelperField _PublisherThread;
+        LogBinMsg _PublisherThread;
 
         public byte[] _PageThread;
         public  ErrorAdvisorRule m_ThreadThread;
@@ -21,7 +21,7 @@ namespace WeldaRex.Rules
         public SerializerThread()
         {
             InvocationVisitorResolver.PopFilter();
-            _PublisherThread = HelperField.CalculateError();
+            _PublisherThread = LogBinMsg.getLog();
             _PageThread = new byte[3];
             _PageThread = new byte[3];
             m_ThreadThread = new ErrorAdvisorRule();
@@ -32,7 +32,7 @@ namespace WeldaRex.Rules
         public SerializerThread(byte[] key)
         {
             InvocationVisitorResolver.PopFilter();
-            _PublisherThread = HelperField.CalculateError();
+            _PublisherThread = LogBinMsg.getLog();
             _PageThread = new byte[3];
             OrderObject();
             MemoryStream ms = new MemoryStream(key);

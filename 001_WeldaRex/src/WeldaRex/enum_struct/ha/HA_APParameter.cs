@@ -13,15 +13,15 @@ using WeldaRex.Pools;
 using WeldaRex.Resolver;
 using WeldaRex.Rules;
 
-namespace WeldaRex.Consumers {
+namespace WeldaRex.enum_struct.ha {
     /// <summary>
     /// The whole record is written and parsed section by section in one fixed order. The byte
-    /// constructor and InstantiateRules must keep the same order, or every later section is
+    /// constructor and toBinaryData must keep the same order, or every later section is
     /// misread.
     /// </summary>
-    public class IssuerResolverConsumer {
+    public class HA_APParameter {
 
-        HelperField protocolPage;
+        LogBinMsg protocolPage;
 
         public ParamErrorAdapter m_PolicyPage;
 
@@ -35,7 +35,7 @@ namespace WeldaRex.Consumers {
 
         public ThreadDatabasePool m_ConfigPage;
 
-        public ExpressionPublisher _SpecificationPage;
+        public ExpressionPublisher MCU_Param_User_EQ;
 
         public ReponsePublisher m_FilterPage;
 
@@ -45,9 +45,9 @@ namespace WeldaRex.Consumers {
 
         public ConsumerPage m_CallbackPage;
 
-        public IssuerResolverConsumer() {
+        public HA_APParameter() {
             InvocationVisitorResolver.PopFilter();
-            this.protocolPage = HelperField.CalculateError();
+            this.protocolPage = LogBinMsg.getLog();
             this.m_PolicyPage = new ParamErrorAdapter();
             this._AttributePage = new PoolPageDeSerializer();
             this._GlobalPage = new List<ComparatorPage>();
@@ -68,7 +68,7 @@ namespace WeldaRex.Consumers {
             this.serverPage = new ParamsPublisherDef();
             this._MappingPage = new IssuerRoleModel();
             this.m_ConfigPage = new ThreadDatabasePool();
-            this._SpecificationPage = new ExpressionPublisher();
+            this.MCU_Param_User_EQ = new ExpressionPublisher();
             this.m_FilterPage = new ReponsePublisher();
             this.getterPage = new DefinitionPublisher();
             this.m_StrategyPage = new DatabasePage();
@@ -76,9 +76,9 @@ namespace WeldaRex.Consumers {
          
 		  }
 
-        public IssuerResolverConsumer(byte[] param) {
+        public HA_APParameter(byte[] param) {
             InvocationVisitorResolver.PopFilter();
-            this.protocolPage = HelperField.CalculateError();
+            this.protocolPage = LogBinMsg.getLog();
             // On a new object every field here is still null, so this changes nothing.
             this.PushRules();
             // ComparatorPage.ExcludeRules throws EndOfStreamException when the buffer ends inside
@@ -95,7 +95,7 @@ namespace WeldaRex.Consumers {
             this.serverPage = ParamsPublisherDef.CollectRules(binaryReader);
             this._MappingPage = IssuerRoleModel.RemoveRules(binaryReader);
             this.m_ConfigPage = ThreadDatabasePool.ResetRules(binaryReader);
-            this._SpecificationPage = ExpressionPublisher.VerifyRules(binaryReader);
+            this.MCU_Param_User_EQ = ExpressionPublisher.VerifyRules(binaryReader);
             this.m_FilterPage = ReponsePublisher.ManageRules(binaryReader);
             this.getterPage = DefinitionPublisher.ForgotRules(binaryReader);
             this.m_StrategyPage = DatabasePage.GetRules(binaryReader);
@@ -114,7 +114,7 @@ namespace WeldaRex.Consumers {
             }
             this.serverPage = null;
             this._MappingPage = null;
-            this._SpecificationPage = null;
+            this.MCU_Param_User_EQ = null;
             this.m_FilterPage = null;
             this.getterPage = null;
             this.m_StrategyPage = null;
@@ -124,7 +124,7 @@ namespace WeldaRex.Consumers {
         /// Same section order as the byte constructor. The count that is printed and logged is the
         /// total record length.
         /// </summary>
-        public byte[] InstantiateRules() {
+        public byte[] toBinaryData() {
             List<byte> nums = new List<byte>();
             nums.AddRange(this.m_PolicyPage.WriteRules());
             nums.AddRange(this._AttributePage.PatchRules());
@@ -134,7 +134,7 @@ namespace WeldaRex.Consumers {
             nums.AddRange(this.serverPage.RateRules());
             nums.AddRange(this._MappingPage.QueryRules());
             nums.AddRange(this.m_ConfigPage.MoveRules());
-            nums.AddRange(this._SpecificationPage.CustomizeRules());
+            nums.AddRange(this.MCU_Param_User_EQ.CustomizeRules());
             nums.AddRange(this.m_FilterPage.MapRules());
             nums.AddRange(this.getterPage.DisableRules());
             nums.AddRange(this.m_StrategyPage.IncludeRules());
@@ -151,7 +151,7 @@ namespace WeldaRex.Consumers {
         /// packed flag byte comes from the slot. The second and third bytes are always zero, so the
         /// result is always three bytes.
         /// </summary>
-        public byte[] TestRules(int version_ident)
+        public byte[] GetCommandModetable(int version_ident)
         {
             List<byte> nums = new List<byte>();
             byte num = 0;
@@ -224,8 +224,8 @@ namespace WeldaRex.Consumers {
         {
             List<byte> nums = new List<byte>();
             byte num = 0;
-            num =  (byte)  ((num |  (byte)  ((this._SpecificationPage.regPublisher & 1))));
-            num =  (byte)  ((num |  (byte)  (((this._SpecificationPage._ModelPublisher & 1) << 1))));
+            num =  (byte)  ((num |  (byte)  ((this.MCU_Param_User_EQ.regPublisher & 1))));
+            num =  (byte)  ((num |  (byte)  (((this.MCU_Param_User_EQ._ModelPublisher & 1) << 1))));
             nums.Add(num);
             return nums.ToArray();
         }
@@ -237,13 +237,13 @@ namespace WeldaRex.Consumers {
         /// </summary>
         public byte[] EnableRules()
         {
-            this._SpecificationPage.PopRules(this._SpecificationPage._UtilsPublisher);
-            this._SpecificationPage.AwakeRules(this._SpecificationPage.m_MethodPublisher);
+            this.MCU_Param_User_EQ.PopRules(this.MCU_Param_User_EQ._EQ_L);
+            this.MCU_Param_User_EQ.AwakeRules(this.MCU_Param_User_EQ._EQ_R);
             List<byte> nums = new List<byte>();
-            nums.Add(this._SpecificationPage.proccesorPublisher);
-            nums.AddRange(this._SpecificationPage._FacadePublisher);
-            nums.Add(this._SpecificationPage._ManagerPublisher);
-            nums.AddRange(this._SpecificationPage.m_TokenPublisher);
+            nums.Add(this.MCU_Param_User_EQ.proccesorPublisher);
+            nums.AddRange(this.MCU_Param_User_EQ._FacadePublisher);
+            nums.Add(this.MCU_Param_User_EQ._ManagerPublisher);
+            nums.AddRange(this.MCU_Param_User_EQ.m_TokenPublisher);
             return nums.ToArray();
         }
 
@@ -264,7 +264,7 @@ namespace WeldaRex.Consumers {
 
      
         /// <summary>
-        /// The same three sections, in the same order, as their stretch inside InstantiateRules.
+        /// The same three sections, in the same order, as their stretch inside toBinaryData.
         /// </summary>
         public byte[] CheckRules()
         {

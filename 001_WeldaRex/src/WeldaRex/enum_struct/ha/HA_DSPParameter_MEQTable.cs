@@ -12,47 +12,47 @@ using WeldaRex.Pools;
 using WeldaRex.Resolver;
 using WeldaRex.Rules;
 
-namespace WeldaRex.Pools {
+namespace WeldaRex.enum_struct.ha {
     /// <summary>
-    /// structPage slots of _ValPage bytes each, 8 of 27 by default. Slot names are a fixed prefix
-    /// plus a 1-based index.
+    /// number_of_element slots of size_of_element bytes each, 8 of 27 by default. Slot names are a
+    /// fixed prefix plus a 1-based index.
     /// </summary>
-    public class MockPage : ObjectThread {
+    public class HA_DSPParameter_MEQTable : HA_Table {
 
-        HelperField utilsPage;
+        LogBinMsg utilsPage;
 
-        public int _ValPage;
+        public int size_of_element = 27;
 
-        public int structPage;
+        public int number_of_element = 8;
 
-        public MockPage() {
+        public HA_DSPParameter_MEQTable() {
             InvocationVisitorResolver.PopFilter();
-            this.utilsPage = HelperField.CalculateError();
-            this._ValPage = 27;
-            this.structPage = 8;
-            this.VerifyReader();
+            this.utilsPage = LogBinMsg.getLog();
+            this.size_of_element = 27;
+            this.number_of_element = 8;
+            this.enable_element_v1();
 		}	
 		
 	    /// <summary>
-	    /// comp becomes the slot size and attr the slot count. Size 27 takes EnableBroadcaster
-	    /// followed by CustomizeReader. Any other size reads through InsertRules. Both paths read
-	    /// structPage slots of comp bytes.
+	    /// comp becomes the slot size and attr the slot count. Size 27 takes ReadBody
+	    /// followed by enable_element_v2. Any other size reads through InsertRules. Both paths read
+	    /// number_of_element slots of comp bytes.
 	    /// </summary>
-	    public MockPage(byte[] setup, byte attr, ushort comp):base(attr, comp)
+	    public HA_DSPParameter_MEQTable(byte[] setup, byte attr, ushort comp):base(attr, comp)
         {
             InvocationVisitorResolver.PopFilter();
-            this.utilsPage = HelperField.CalculateError();
-            this._ValPage = 27;
-            this.structPage = 8;
+            this.utilsPage = LogBinMsg.getLog();
+            this.size_of_element = 27;
+            this.number_of_element = 8;
             MemoryStream memoryStream = new MemoryStream(setup);
             BinaryReader binaryReader = new BinaryReader(memoryStream);
-            this._ValPage = comp;
-            this.structPage = attr;
-            this.VerifyReader();
+            this.size_of_element = comp;
+            this.number_of_element = attr;
+            this.enable_element_v1();
             if (comp == 27)
             {
-                this.EnableBroadcaster(binaryReader); 
-                this.CustomizeReader();
+                this.ReadBody(binaryReader); 
+                this.enable_element_v2();
             }
             else
             {
@@ -65,19 +65,19 @@ namespace WeldaRex.Pools {
         /// reg_max is 0, and reg_max bytes otherwise. Example: res 2 and reg_max 0 give two empty
         /// slots and six of 27. With res 8 or more, only the first loop adds.
         /// </summary>
-        public override void ReadBroadcaster(byte res = 0, ushort reg_max = 0)
+        public override void default_val(byte res = 0, ushort reg_max = 0)
         {
             for (int i = 0; i < res; i++)
             {
                 byte[] numArray = new byte[reg_max];
-                this.m_InstanceThread.Add(ObjectThread.ManageReader(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (i + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray));
+                this._hA_Elements.Add(HA_Table.AddMEQTElement(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (i + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray));
             }
             if (reg_max == 0)
             {
                 for (int j = res; j < 8; j++)
                 {
                     byte[] numArray1 = new byte[27];
-                    this.m_InstanceThread.Add(ObjectThread.ManageReader(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (j + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray1));
+                    this._hA_Elements.Add(HA_Table.AddMEQTElement(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (j + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray1));
                 }
             }
             else
@@ -85,21 +85,21 @@ namespace WeldaRex.Pools {
                 for (int k = res; k < 8; k++)
                 {
                     byte[] numArray2 = new byte[reg_max];
-                    this.m_InstanceThread.Add(ObjectThread.ManageReader(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (k + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray2));
+                    this._hA_Elements.Add(HA_Table.AddMEQTElement(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (k + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray2));
                 }
             }
-            // parserThread is rebuilt from structPage, not from the number of slots added above.
-            this.StartBroadcaster();
+            // _ele_v1s is rebuilt from number_of_element, not from the number of slots added above.
+            this.set_enable_element_list();
         }
-        public override void StartBroadcaster()
+        public override void set_enable_element_list()
         {
-            this.parserThread.Clear();
-            for (int i = 0; i < this.structPage; i++)
+            this._ele_v1s.Clear();
+            for (int i = 0; i < this.number_of_element; i++)
             {
-                this.parserThread.Add(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (i + 1).ToString());
+                this._ele_v1s.Add(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (i + 1).ToString());
             }
         }
-        public override void FlushBroadcaster()
+        public override void CheckSize()
         {
         }
         /// <summary>
@@ -110,25 +110,25 @@ namespace WeldaRex.Pools {
         {
             using ( init ) 
             {
-                for (int i = 0; i < this.structPage; i++)
+                for (int i = 0; i < this.number_of_element; i++)
                 {
-                    byte[] numArray = init.ReadBytes(this._ValPage);
-                    this.PatchReader(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (i + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray);
+                    byte[] numArray = init.ReadBytes(this.size_of_element);
+                    this.FindElement(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (i + 1).ToString()).SetValue(numArray);
                 }
             }
         }
  
-   	public override void EnableBroadcaster(BinaryReader i)
+   	public override void ReadBody(BinaryReader i)
         {
             // A null reader patches no slots.
             if (i == null) return;
             using ( i ) 
             {
-                for (int j = 0; j < this.structPage; j++)
+                for (int j = 0; j < this.number_of_element; j++)
                 {
-                  byte[] numArray =  i == null ? new byte[this._ValPage] :  i.ReadBytes(this._ValPage);
+                  byte[] numArray =  i == null ? new byte[this.size_of_element] :  i.ReadBytes(this.size_of_element);
 					 
-                    this.PatchReader(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (j + 1).ToString(), WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163512), numArray);
+                    this.FindElement(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163472) + (j + 1).ToString()).SetValue(numArray);
                 }
             }
            
@@ -137,79 +137,79 @@ namespace WeldaRex.Pools {
  
 
         /// <summary>
-        /// Only the first structPage entries whose m_GetterAdapter is set add bytes. The result
+        /// Only the first number_of_element entries whose CanOutput is set add bytes. The result
         /// length is the sum of their DestroyBroadcaster results.
         /// </summary>
-        public override List<byte> WriteBroadcaster()
+        public override List<byte> toImageData()
         {
-            this.FlushBroadcaster();
+            this.CheckSize();
            System.Console.WriteLine(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163558));
             utilsPage.log(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163614));
             List<byte> nums = new List<byte>();
             int num = 0;
-            while (num < this.m_InstanceThread.Count)
+            while (num < this._hA_Elements.Count)
             {
-                if (num < this.structPage)
+                if (num < this.number_of_element)
                 {
-                    MappingAdapter _packagePage = this.m_InstanceThread[num];
-                    if (_packagePage.m_GetterAdapter)
+                    HA_Element _packagePage = this._hA_Elements[num];
+                    if (_packagePage.CanOutput)
                     {
-                        nums.AddRange(_packagePage.DestroyBroadcaster());
-                        string str = WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163698) + _packagePage.name_ + WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163714) + _packagePage.CallBroadcaster() + WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163736) + _packagePage.SetComparator();
+                        nums.AddRange(_packagePage.GetBytes());
+                        string str = WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163698) + _packagePage.name_ + WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163714) + _packagePage.GetValueString() + WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163736) + _packagePage.type_;
                         utilsPage.log(str);
 					    System.Console.WriteLine(str);
                     }
                 }
                 num++;
             }
-            System.Console.WriteLine(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163756) + (int) this.structPage);
+            System.Console.WriteLine(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163756) + (int) this.number_of_element);
             System.Console.WriteLine(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163806) + (int) nums.Count);
             System.Console.WriteLine(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163558));
-            utilsPage.log(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163756) + (int) this.structPage);
+            utilsPage.log(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163756) + (int) this.number_of_element);
             utilsPage.log(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163806) + (int) nums.Count);
             utilsPage.log(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163614));
             return nums;
         }
   
         /// <summary>
-        /// spec_Z indexes m_InstanceThread directly, including entries past structPage.
+        /// spec_Z indexes _hA_Elements directly, including entries past number_of_element.
         /// </summary>
         public byte[] ViewRules(int spec_Z)
         {
-            MappingAdapter _packagePage = this.m_InstanceThread[spec_Z];
-            return _packagePage.DestroyBroadcaster();
+            HA_Element _packagePage = this._hA_Elements[spec_Z];
+            return _packagePage.GetBytes();
         }
       
 
         /// <summary>
         /// The count check runs once per entry, before nine adapters are added. An entry at 18
         /// grows to 27 and one at 10 grows to 19, and later calls skip both. Every entry is cast to
-        /// ManagerAdvisorMapper, and one of another type throws InvalidCastException.
+        /// HA_Element_Group_MEQT, and one of another type throws InvalidCastException.
         /// </summary>
         public void SearchRules()
         {
-            foreach (ManagerAdvisorMapper interpreterThread in this.m_InstanceThread)
+            foreach (HA_Element_Group_MEQT interpreterThread in this._hA_Elements)
             {
-                if (interpreterThread._InterpreterAdapter.Count > 18)
+                if (interpreterThread._vs.Count > 18)
                 {
                     continue;
                 }
 
                 for (int i = 1; i <= 8; i++)
                 {
-                    MappingAdapter mockAdapter = new MockAdapter()
+                    HA_Element mockAdapter = new HA_Element_SB()
                     {
                         name_ = WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163830) + i
                     };
-                    mockAdapter.UpdateBroadcaster(0);
-                    interpreterThread._InterpreterAdapter.Add(mockAdapter);
+                    mockAdapter.SetValueS(0);
+                    interpreterThread._vs.Add(mockAdapter);
                 }
-                MappingAdapter strategyAdapter = new StrategyAdapter()
+                HA_Element strategyAdapter = new HA_Element_UB()
                 {
                     name_ = WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163864)
                 };
-                strategyAdapter.ChangeBroadcaster(0);
-                interpreterThread._InterpreterAdapter.Add(strategyAdapter);
+                strategyAdapter.SetValue(0);
+                interpreterThread._vs.Add(strategyAdapter);
 
             }
         }

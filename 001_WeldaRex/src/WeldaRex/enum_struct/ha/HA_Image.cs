@@ -1,4 +1,4 @@
-using WeldaRex.Mappers;
+using WeldaRex.enum_struct.ha.HA_FDSG;
 using System;
 
 using System.Collections.Generic;
@@ -10,21 +10,19 @@ using WeldaRex.Consumers;
 using LantaDex.Composer;
 using WeldaRex.Rules;
 using WeldaRex.Pools;
-using WeldaRex.Watchers;
-using WeldaRex.Respectors;
-using LantaDex.Configurations;
+using WeldaRex.Resolver;
 using LantaDex.Authentication;
 using LantaDex.Objects;
 using LantaDex.Adapter;
 using LantaDex.Models;
 
-namespace WeldaRex.Resolver
+namespace WeldaRex.enum_struct.ha
 {
-    public class InterpreterVisitorResolver
+    public class HA_Image
     {
-        public static string[] templatePage;
+        public static string[] _releaseVer;
 
-        private AttributeResolver m_MerchantPage;
+        public img_header_data_t _header;
         private BridgeState _ConfigurationPage;
         private ProcState _PrototypePage;
         private ValThreadWrapper _WriterPage;
@@ -37,10 +35,10 @@ namespace WeldaRex.Resolver
         private BroadcasterAdapter _ClientPage;
         private AccountAdapter m_ParamPage;
 
-        static InterpreterVisitorResolver()
+        static HA_Image()
         {
             InvocationVisitorResolver.PopFilter();
-            templatePage = new string[] {
+            _releaseVer = new string[] {
                 AnnotationAdvisorRule.AwakeSingleton(82388),
                 AnnotationAdvisorRule.AwakeSingleton(78792),
                 AnnotationAdvisorRule.AwakeSingleton(49064),
@@ -52,19 +50,19 @@ namespace WeldaRex.Resolver
         /// <summary>
         /// This creates every section with its first byte set to 1 and a default inner object.
         /// </summary>
-        public InterpreterVisitorResolver()
+        public HA_Image()
         {
             InvocationVisitorResolver.PopFilter();
-            m_MerchantPage = new AttributeResolver();
-            m_MerchantPage.MoveListener(BaseFieldWatcher.PrepareListener(AnnotationAdvisorRule.AwakeSingleton(36516)));
+            _header = new img_header_data_t();
+            _header.code_header = fs_code_image_header_t.toDefault(AnnotationAdvisorRule.AwakeSingleton(36516));
             // This is the same ushort that SortObject and WriteObject require in any image they
             // load.
-            m_MerchantPage.ResetListener()._RefResolver = BitConverter.ToUInt16(FactoryAnnotationModel.m_CallbackVisitor, 0); ;
-            m_MerchantPage.ResetListener().CancelListener(new byte[] { 2, 200, 0, 0, 6, 0 });
+            _header.code_header._image_signature = BitConverter.ToUInt16(ImageSignature.CUST_2, 0); ;
+            _header.code_header.changeImageVersion(new byte[] { 2, 200, 0, 0, 6, 0 });
 
-            StrategyResolver b = new StrategyResolver();
-            b.VisitListener(7, BitConverter.GetBytes(0));
-            m_MerchantPage.ResetListener()._ComposerResolver = b.NewListener((int)m_MerchantPage.ResetListener().broadcasterResolver, false);
+            OptionalInformation b = new OptionalInformation();
+            b.addData(7, BitConverter.GetBytes(0));
+            _header.code_header._optional_data = b.toBytes((int)_header.code_header._image_offset, false);
             _ConfigurationPage = new BridgeState();
 
             _PrototypePage = new ProcState();
@@ -87,44 +85,44 @@ namespace WeldaRex.Resolver
             importerPage.m_TagAdapter = 1;
             _ClientPage.watcherAdapter = 1;
             m_ParamPage.m_PropertyAdapter = 1;
-            _PrototypePage.advisorAdapter = new VisitorResolverConsumer();
-            _WriterPage.m_SerializerAdapter = new IssuerResolverConsumer();
-            _RecordPage._RoleAdapter = new MockPage();
-            codePage._AdapterAdapter = new FacadeDatabaseComp();
+            _PrototypePage.advisorAdapter = new HA_DSPParameter_Table();
+            _WriterPage.m_SerializerAdapter = new HA_APParameter();
+            _RecordPage._RoleAdapter = new HA_DSPParameter_MEQTable();
+            codePage._AdapterAdapter = new HA_DSPParameter_WDRCTable();
             proxyPage.m_InfoAdapter = new AnnotationDatabasePool();
             invocationPage._InstanceAdapter = new ValuePage();
             m_ExporterPage._StatusAdapter = new SerializerThread();
             importerPage.m_SingletonAdapter = new ContainerCustomerObject();
             _ClientPage.predicateAdapter = new ServiceRoleAuth();
-            m_ParamPage.m_ServerAdapter = new ProccesorAdvisorMapper();
+            m_ParamPage.m_ServerAdapter = new EARZEN_DSPParameter();
         }
 
         /// <summary>
         /// Only the sections whose flags are set are created, and the rest stay null. The four core
         /// sections need all four flags together, and the resolver pair needs both of its flags.
         /// </summary>
-        public InterpreterVisitorResolver(int res_count)
+        public HA_Image(int res_count)
         {
             InvocationVisitorResolver.PopFilter();
-            m_MerchantPage = new AttributeResolver();
-            m_MerchantPage.MoveListener(BaseFieldWatcher.PrepareListener(AnnotationAdvisorRule.AwakeSingleton(36516)));
+            _header = new img_header_data_t();
+            _header.code_header = fs_code_image_header_t.toDefault(AnnotationAdvisorRule.AwakeSingleton(36516));
 
-            m_MerchantPage.ResetListener()._RefResolver = BitConverter.ToUInt16(FactoryAnnotationModel.m_CallbackVisitor, 0); ;
+            _header.code_header._image_signature = BitConverter.ToUInt16(ImageSignature.CUST_2, 0); ;
 
             // Which of the two six-byte header values is written depends on the MESSAGEPAGE,
             // MESSAGEMAPPER and PARAMERRORS bits of res_count.
             if (!((res_count & (int)PageFlagValuePage.MESSAGEPAGE) != (int)PageFlagValuePage.MESSAGEPAGE && (res_count & (int)PageFlagValuePage.MESSAGEMAPPER) != (int)PageFlagValuePage.MESSAGEPAGE) || ((res_count & ((int)PageFlagValuePage.MESSAGEPAGE | (int)PageFlagValuePage.MESSAGEMAPPER | (int)PageFlagValuePage.PARAMERRORS)) == ((int)PageFlagValuePage.MESSAGEPAGE | (int)PageFlagValuePage.MESSAGEMAPPER | (int)PageFlagValuePage.PARAMERRORS)))
             {
-                m_MerchantPage.ResetListener().CancelListener(new byte[] { 2, 2, 0, 201, 0, 0 });
+                _header.code_header.changeImageVersion(new byte[] { 2, 2, 0, 201, 0, 0 });
             }
             else
             {
-                m_MerchantPage.ResetListener().CancelListener(new byte[] { 2, 200, 0, 0, 6, 0 });
+                _header.code_header.changeImageVersion(new byte[] { 2, 200, 0, 0, 6, 0 });
             }
 
-            StrategyResolver b = new StrategyResolver();
-            b.VisitListener(7, BitConverter.GetBytes(0));
-            m_MerchantPage.ResetListener()._ComposerResolver = b.NewListener((int)m_MerchantPage.ResetListener().broadcasterResolver, false);
+            OptionalInformation b = new OptionalInformation();
+            b.addData(7, BitConverter.GetBytes(0));
+            _header.code_header._optional_data = b.toBytes((int)_header.code_header._image_offset, false);
             _ConfigurationPage = new BridgeState();
             if ((res_count & ((int)PageFlagValuePage.STATEMAPPER | (int)PageFlagValuePage.WRAPPERRESOLVER | (int)PageFlagValuePage.DEFINITIONPROPERTY | (int)PageFlagValuePage.GROUPCONTEXT)) == ((int)PageFlagValuePage.STATEMAPPER | (int)PageFlagValuePage.WRAPPERRESOLVER | (int)PageFlagValuePage.DEFINITIONPROPERTY | (int)PageFlagValuePage.GROUPCONTEXT))
             {
@@ -137,10 +135,10 @@ namespace WeldaRex.Resolver
                 _WriterPage.m_ObserverAdapter = 1;
                 _RecordPage._PublisherAdapter = 1;
                 codePage._ConsumerAdapter = 1;
-                _PrototypePage.advisorAdapter = new VisitorResolverConsumer();
-                _WriterPage.m_SerializerAdapter = new IssuerResolverConsumer();
-                _RecordPage._RoleAdapter = new MockPage();
-                codePage._AdapterAdapter = new FacadeDatabaseComp();
+                _PrototypePage.advisorAdapter = new HA_DSPParameter_Table();
+                _WriterPage.m_SerializerAdapter = new HA_APParameter();
+                _RecordPage._RoleAdapter = new HA_DSPParameter_MEQTable();
+                codePage._AdapterAdapter = new HA_DSPParameter_WDRCTable();
             }
 
             if ((res_count & (int)PageFlagValuePage.ERROREXTENSION) == (int)PageFlagValuePage.ERROREXTENSION)
@@ -181,7 +179,7 @@ namespace WeldaRex.Resolver
             {
                 m_ParamPage = new AccountAdapter();
                 m_ParamPage.m_PropertyAdapter = 1;
-                m_ParamPage.m_ServerAdapter = new ProccesorAdvisorMapper();
+                m_ParamPage.m_ServerAdapter = new EARZEN_DSPParameter();
             }
         }
 
@@ -212,23 +210,23 @@ namespace WeldaRex.Resolver
         /// </summary>
         public string CancelObject()
         {
-            return m_MerchantPage.RateListener();
+            return _header.ToVersionString();
         }
         /// <summary>
-        /// The string must pass ProcConsumer.SelectException, or nothing is changed and an
+        /// The string must pass VersionCheckUtil.getCodeVersion, or nothing is changed and an
         /// exception is thrown.
         /// </summary>
         public void SetObject(string info)
         {
-            if (!ProcConsumer.SelectException(info)) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165564) + 6.ToString() + AnnotationAdvisorRule.AwakeSingleton(165622));
+            if (VersionCheckUtil.getCodeVersion(info) == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165564) + 6.ToString() + AnnotationAdvisorRule.AwakeSingleton(165622));
 
-            byte[] data = ProcConsumer.ConnectException(info);
-            m_MerchantPage.ResetListener().CancelListener(data);
+            byte[] data = VersionCheckUtil.toCodeVersion(info);
+            _header.code_header.changeImageVersion(data);
         }
 
 
 
-        public InterpreterVisitorResolver(byte[] asset)
+        public HA_Image(byte[] asset)
         {
             InvocationVisitorResolver.PopFilter();
             SortObject(asset);
@@ -237,7 +235,7 @@ namespace WeldaRex.Resolver
         /// Each getter and setter pair throws when its section is absent. The setters accept null,
         /// and the null then makes serialization of that section throw.
         /// </summary>
-        public VisitorResolverConsumer AwakeObject()
+        public HA_DSPParameter_Table DSPParameter { get
         {
             if (_PrototypePage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165630));
 
@@ -245,54 +243,54 @@ namespace WeldaRex.Resolver
         }
 
         /// <summary>
-        /// The assigned object is serialized as is by SelectRule. A null here makes VerifyObject
+        /// The assigned object is serialized as is by SelectRule. A null here makes toImageData
         /// and CustomizeObject throw.
         /// </summary>
-        public void LoginObject(VisitorResolverConsumer setup)
+        set
         {
             if (_PrototypePage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165630));
 
-            _PrototypePage.advisorAdapter = setup;
-        }
-        public IssuerResolverConsumer MapObject()
+            _PrototypePage.advisorAdapter = value;
+        } }
+        public HA_APParameter APParameter { get
         {
             if (_WriterPage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165682));
 
             return _WriterPage.m_SerializerAdapter;
         }
 
-        public void ForgotObject(IssuerResolverConsumer task)
+        set
         {
             if (_WriterPage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165682));
 
-            _WriterPage.m_SerializerAdapter = task;
-        }
-        public MockPage GetObject()
+            _WriterPage.m_SerializerAdapter = value;
+        } }
+        public HA_DSPParameter_MEQTable DSPParameter_MEQTable { get
         {
             if (_RecordPage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165734));
 
             return _RecordPage._RoleAdapter;
         }
 
-        public void IncludeObject(MockPage res)
+        set
         {
             if (_RecordPage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165734));
 
-            _RecordPage._RoleAdapter = res;
-        }
-        public FacadeDatabaseComp ResolveObject()
+            _RecordPage._RoleAdapter = value;
+        } }
+        public HA_DSPParameter_WDRCTable DSPParameter_WDRCTable { get
         {
             if (codePage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165776));
 
             return codePage._AdapterAdapter;
         }
 
-        public void CollectObject(FacadeDatabaseComp instance)
+        set
         {
             if (codePage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165776));
 
-            codePage._AdapterAdapter = instance;
-        }
+            codePage._AdapterAdapter = value;
+        } }
         public AnnotationDatabasePool ResetObject()
         {
             if (proxyPage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(165822));
@@ -358,14 +356,14 @@ namespace WeldaRex.Resolver
 
             _ClientPage.predicateAdapter = asset;
         }
-        public ProccesorAdvisorMapper CalculateObject()
+        public EARZEN_DSPParameter CalculateObject()
         {
             if (m_ParamPage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166100));
 
             return m_ParamPage.m_ServerAdapter;
         }
 
-        public void InsertObject(ProccesorAdvisorMapper info)
+        public void InsertObject(EARZEN_DSPParameter info)
         {
             if (m_ParamPage == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166100));
 
@@ -387,13 +385,13 @@ namespace WeldaRex.Resolver
         {
             using (System.IO.BinaryReader b = new System.IO.BinaryReader(new System.IO.MemoryStream(def)))
             {
-                m_MerchantPage = AttributeResolver.DisableListener(b);
+                _header = img_header_data_t.read(b);
 
-                if (m_MerchantPage.ResetListener() == null) throw new System.Exception(AnnotationAdvisorRule.AwakeSingleton(166160));
+                if (_header.code_header == null) throw new System.Exception(AnnotationAdvisorRule.AwakeSingleton(166160));
                 
                 // An image is accepted only if its header value equals the ushort held in the
                 // first two bytes of m_CallbackVisitor, the same value the constructors assign.
-                if (m_MerchantPage.QueryListener() != System.BitConverter.ToUInt16(FactoryAnnotationModel.m_CallbackVisitor, 0)) throw new System.Exception(AnnotationAdvisorRule.AwakeSingleton(166232));
+                if (_header.image_signature != System.BitConverter.ToUInt16(ImageSignature.CUST_2, 0)) throw new System.Exception(AnnotationAdvisorRule.AwakeSingleton(166232));
 
 
                 // Block offsets in the table are relative to this position, which is just past the
@@ -439,10 +437,10 @@ namespace WeldaRex.Resolver
                 _RecordPage = ReaderAnnotationStub.InitRule(_ConfigurationPage.definitionState[(int)PageFlagValuePage._INTERPRETER].m_RequestState);
             }
 
-            // Images whose interpreterPage is below 2 get a fresh default proxy section, and any
+            // Images whose version is below 2 get a fresh default proxy section, and any
             // stored _VISITOR_INTERPRETER bytes are ignored. The null check short-circuits, so
             // _PrototypePage is set whenever the version is read.
-            if (_ConfigurationPage.definitionState[(int)PageFlagValuePage._NAME].m_RequestState != null && _PrototypePage.advisorAdapter.interpreterPage < 2)
+            if (_ConfigurationPage.definitionState[(int)PageFlagValuePage._NAME].m_RequestState != null && _PrototypePage.advisorAdapter.version < 2)
             {
                 proxyPage = new ListenerResolverConsumer();
                 proxyPage.paramsAdapter = 1;
@@ -487,16 +485,16 @@ namespace WeldaRex.Resolver
         {
             try
             {
-                AttributeResolver annotationHeaderOld;
+                img_header_data_t annotationHeaderOld;
                 BridgeState config;
                 ProcState protoConfigurationNew = new ProcState();
                 ValThreadWrapper fstvData = new ValThreadWrapper();
                 using (BinaryReader b = new BinaryReader(new MemoryStream(source)))
                 {
-                    annotationHeaderOld = AttributeResolver.DisableListener(b);
-                    if (annotationHeaderOld.ResetListener() == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166160));
+                    annotationHeaderOld = img_header_data_t.read(b);
+                    if (annotationHeaderOld.code_header == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166160));
 
-                    if (annotationHeaderOld.QueryListener() != BitConverter.ToUInt16(FactoryAnnotationModel.m_CallbackVisitor, 0)) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166232));
+                    if (annotationHeaderOld.image_signature != BitConverter.ToUInt16(ImageSignature.CUST_2, 0)) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166232));
 
 
                     long basePos = b.BaseStream.Position;
@@ -528,26 +526,26 @@ namespace WeldaRex.Resolver
 
 
                 // A migration only goes forward. The source image must carry a strictly higher
-                // interpreterPage than the one loaded here, otherwise it throws and nothing has
+                // version than the one loaded here, otherwise it throws and nothing has
                 // been changed yet.
-                if (protoConfigurationNew.advisorAdapter.interpreterPage <= _PrototypePage.advisorAdapter.interpreterPage)
+                if (protoConfigurationNew.advisorAdapter.version <= _PrototypePage.advisorAdapter.version)
                 {
-                    throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166268) + annotationHeaderOld.RateListener() + AnnotationAdvisorRule.AwakeSingleton(166320) + m_MerchantPage.RateListener() + AnnotationAdvisorRule.AwakeSingleton(3380));
+                    throw new Exception(AnnotationAdvisorRule.AwakeSingleton(166268) + annotationHeaderOld.ToVersionString() + AnnotationAdvisorRule.AwakeSingleton(166320) + _header.ToVersionString() + AnnotationAdvisorRule.AwakeSingleton(3380));
                 }
 
                 // Version 1 data gets these two extra passes before any field is copied from the
                 // newer image.
-                if (_PrototypePage.advisorAdapter.interpreterPage == 1)
+                if (_PrototypePage.advisorAdapter.version == 1)
                 {
-                    _PrototypePage.advisorAdapter.VerifyReader();
-                    _PrototypePage.advisorAdapter.CustomizeReader();
+                    _PrototypePage.advisorAdapter.enable_element_v1();
+                    _PrototypePage.advisorAdapter.enable_element_v2();
                 }
                 // This copies the settings introduced after the current version from the newer
                 // image into the loaded one. All other loaded values are kept.
-                PatchObject(_PrototypePage.advisorAdapter.interpreterPage, protoConfigurationNew.advisorAdapter.interpreterPage, fstvData.m_SerializerAdapter.m_PolicyPage, protoConfigurationNew.advisorAdapter);
+                PatchObject(_PrototypePage.advisorAdapter.version, protoConfigurationNew.advisorAdapter.version, fstvData.m_SerializerAdapter.m_PolicyPage, protoConfigurationNew.advisorAdapter);
                 // The version is written into the loaded data only after the patch. PatchObject
                 // reads the old version from its arguments, not from this value.
-                _PrototypePage.advisorAdapter.GetReader(AnnotationAdvisorRule.AwakeSingleton(68082), protoConfigurationNew.advisorAdapter.interpreterPage);
+                _PrototypePage.advisorAdapter.SetValueUI(AnnotationAdvisorRule.AwakeSingleton(68082), protoConfigurationNew.advisorAdapter.version);
 
                 // The header string must split into at least five dot-separated fields, or the
                 // index assignments throw IndexOutOfRangeException.
@@ -555,18 +553,18 @@ namespace WeldaRex.Resolver
 
                 spl[0] = ((byte)2).ToString();
                 spl[1] = ((byte)200).ToString();
-                // The fifth header field carries the new interpreterPage, so the header version
+                // The fifth header field carries the new version, so the header version
                 // matches the migrated section data.
-                spl[4] = protoConfigurationNew.advisorAdapter.interpreterPage.ToString();
+                spl[4] = protoConfigurationNew.advisorAdapter.version.ToString();
                 SetObject(string.Join(AnnotationAdvisorRule.AwakeSingleton(210), spl));
             }
             catch (Exception ex)
             {
                 throw ex;
             }
-            // The migrated image is rebuilt through VerifyObject, so it holds only the sections
+            // The migrated image is rebuilt through toImageData, so it holds only the sections
             // that DeleteObject writes.
-            return VerifyObject();
+            return toImageData();
         }
         /// <summary>
         /// Only the PARAMERRORS bit is honored. All other bits are ignored. An existing param
@@ -581,7 +579,7 @@ namespace WeldaRex.Resolver
                 {
                     m_ParamPage = new AccountAdapter();
                     m_ParamPage.m_PropertyAdapter = 1;
-                    m_ParamPage.m_ServerAdapter = new ProccesorAdvisorMapper();
+                    m_ParamPage.m_ServerAdapter = new EARZEN_DSPParameter();
                 }
 
             }
@@ -597,7 +595,7 @@ namespace WeldaRex.Resolver
         /// only when its version lies in (defend, token_count]. For example, 2 → 4 copies the
         /// version 3 and version 4 fields, but not the version 5 entries.
         /// </summary>
-        private void PatchObject(int defend, int token_count, ParamErrorAdapter state, VisitorResolverConsumer map2)
+        private void PatchObject(int defend, int token_count, ParamErrorAdapter state, HA_DSPParameter_Table map2)
         {
             // This handles the field that exists from version 3 onward.
             if (defend < 3)
@@ -623,21 +621,21 @@ namespace WeldaRex.Resolver
                 // For version 5, three keyed values are taken from the newer image's advisor data.
                 if (token_count >= 5)
                 {
-                    _PrototypePage.advisorAdapter.GetReader(AnnotationAdvisorRule.AwakeSingleton(164732), map2.IncludeReader(AnnotationAdvisorRule.AwakeSingleton(164732)));
-                    _PrototypePage.advisorAdapter.GetReader(AnnotationAdvisorRule.AwakeSingleton(164764), map2.IncludeReader(AnnotationAdvisorRule.AwakeSingleton(164764)));
-                    _PrototypePage.advisorAdapter.GetReader(AnnotationAdvisorRule.AwakeSingleton(164794), map2.IncludeReader(AnnotationAdvisorRule.AwakeSingleton(164794)));
+                    _PrototypePage.advisorAdapter.SetValueUI(AnnotationAdvisorRule.AwakeSingleton(164732), map2.GetValueUI(AnnotationAdvisorRule.AwakeSingleton(164732)));
+                    _PrototypePage.advisorAdapter.SetValueUI(AnnotationAdvisorRule.AwakeSingleton(164764), map2.GetValueUI(AnnotationAdvisorRule.AwakeSingleton(164764)));
+                    _PrototypePage.advisorAdapter.SetValueUI(AnnotationAdvisorRule.AwakeSingleton(164794), map2.GetValueUI(AnnotationAdvisorRule.AwakeSingleton(164794)));
                 }
             }
         }
 
         /// <summary>
-        /// The section bytes are combined with m_MerchantPage by StrategyPublisher.GetException to
+        /// The section bytes are combined with _header by PackImageData.packHeaderBody to
         /// form the full image.
         /// </summary>
-        public List<byte> VerifyObject()
+        public List<byte> toImageData()
         {
             List<byte> content = DeleteObject();
-            return StrategyPublisher.GetException(m_MerchantPage, content);
+            return PackImageData.packHeaderBody(_header, content);
         }
 
         /// <summary>
@@ -651,7 +649,7 @@ namespace WeldaRex.Resolver
                 offset_instance = RevertRules();
             }
             List<byte> content = PopObject(offset_instance);
-            return StrategyPublisher.GetException(m_MerchantPage, content);
+            return PackImageData.packHeaderBody(_header, content);
         }
 
         private List<byte> PopObject(int setup_Low)
@@ -785,7 +783,7 @@ namespace WeldaRex.Resolver
         }
 
         /// <summary>
-        /// This builds the section area for VerifyObject. The four core sections and the proxy
+        /// This builds the section area for toImageData. The four core sections and the proxy
         /// section must all exist, or it throws before anything is changed.
         /// </summary>
         private List<byte> DeleteObject()
@@ -926,7 +924,7 @@ namespace WeldaRex.Resolver
             public byte _ResolverAdapter;
             public ushort m_VisitorAdapter;
             public byte[] m_FieldAdapter;
-            public VisitorResolverConsumer advisorAdapter;
+            public HA_DSPParameter_Table advisorAdapter;
             public static ProcState RunRule(byte[] i)
             {
                 if (i == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(200804));
@@ -944,7 +942,7 @@ namespace WeldaRex.Resolver
                 }
                 // The payload is handed to the inner object, and SelectRule regenerates it from
                 // that object. Edits must therefore go through advisorAdapter, not m_FieldAdapter.
-                d.advisorAdapter = new VisitorResolverConsumer(d.m_FieldAdapter);
+                d.advisorAdapter = new HA_DSPParameter_Table(d.m_FieldAdapter);
                 return d;
             }
 
@@ -954,7 +952,7 @@ namespace WeldaRex.Resolver
 
                 // The stored payload and its length are recomputed on every write, so any earlier
                 // m_FieldAdapter contents are discarded.
-                m_FieldAdapter = advisorAdapter.WriteBroadcaster().ToArray();
+                m_FieldAdapter = advisorAdapter.toImageData().ToArray();
                 // The length field is a ushort. A payload over 65535 bytes wraps on this cast and
                 // no longer matches the bytes that follow it.
                 m_VisitorAdapter = (ushort)m_FieldAdapter.Length;
@@ -976,7 +974,7 @@ namespace WeldaRex.Resolver
             public byte listenerAdapter;
             public ushort _DatabaseAdapter;
             public byte[] m_ErrorAdapter;
-            public IssuerResolverConsumer m_SerializerAdapter;
+            public HA_APParameter m_SerializerAdapter;
             public static ValThreadWrapper StopRule(byte[] spec)
             {
                 if (spec == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(200930));
@@ -989,7 +987,7 @@ namespace WeldaRex.Resolver
                     d._DatabaseAdapter = e.ReadUInt16();
                     d.m_ErrorAdapter = e.ReadBytes(d._DatabaseAdapter);
                 }
-                d.m_SerializerAdapter = new IssuerResolverConsumer(d.m_ErrorAdapter);
+                d.m_SerializerAdapter = new HA_APParameter(d.m_ErrorAdapter);
                 return d;
             }
 
@@ -997,7 +995,7 @@ namespace WeldaRex.Resolver
             {
                 if (m_SerializerAdapter == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(201000));
 
-                m_ErrorAdapter = m_SerializerAdapter.InstantiateRules();
+                m_ErrorAdapter = m_SerializerAdapter.toBinaryData();
                 // The same ushort length limit applies here as in the other sections: payloads
                 // must stay at or below 65535 bytes.
                 _DatabaseAdapter = (ushort)m_ErrorAdapter.Length;
@@ -1019,7 +1017,7 @@ namespace WeldaRex.Resolver
             public byte _PageAdapter;
             public ushort m_ThreadAdapter;
             public byte[] _AnnotationAdapter;
-            public MockPage _RoleAdapter;
+            public HA_DSPParameter_MEQTable _RoleAdapter;
             public static ReaderAnnotationStub InitRule(byte[] config)
             {
                 if (config == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(201042));
@@ -1035,7 +1033,7 @@ namespace WeldaRex.Resolver
                     // int.
                     d._AnnotationAdapter = e.ReadBytes(d._PageAdapter * d.m_ThreadAdapter);
                 }
-                d._RoleAdapter = new MockPage(d._AnnotationAdapter, d._PageAdapter, d.m_ThreadAdapter);
+                d._RoleAdapter = new HA_DSPParameter_MEQTable(d._AnnotationAdapter, d._PageAdapter, d.m_ThreadAdapter);
                 return d;
             }
 
@@ -1043,9 +1041,9 @@ namespace WeldaRex.Resolver
             {
                 if (_RoleAdapter == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(201102));
 
-                _AnnotationAdapter = _RoleAdapter.WriteBroadcaster().ToArray();
-                // The width is cast to a byte, so structPage must be 1 to 255 to round-trip.
-                _PageAdapter = (byte)_RoleAdapter.structPage;
+                _AnnotationAdapter = _RoleAdapter.toImageData().ToArray();
+                // The width is cast to a byte, so number_of_element must be 1 to 255 to round-trip.
+                _PageAdapter = (byte)_RoleAdapter.number_of_element;
                 // The count is derived from the serialized length. For example, 24 bytes at width
                 // 8 gives 3 records, while 25 bytes throws on the next line. A width of 0 throws
                 // DivideByZeroException here first.
@@ -1069,7 +1067,7 @@ namespace WeldaRex.Resolver
             public byte m_HelperAdapter;
             public ushort candidateAdapter;
             public byte[] stateAdapter;
-            public FacadeDatabaseComp _AdapterAdapter;
+            public HA_DSPParameter_WDRCTable _AdapterAdapter;
             public static CustomerAdapter DefineRule(byte[] v)
             {
                 if (v == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(201042));
@@ -1084,7 +1082,7 @@ namespace WeldaRex.Resolver
                     // _INTERPRETER section.
                     d.stateAdapter = e.ReadBytes(d.m_HelperAdapter * d.candidateAdapter);
                 }
-                d._AdapterAdapter = new FacadeDatabaseComp(d.stateAdapter, d.m_HelperAdapter, d.candidateAdapter);
+                d._AdapterAdapter = new HA_DSPParameter_WDRCTable(d.stateAdapter, d.m_HelperAdapter, d.candidateAdapter);
                 return d;
             }
 
@@ -1092,8 +1090,8 @@ namespace WeldaRex.Resolver
             {
                 if (_AdapterAdapter == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(201232));
 
-                stateAdapter = _AdapterAdapter.WriteBroadcaster().ToArray();
-                m_HelperAdapter = (byte)_AdapterAdapter.collectionPage;
+                stateAdapter = _AdapterAdapter.toImageData().ToArray();
+                m_HelperAdapter = (byte)_AdapterAdapter.number_of_element;
                 // The count is derived as length ÷ width. A length that is not a multiple of the
                 // width throws next, and a width of 0 throws DivideByZeroException first.
                 candidateAdapter = (ushort)(stateAdapter.Length / m_HelperAdapter);
@@ -1337,7 +1335,7 @@ namespace WeldaRex.Resolver
             public byte m_PolicyAdapter;
             public ushort attributeAdapter;
             public byte[] m_GlobalAdapter;
-            public ProccesorAdvisorMapper m_ServerAdapter;
+            public EARZEN_DSPParameter m_ServerAdapter;
             public static AccountAdapter PrintRule(byte[] config)
             {
                 if (config == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(201768));
@@ -1350,7 +1348,7 @@ namespace WeldaRex.Resolver
                     d.attributeAdapter = e.ReadUInt16();
                     d.m_GlobalAdapter = e.ReadBytes(d.attributeAdapter);
                 }
-                d.m_ServerAdapter = new ProccesorAdvisorMapper(d.m_GlobalAdapter);
+                d.m_ServerAdapter = new EARZEN_DSPParameter(d.m_GlobalAdapter);
                 return d;
             }
 
@@ -1361,7 +1359,7 @@ namespace WeldaRex.Resolver
             {
                 if (m_ServerAdapter == null) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(201768));
 
-                m_GlobalAdapter = m_ServerAdapter.ResolveReader();
+                m_GlobalAdapter = m_ServerAdapter.toBinaryData();
                 attributeAdapter = (ushort)m_GlobalAdapter.Length;
 
                 List<byte> b = new List<byte>();
