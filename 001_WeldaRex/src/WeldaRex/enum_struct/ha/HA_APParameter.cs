@@ -1,168 +1,307 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
+using LantaDex.Adapter;
+using LantaDex.Authentication;
+using LantaDex.Definitions;
+using LantaDex.Models;
+using LantaDex.Objects;
+using LantaDex.Serialization;
+using WeldaRex.Common;
+using WeldaRex.Pools;
+using WeldaRex.Resolver;
+using WeldaRex.Rules;
 
-namespace WeldaRex.enum_struct.ha
-{
+namespace WeldaRex.enum_struct.ha {
     /// <summary>
-    /// The hearing-aid MCU (AP) parameters, 100 bytes, read and written section by section in one
-    /// fixed order (layout taken from the scrambled copy, Consumers/IssuerResolverConsumer). The
-    /// field names there are scrambled, so fields are named by their place: B = a whole byte,
-    /// F = a bit field (bit position and width in the comment).
+    /// The whole record is written and parsed section by section in one fixed order. The byte
+    /// constructor and toBinaryData must keep the same order, or every later section is
+    /// misread.
     /// </summary>
-    public class HA_APParameter
-    {
-        /// <summary>A section of bit fields and bytes: each entry is (byte index, bit, width); width 8 is a whole byte.</summary>
-        public class Section
+    public class HA_APParameter {
+
+        LogBinMsg protocolPage;
+
+        public ParamErrorAdapter m_PolicyPage;
+
+        public PoolPageDeSerializer _AttributePage;
+
+        public List<ComparatorPage> _GlobalPage;
+
+        public ParamsPublisherDef serverPage;
+
+        public IssuerRoleModel _MappingPage;
+
+        public ThreadDatabasePool m_ConfigPage;
+
+        public ExpressionPublisher MCU_Param_User_EQ;
+
+        public ReponsePublisher m_FilterPage;
+
+        public DefinitionPublisher getterPage;
+
+        public DatabasePage m_StrategyPage;
+
+        public ConsumerPage m_CallbackPage;
+
+        public HA_APParameter() {
+            InvocationVisitorResolver.PopFilter();
+            this.protocolPage = LogBinMsg.getLog();
+            this.m_PolicyPage = new ParamErrorAdapter();
+            this._AttributePage = new PoolPageDeSerializer();
+            this._GlobalPage = new List<ComparatorPage>();
+            // Always eight slots of three bytes each, which is 24 bytes of the record.
+            for (int i = 0; i < 8; i++) {
+                this._GlobalPage.Add(new ComparatorPage());
+            }
+            // Slot 0 packs to 0x30 (bit 4 plus 1 << 5). Slot 1 packs to 0x9F (bits 0 to 4 plus 4
+            // << 5).
+            this._GlobalPage[0].parameterPage = 1;
+            this._GlobalPage[0]._ComposerPage = 1;
+            this._GlobalPage[1]._SingletonPage = 1;
+            this._GlobalPage[1]._BroadcasterPage = 1;
+            this._GlobalPage[1]._WatcherPage = 1;
+            this._GlobalPage[1].m_WorkerPage = 1;
+            this._GlobalPage[1].parameterPage = 1;
+            this._GlobalPage[1]._ComposerPage = 4;
+            this.serverPage = new ParamsPublisherDef();
+            this._MappingPage = new IssuerRoleModel();
+            this.m_ConfigPage = new ThreadDatabasePool();
+            this.MCU_Param_User_EQ = new ExpressionPublisher();
+            this.m_FilterPage = new ReponsePublisher();
+            this.getterPage = new DefinitionPublisher();
+            this.m_StrategyPage = new DatabasePage();
+            this.m_CallbackPage = new ConsumerPage();
+         
+		  }
+
+        public HA_APParameter(byte[] param) {
+            InvocationVisitorResolver.PopFilter();
+            this.protocolPage = LogBinMsg.getLog();
+            // On a new object every field here is still null, so this changes nothing.
+            this.PushRules();
+            // ComparatorPage.ExcludeRules throws EndOfStreamException when the buffer ends inside
+            // its three bytes.
+            MemoryStream memoryStream = new MemoryStream(param);
+            BinaryReader binaryReader = new BinaryReader(memoryStream);
+            this.m_PolicyPage = ParamErrorAdapter.SortRules(binaryReader);
+            this._AttributePage = PoolPageDeSerializer.CreateRules(binaryReader);
+            this._GlobalPage = new List<ComparatorPage>();
+            for (int i = 0; i < 8; i++) {
+                ComparatorPage comparatorPage = ComparatorPage.ExcludeRules(binaryReader);
+                this._GlobalPage.Add(comparatorPage);
+            }
+            this.serverPage = ParamsPublisherDef.CollectRules(binaryReader);
+            this._MappingPage = IssuerRoleModel.RemoveRules(binaryReader);
+            this.m_ConfigPage = ThreadDatabasePool.ResetRules(binaryReader);
+            this.MCU_Param_User_EQ = ExpressionPublisher.VerifyRules(binaryReader);
+            this.m_FilterPage = ReponsePublisher.ManageRules(binaryReader);
+            this.getterPage = DefinitionPublisher.ForgotRules(binaryReader);
+            this.m_StrategyPage = DatabasePage.GetRules(binaryReader);
+            this.m_CallbackPage = ConsumerPage.CloneRules(binaryReader);
+        }
+
+        /// <summary>
+        /// Only clears references. m_ConfigPage and m_CallbackPage keep their values.
+        /// </summary>
+        private void PushRules() {
+            this.m_PolicyPage = null;
+            this._AttributePage = null;
+            if (this._GlobalPage != null) {
+                this._GlobalPage.Clear();
+                this._GlobalPage = null;
+            }
+            this.serverPage = null;
+            this._MappingPage = null;
+            this.MCU_Param_User_EQ = null;
+            this.m_FilterPage = null;
+            this.getterPage = null;
+            this.m_StrategyPage = null;
+        }
+
+        /// <summary>
+        /// Same section order as the byte constructor. The count that is printed and logged is the
+        /// total record length.
+        /// </summary>
+        public byte[] toBinaryData() {
+            List<byte> nums = new List<byte>();
+            nums.AddRange(this.m_PolicyPage.WriteRules());
+            nums.AddRange(this._AttributePage.PatchRules());
+            foreach (ComparatorPage _generationPage in this._GlobalPage) {
+                nums.AddRange(_generationPage.ListRules());
+            }
+            nums.AddRange(this.serverPage.RateRules());
+            nums.AddRange(this._MappingPage.QueryRules());
+            nums.AddRange(this.m_ConfigPage.MoveRules());
+            nums.AddRange(this.MCU_Param_User_EQ.CustomizeRules());
+            nums.AddRange(this.m_FilterPage.MapRules());
+            nums.AddRange(this.getterPage.DisableRules());
+            nums.AddRange(this.m_StrategyPage.IncludeRules());
+			nums.AddRange(this.m_CallbackPage.ResolveRules());
+			
+			Console.WriteLine(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163412) + (int) nums.Count);
+            protocolPage.log(WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(163412) + (int) nums.Count);
+            return nums.ToArray();
+        }
+
+     
+        /// <summary>
+        /// version_ident must be 0 to 7, or ElementAt throws ArgumentOutOfRangeException. Only the
+        /// packed flag byte comes from the slot. The second and third bytes are always zero, so the
+        /// result is always three bytes.
+        /// </summary>
+        public byte[] GetCommandModetable(int version_ident)
         {
-            public readonly int[][] Layout;
-            public readonly byte[] Value;
+            List<byte> nums = new List<byte>();
+            byte num = 0;
+            byte num1 = 0;
+            byte num2 = 0;
+            num =  (byte)  ((num |  (byte)  ((this._GlobalPage.ElementAt<ComparatorPage>(version_ident)._SingletonPage & 1))));
+            num =  (byte)  ((num |  (byte)  (((this._GlobalPage.ElementAt<ComparatorPage>(version_ident)._BroadcasterPage & 1) << 1))));
+            num =  (byte)  ((num |  (byte)  (((this._GlobalPage.ElementAt<ComparatorPage>(version_ident)._WatcherPage & 1) << 2))));
+            num =  (byte)  ((num |  (byte)  (((this._GlobalPage.ElementAt<ComparatorPage>(version_ident).m_WorkerPage & 1) << 3))));
+            num =  (byte)  ((num |  (byte)  (((this._GlobalPage.ElementAt<ComparatorPage>(version_ident).parameterPage & 1) << 4))));
+            num =  (byte)  ((num |  (byte)  (((this._GlobalPage.ElementAt<ComparatorPage>(version_ident)._ComposerPage & 7) << 5))));
+            nums.Add(num);
+            nums.Add(num1);
+            nums.Add(num2);
+            return nums.ToArray();
+        }
 
-            public Section(int[][] layout, params byte[] defaults)
-            {
-                Layout = layout;
-                Value = new byte[layout.Length];
-                Array.Copy(defaults, Value, Math.Min(defaults.Length, Value.Length));
-            }
 
-            public int Size
-            {
-                get { int n = 0; foreach (var f in Layout) n = Math.Max(n, f[0] + 1); return n; }
-            }
 
-            public void Read(BinaryReader br)
+        /// <summary>
+        /// One byte: four flags in bits 0 to 3, with bits 4 to 7 always zero.
+        /// </summary>
+        public byte[] FlushRules()
+        {
+            List<byte> nums = new List<byte>();
+            byte num = 0;
+            num = (byte)((num | (byte)((this.serverPage._StatePage & 1))));
+            num = (byte)((num | (byte)(((this.serverPage._AdapterPage & 1) << 1))));
+            num = (byte)((num | (byte)(((this.serverPage._ParamsPage & 1) << 2))));
+            num = (byte)((num | (byte)(((this.serverPage.m_DecoratorPage & 1) << 3))));
+            nums.Add(num);
+            return nums.ToArray();
+        }
+
+
+        /// <summary>
+        /// Four bytes. Bytes 0 and 2 share one layout: bit 0 is a flag, bits 1 to 4 a 0 to 15
+        /// field, and bits 5 to 7 a 0 to 7 field. Bytes 1 and 3 each carry a two-bit field, with
+        /// the upper six bits zero. Example: exceptionPage 1, m_RulesPage 5 and _ObjectPage 2 give
+        /// 0x01 | 0x0A | 0x40 = 0x4B.
+        /// </summary>
+        public byte[] ReadRules()
+        {
+            List<byte> nums = new List<byte>();
+            byte num = 0;
+            byte num1 = 0;
+            byte num2 = 0;
+            byte num3 = 0;
+            num =  (byte)  ((num |  this._MappingPage.exceptionPage & 1));
+            num =  (byte)  ((num |  (byte)  (((this._MappingPage.m_RulesPage & 15) << 1))));
+            num =  (byte)  ((num |  (byte)  (((this._MappingPage._ObjectPage & 7) << 5))));
+            nums.Add(num);
+            num1 =  (byte)  ((num1 |  this._MappingPage.m_ReaderPage & 3));
+            nums.Add(num1);
+            num2 =  (byte)  ((num2 |  this._MappingPage.m_ParserPage & 1));
+            num2 =  (byte)  ((num2 |  (byte)  (((this._MappingPage.basePage & 15) << 1))));
+            num2 =  (byte)  ((num2 |  (byte)  (((this._MappingPage.refPage & 7) << 5))));
+            nums.Add(num2);
+            num3 =  (byte)  ((num3 |  this._MappingPage._SystemPage & 3));
+            nums.Add(num3);
+            return nums.ToArray();
+        }
+
+     
+
+        /// <summary>
+        /// One byte, with two flags in bits 0 and 1 and the other bits zero.
+        /// </summary>
+        public byte[] StartRules()
+        {
+            List<byte> nums = new List<byte>();
+            byte num = 0;
+            num =  (byte)  ((num |  (byte)  ((this.MCU_Param_User_EQ.regPublisher & 1))));
+            num =  (byte)  ((num |  (byte)  (((this.MCU_Param_User_EQ._ModelPublisher & 1) << 1))));
+            nums.Add(num);
+            return nums.ToArray();
+        }
+
+       
+        /// <summary>
+        /// These two calls run before any field is read, so the bytes reflect whatever they change.
+        /// The length is two plus the lengths of the two arrays.
+        /// </summary>
+        public byte[] EnableRules()
+        {
+            this.MCU_Param_User_EQ.PopRules(this.MCU_Param_User_EQ._EQ_L);
+            this.MCU_Param_User_EQ.AwakeRules(this.MCU_Param_User_EQ._EQ_R);
+            List<byte> nums = new List<byte>();
+            nums.Add(this.MCU_Param_User_EQ.proccesorPublisher);
+            nums.AddRange(this.MCU_Param_User_EQ._FacadePublisher);
+            nums.Add(this.MCU_Param_User_EQ._ManagerPublisher);
+            nums.AddRange(this.MCU_Param_User_EQ.m_TokenPublisher);
+            return nums.ToArray();
+        }
+
+  
+
+        /// <summary>
+        /// Always four bytes: two from m_ConfigPage, then two from m_CallbackPage.
+        /// </summary>
+        public byte[] InterruptRules()
+        {
+            List<byte> nums = new List<byte>();
+            nums.Add(this.m_ConfigPage._ProcessPage);
+            nums.Add(this.m_ConfigPage.m_InfoPage);
+            nums.Add(this.m_CallbackPage.m_HelperPage);
+            nums.Add(this.m_CallbackPage.candidatePage);
+            return nums.ToArray();
+        }
+
+     
+        /// <summary>
+        /// The same three sections, in the same order, as their stretch inside toBinaryData.
+        /// </summary>
+        public byte[] CheckRules()
+        {
+            List<byte> nums = new List<byte>();
+            nums.AddRange(this.m_FilterPage.MapRules().ToList<byte>());
+            nums.AddRange(this.getterPage.DisableRules().ToList<byte>());
+            nums.AddRange(this.m_StrategyPage.IncludeRules().ToList<byte>());
+            return nums.ToArray();
+        }
+
+ 
+
+        /// <summary>
+        /// Packs bytes three at a time into little-endian uints, so the top byte of each value is
+        /// always zero. A trailing group of one or two bytes still makes one value. Example: 01 02
+        /// 03 04 gives 0x030201 and 0x04. An empty list gives an empty list.
+        /// </summary>
+        public static List<uint> CalculateRules(List<byte> spec)
+        {
+            List<uint> nums = new List<uint>();
+            uint num = 0;
+            for (int i = 0; i < spec.Count; i++)
             {
-                byte[] b = br.ReadBytes(Size);
-                if (b.Length < Size) throw new EndOfStreamException();
-                for (int i = 0; i < Layout.Length; i++)
+                // The shift is 0, 8 or 16 bits by position in the group, so a byte never reaches
+                // the sign bit of the int.
+                num = num |  (uint)  (spec[i] <<   8 * (i % 3));
+                if ((i + 1) % 3 == 0)
                 {
-                    Value[i] = (byte)((b[Layout[i][0]] >> Layout[i][1]) & ((1 << Layout[i][2]) - 1));
+                    nums.Add(num);
+                    num = 0;
                 }
             }
-
-            public byte[] ToBytes()
+            if (spec.Count % 3 != 0)
             {
-                byte[] b = new byte[Size];
-                for (int i = 0; i < Layout.Length; i++)
-                {
-                    b[Layout[i][0]] |= (byte)((Value[i] & ((1 << Layout[i][2]) - 1)) << Layout[i][1]);
-                }
-                return b;
+                nums.Add(num);
             }
-        }
-
-        static int[] F(int index, int bit, int width) { return new[] { index, bit, width }; }
-        static int[] B(int index) { return new[] { index, 0, 8 }; }
-
-        /// <summary>15 bytes; bytes 8..11 are one little-endian uint (four whole bytes here).</summary>
-        public Section MCU_Param_System = new Section(new[] { F(0, 0, 1), F(0, 1, 1), B(1), F(2, 0, 1), F(2, 1, 1), F(2, 2, 1),
-            B(3), B(4), B(5), B(6), B(7), B(8), B(9), B(10), B(11), B(12), B(13), F(14, 0, 1) },
-            1, 1, 0, 0, 0, 0, 0, 6, 2, 0, 0, 0, 0, 0, 0, 3, 3, 0);
-        public Section MCU_Param_Byte5 = new Section(new[] { B(0), B(1), B(2), B(3), B(4) });
-        /// <summary>Eight modes of three bytes: five flags and a 3-bit value, then two bytes.</summary>
-        public List<Section> MCU_Param_Mode = new List<Section>();
-        public Section MCU_Param_Switch = new Section(new[] { F(0, 0, 1), F(0, 1, 1), F(0, 2, 1), F(0, 3, 1), F(0, 4, 4) }, 1, 1, 1, 1, 0);
-        public Section MCU_Param_Level = new Section(new[] { F(0, 0, 1), F(0, 1, 4), F(0, 5, 3), F(1, 0, 2), F(2, 0, 1), F(2, 1, 4), F(2, 5, 3),
-            F(3, 0, 2), F(4, 0, 1), F(4, 1, 1) }, 1, 3, 0, 2, 1, 3, 0, 2, 0, 0);
-        public Section MCU_Param_Byte2 = new Section(new[] { B(0), B(1) });
-        public HA_User_EQ MCU_Param_User_EQ = new HA_User_EQ();
-        public Section MCU_Param_Flags8 = new Section(new[] { F(0, 0, 1), F(0, 1, 1), F(0, 2, 1), F(0, 3, 1), F(0, 4, 1), F(0, 5, 1), F(0, 6, 1), F(0, 7, 1), B(1), B(2) });
-        public Section MCU_Param_Flags5a = new Section(new[] { F(0, 0, 1), F(0, 1, 1), F(0, 2, 1), F(0, 3, 1), F(0, 4, 1), F(0, 5, 3), B(1), B(2) });
-        public Section MCU_Param_Flags5b = new Section(new[] { F(0, 0, 1), F(0, 1, 1), F(0, 2, 1), F(0, 3, 1), F(0, 4, 1), F(0, 5, 3), B(1), B(2) });
-        public Section MCU_Param_Tail = new Section(new[] { B(0), B(1) });
-
-        private static Section newMode()
-        {
-            return new Section(new[] { F(0, 0, 1), F(0, 1, 1), F(0, 2, 1), F(0, 3, 1), F(0, 4, 1), F(0, 5, 3), B(1), B(2) });
-        }
-
-        private IEnumerable<Section> before()
-        {
-            yield return MCU_Param_System;
-            yield return MCU_Param_Byte5;
-            foreach (var m in MCU_Param_Mode) yield return m;
-            yield return MCU_Param_Switch;
-            yield return MCU_Param_Level;
-            yield return MCU_Param_Byte2;
-        }
-
-        private IEnumerable<Section> after()
-        {
-            yield return MCU_Param_Flags8;
-            yield return MCU_Param_Flags5a;
-            yield return MCU_Param_Flags5b;
-            yield return MCU_Param_Tail;
-        }
-
-        /// <summary>Defaults: mode 1 packs to 0x30, mode 2 to 0x9F.</summary>
-        public HA_APParameter()
-        {
-            for (int i = 0; i < 8; i++) MCU_Param_Mode.Add(newMode());
-            MCU_Param_Mode[0].Value[4] = 1;
-            MCU_Param_Mode[0].Value[5] = 1;
-            for (int i = 0; i < 5; i++) MCU_Param_Mode[1].Value[i] = 1;
-            MCU_Param_Mode[1].Value[5] = 4;
-        }
-
-        /// <summary>Reads the sections in order; a short buffer throws EndOfStreamException.</summary>
-        public HA_APParameter(byte[] data) : this()
-        {
-            using (var br = new BinaryReader(new MemoryStream(data)))
-            {
-                foreach (var s in before()) s.Read(br);
-                MCU_Param_User_EQ = new HA_User_EQ(br);
-                foreach (var s in after()) s.Read(br);
-            }
-        }
-
-        public byte[] toBinaryData()
-        {
-            var list = new List<byte>();
-            foreach (var s in before()) list.AddRange(s.ToBytes());
-            list.AddRange(MCU_Param_User_EQ.toBinaryData());
-            foreach (var s in after()) list.AddRange(s.ToBytes());
-            Console.WriteLine("HA_APParameter size = " + list.Count);
-            LogBinMsg.getLog().log("HA_APParameter size = " + list.Count);
-            return list.ToArray();
-        }
-
-        /// <summary>The mode's flag byte followed by two zero bytes; index must be 0..7.</summary>
-        public byte[] GetCommandModetable(int index)
-        {
-            return new byte[] { MCU_Param_Mode[index].ToBytes()[0], 0, 0 };
-        }
-    }
-
-    /// <summary>
-    /// User EQ: a flag byte (two flags), then left and right curves of one overall and 17 band
-    /// gains (signed bytes).
-    /// </summary>
-    public class HA_User_EQ
-    {
-        public byte Switch_L, Switch_R;
-        public HA_Table.HA_Element_Group _EQ_L, _EQ_R;
-
-        public HA_User_EQ()
-        {
-            _EQ_L = (HA_Table.HA_Element_Group)HA_Table.AddGroupElement("User EQ L", "Group", new byte[18]);
-            _EQ_R = (HA_Table.HA_Element_Group)HA_Table.AddGroupElement("User EQ R", "Group", new byte[18]);
-        }
-
-        public HA_User_EQ(BinaryReader br)
-        {
-            byte k = br.ReadByte();
-            Switch_L = (byte)(k & 1);
-            Switch_R = (byte)((k >> 1) & 1);
-            _EQ_L = (HA_Table.HA_Element_Group)HA_Table.AddGroupElement("User EQ L", "Group", br.ReadBytes(18));
-            _EQ_R = (HA_Table.HA_Element_Group)HA_Table.AddGroupElement("User EQ R", "Group", br.ReadBytes(18));
-        }
-
-        public byte[] toBinaryData()
-        {
-            var list = new List<byte> { (byte)((Switch_L & 1) | (Switch_R & 1) << 1) };
-            list.AddRange(_EQ_L.GetBytes());
-            list.AddRange(_EQ_R.GetBytes());
-            return list.ToArray();
+            return nums;
         }
     }
 }
