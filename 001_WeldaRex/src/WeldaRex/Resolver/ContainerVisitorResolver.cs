@@ -77,8 +77,8 @@ namespace WeldaRex.Resolver
                 }
                 catch (Exception e2)
                 {
-                    global::WeldaRex.Rules.HelperField.CalculateError().CompareError(e2);
-					if(global::WeldaRex.Common.PoolField._AuthenticationField) throw new Exception(global::WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(160902));
+                    global::WeldaRex.LogBinMsg.getLog().writeError(e2);
+					if(global::WeldaRex.ota_rd.ConnectManager.IS_RD_VERSION) throw new Exception(global::WeldaRex.Rules.AnnotationAdvisorRule.AwakeSingleton(160902));
                 }
                 
             }
