@@ -291,7 +291,7 @@ namespace EvveTix
                     labelCurFWver.Visible = true;
                     labelCurFWver.Text = ResourceStr.fwver;
                     labeltargetver.Visible = true;
-                    labeltargetver.Text = ResourceStr.newver + Common.updateInfo.strTarFlashFWVer + "." + Common.updateInfo.uTarCMFWVer.ToString();
+                    labeltargetver.Text = ResourceStr.newver + Common.updateInfo.strTarFlashFWVer + "." + Common.updateInfo.uTarCMFWVer.ToString("X4");
                     labeltargetver.ForeColor = Common.greendarktheme;
                     buttonUpdate.BackgroundImage = global::EvveTix.Properties.Resources.button_update_normal;
                     buttonUpdate.Enabled = true;

@@ -5,8 +5,11 @@
  * fwversion (main firmware version text), cmversion (audio-chip version, hex) and serial.
  * Its versions follow what is flashed: a CM image's first two bytes (little-endian) become
  * cmversion; the main flash image's first bytes (NUL-terminated text) become fwversion when
- * the bootloader is left. Entering the bootloader clears the serial number. After a CM update
- * or leaving the bootloader the device restarts: it is unplugged for 1.5 s.
+ * the bootloader is left. Entering the bootloader clears the serial number of a speaker whose
+ * firmware is "1.6.10" or lower or whose CM version is below 0409 (those USBUpdate backs up). After
+ * a CM update or leaving the bootloader the device restarts: it is unplugged for 1.5 s. A speaker
+ * plugged in ROM mode (plug.sh ... rom) holds its normal ids in normalVendor/normalProduct and
+ * comes back under them.
  */
 #include <pthread.h>
 #include <stdio.h>
@@ -77,9 +80,13 @@ static void *replug(void *arg)
 
 static void restart(void)
 {
-    char *ids = calloc(32, 1);
-    read_file("idVendor", ids, 16);
-    read_file("idProduct", ids + 16, 16);
+    char *ids = calloc(32, 1), path[1024];
+    if (!read_file("normalVendor", ids, 16) || !read_file("normalProduct", ids + 16, 16)) {
+        read_file("idVendor", ids, 16);
+        read_file("idProduct", ids + 16, 16);
+    }
+    dev_path(path, sizeof path, "normalVendor"); unlink(path);
+    dev_path(path, sizeof path, "normalProduct"); unlink(path);
     pthread_t t;
     pthread_create(&t, NULL, replug, ids);
     pthread_detach(t);
@@ -140,10 +147,14 @@ int SendCmd(void *handle, unsigned short cmdclass, unsigned short cmdid, unsigne
             unsigned char datalen, unsigned short retry, unsigned short delay, const unsigned char *data, unsigned char *response)
 {
     if (!handle) return ST_FAIL;
-    if (cmdclass == 7 && cmdid == 10 && subcmd == 0) {          /* enter the bootloader: erases the serial */
+    if (cmdclass == 7 && cmdid == 10 && subcmd == 0) {          /* enter the bootloader: erases an older speaker's serial */
+        char fw[64], cm[32];
+        read_file("fwversion", fw, sizeof fw);
+        read_file("cmversion", cm, sizeof cm);
         bootloader = 1;
         memset(flash, 0xFF, sizeof flash);
-        write_file("serial", "");
+        if (strcmp(fw, "1.6.10") <= 0 || strtoul(cm, NULL, 16) < 0x409)
+            write_file("serial", "");
         return ST_SUCCESS;
     }
     if (cmdclass == 7 && cmdid == 10 && subcmd == 128) {        /* region information */

@@ -16,13 +16,21 @@ namespace Tests
     {
         public static readonly string OutDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../005_EvveTix/bin/Debug/net48/"));
 
-        public static string PlugDevice(string fwversion, string cmversion, string serial)
+        /// <summary>
+        /// With rom, the device shows up under the data file's ROM ids until its CM update (plug.sh's rom).
+        /// </summary>
+        public static string PlugDevice(string fwversion, string cmversion, string serial, bool rom = false)
         {
             string root = Path.Combine(Path.GetTempPath(), "evvetix-usb-" + Guid.NewGuid().ToString("N"));
             string dev = Path.Combine(root, "evvetix-stub");
             Directory.CreateDirectory(dev);
             File.WriteAllText(Path.Combine(dev, "idVendor"), "1209\n");
-            File.WriteAllText(Path.Combine(dev, "idProduct"), "ee05\n");
+            File.WriteAllText(Path.Combine(dev, "idProduct"), rom ? "ee06\n" : "ee05\n");
+            if (rom)
+            {
+                File.WriteAllText(Path.Combine(dev, "normalVendor"), "1209\n");
+                File.WriteAllText(Path.Combine(dev, "normalProduct"), "ee05\n");
+            }
             File.WriteAllText(Path.Combine(dev, "fwversion"), fwversion + "\n");
             File.WriteAllText(Path.Combine(dev, "cmversion"), cmversion + "\n");
             File.WriteAllText(Path.Combine(dev, "serial"), serial + "\n");
