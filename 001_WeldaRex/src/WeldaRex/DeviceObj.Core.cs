@@ -4,7 +4,6 @@ using WeldaRex.hid;
 using WeldaRex.util.bth;
 using System;
 using System.Collections.Generic;
-using System.IO.Ports;
 using System.Text;
 using System.Threading;
 
@@ -12,8 +11,8 @@ namespace WeldaRex
 {
     /// <summary>
     /// The device object's core: opening a transport (serial port, SPP, Bluetooth socket, HID, or
-    /// a BLE dongle connection), write, the receive path through ResBinParser, and the OTA, DSP,
-    /// HA and tracer command builders the other pieces call.
+    /// a BLE dongle connection), handing HID and BLE input to the receive path (DeviceObj.6), and
+    /// the OTA, DSP, HA and tracer command builders the other pieces call.
     /// </summary>
     public partial class DeviceObj : enum_struct.ICommonRW
     {
@@ -138,8 +137,50 @@ namespace WeldaRex
 
         private List<ResMessage> _listLastState = new List<ResMessage>();
 
+        /// <summary>
+        /// Declared with the scrambled copy's other fields (Filters/Interpreter.cs), used by the
+        /// receive handler and dispatch (DeviceObj.6): events no caller names, the time of the last
+        /// bytes received, and flags that only that copy sets.
+        /// </summary>
+        public event MMIStateEventHandler _Token;
+        public event CF1MessageHandler m_Method;
+        public event TouchLiveReportHandler _Reponse;
+        public event HIDScanResultHandler registry;
+        public DateTime m_ThreadResolver;
+        private bool algo = false;
+        private bool _Request = false;
+        private bool _Mapper = false;
+        private bool _AdapterResolver;
+        private List<string> m_ParamsResolver;
+
+        /// <summary>
+        /// What PostAdvisor and close hand to their threads (DeviceObj.6 names them; no file holds
+        /// them): the attempt whose follow-up runs, and whether closing releases the logger.
+        /// </summary>
+        private class d
+        {
+            public DeviceObj _FacadeConsumer;
+            public int m_ProccesorConsumer;
+
+            public void RevertTag()
+            {
+                _FacadeConsumer.RunAdvisor(m_ProccesorConsumer);
+            }
+        }
+
+        private class f
+        {
+            public DeviceObj m_ManagerConsumer;
+            public bool tokenConsumer;
+
+            public void CancelProduct()
+            {
+                m_ManagerConsumer.ConcatAdvisor(tokenConsumer);
+            }
+        }
+
         //HC-05
-        private HC05Reply _HC05Reply = new HC05Reply();
+        private hc05.HC05Reply _HC05Reply = new hc05.HC05Reply();
         private StringBuilder _sbINQReply = new StringBuilder();
         private List<hc05.HC05ScanResult> _listScanBuffer = new List<hc05.HC05ScanResult>();
         private int[] _hc05_baudrates = new int[] { 9600, 28800, 19200, 38400, 57600, 115200 };
@@ -150,56 +191,6 @@ namespace WeldaRex
         private int _INQM_param_time = 30;
         public int HC05_offon_sleep1 = 300;
         public int HC05_offon_sleep2 = 500;
-
-        /// <summary>
-        /// The reply of the AT command sent last: the text received, and whether it ended (a line
-        /// "OK" or one starting "ERROR"; with wait_keyword set, "OK" counts only after a line holding
-        /// the keyword).
-        /// </summary>
-        private class HC05Reply
-        {
-            public bool IS_REPLY = false;
-            public StringBuilder Reply = new StringBuilder();
-            public string cmd = "";
-            public string wait_keyword = "";
-
-            public void reset()
-            {
-                IS_REPLY = false;
-                wait_keyword = "";
-                Reply = new StringBuilder();
-            }
-
-            public bool IsOKorError()
-            {
-                bool has_keyword = false;
-                foreach (string l in Reply.ToString().Split('\n'))
-                {
-                    string line = l.Trim();
-                    if (wait_keyword.Length > 0)
-                    {
-                        if (line.ToUpper().IndexOf(wait_keyword.ToUpper()) != -1) has_keyword = true;
-                        if (line.Equals("OK") && has_keyword) return true;
-                    }
-                    else
-                    {
-                        if (line.Equals("OK")) return true;
-                        if (line.StartsWith("ERROR")) return true;
-                    }
-                }
-                return false;
-            }
-
-            public bool IsReply(int timeout = 3000)
-            {
-                if (IS_REPLY) return true;
-                lock (this)
-                {
-                    Monitor.Wait(this, timeout);
-                }
-                return IS_REPLY;
-            }
-        }
 
         public DeviceObj()
         {
@@ -216,21 +207,6 @@ namespace WeldaRex
         public HID HIDObj
         {
             get { return _hid; }
-        }
-
-        public void log(string msg)
-        {
-            _log.log("[" + _portname + "]" + msg);
-        }
-
-        public void error(Exception e)
-        {
-            _log.writeError(e);
-        }
-
-        private void reportMsg(string msg)
-        {
-            log("[REPORT]" + msg);
         }
 
         //open / close
@@ -332,33 +308,6 @@ namespace WeldaRex
             return _port != null && _port.IsOpen;
         }
 
-        public void close()
-        {
-            close(true);
-        }
-
-        /// <summary>
-        /// Closes the serial port or the Bluetooth socket. A BLE or HID link is the transport
-        /// object's to close; with is_disable_ble_mode the device stops using it.
-        /// </summary>
-        public void close(bool is_disable_ble_mode)
-        {
-            _isNetworkStreamRunning = false;
-            if (_bc != null)
-            {
-                try { _bc.Close(); } catch (Exception e) { error(e); }
-                _bc = null;
-                _network_stream = null;
-                if (_bleMode == BLEMode.NETWORK_STREAM) _bleMode = BLEMode.NONE;
-            }
-            if (_port != null)
-            {
-                try { closeDevice(); } catch (Exception e) { error(e); }
-                _port = null;
-            }
-            if (is_disable_ble_mode) disableBLEMode();
-        }
-
         public void clearCacheData()
         {
             _chip_id = 0;
@@ -441,76 +390,6 @@ namespace WeldaRex
             if (_ble267connection == null || Utils.isSame(connection, _ble267connection)) parseData(data);
         }
 
-        private void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
-        {
-            try
-            {
-                SerialPort port = (SerialPort)sender;
-                int n = port.BytesToRead;
-                if (n <= 0) return;
-                byte[] buf = new byte[n];
-                n = port.Read(buf, 0, n);
-                if (n <= 0) return;
-                if (n < buf.Length) Array.Resize(ref buf, n);
-                if (_isHC05_AT_mode)
-                {
-                    processingAT(buf);
-                }
-                else
-                {
-                    parseData(buf);
-                }
-            }
-            catch (Exception ex)
-            {
-                error(ex);
-            }
-        }
-
-        /// <summary>
-        /// Frames the received bytes, wakes the commands waiting for them and passes the messages
-        /// on: MMI states are kept for get_STATE, HA notifications go to onHAMessageNotify, and all
-        /// messages of the batch to AllDataEvent.
-        /// </summary>
-        private void parseData(byte[] buf)
-        {
-            List<ResMessage> list;
-            lock (rbParser)
-            {
-                if (_islogTxRx) _log.log("[RX]" + BitConverter.ToString(buf));
-                rbParser.addBuf(buf);
-                bool hasPulse = false;
-                list = rbParser.readNextMsg(ref hasPulse);
-            }
-            if (list.Count == 0) return;
-            foreach (ResMessage rm in list)
-            {
-                if (rm.event_type == CommandType.CT_07_MMI)
-                {
-                    lock (_listLastState)
-                    {
-                        _listLastState.Add(rm);
-                    }
-                }
-                else if (rm.event_type == CommandType.CT_0B_HA)
-                {
-                    byte[] d = rm.getData();
-                    if (d != null && d.Length > 0 && (d[0] & 0x40) > 0 && onHAMessageNotify != null)
-                    {
-                        onHAMessageNotify(this, rm);
-                    }
-                }
-                else if (rm.event_type == 2 && rm.msg != null && rm.msg.Length > 0)
-                {
-                    _log.log("[LOG]" + rm.msg);
-                }
-            }
-            if (AllDataEvent != null)
-            {
-                AllDataEvent(this, list);
-            }
-        }
-
         //write
 
         /// <summary>
@@ -519,58 +398,6 @@ namespace WeldaRex
         public byte nextTransmission()
         {
             return (byte)((_transmission + 1) % 128);
-        }
-
-        /// <summary>
-        /// Sends a frame over the open transport. A command frame ('P''A') whose byte 3 is still 0
-        /// gets the next sequence number there. A pending abort makes one call throw.
-        /// </summary>
-        public bool write(byte[] buf, string name = "", bool is_log = true)
-        {
-            if (_isAbort)
-            {
-                _isAbort = false;
-                throw new VELROVIO.IxnoNo("User Abort");
-            }
-            if (buf.Length >= 5 && buf[0] == 0x50 && buf[1] == 0x41 && buf[3] == 0)
-            {
-                _transmission = nextTransmission();
-                buf[3] = _transmission;
-            }
-            if (rbParser.IsCountResponseOTA)
-            {
-                lock (rbParser._listFrameTrx)
-                {
-                    rbParser._listFrameTrx.Add(buf);
-                }
-            }
-            if (_bleMode == BLEMode.HID)
-            {
-                _hid.write(buf);
-            }
-            else if (_bleMode == BLEMode.BLE267)
-            {
-                _ble267.write_attr_cmd(_ble267connection, buf);
-            }
-            else if (_bleMode == BLEMode.BLE112)
-            {
-                _ble112.write_attr(_ble112connection, buf);
-            }
-            else if (_bleMode == BLEMode.NETWORK_STREAM)
-            {
-                if (_network_stream == null) return false;
-                _network_stream.Write(buf, 0, buf.Length);
-            }
-            else
-            {
-                if (_port == null || !_port.IsOpen) return false;
-                _port.Write(buf, 0, buf.Length);
-            }
-            if (is_log || _islogTxRx)
-            {
-                _log.log("[TX]" + BitConverter.ToString(buf) + " " + name);
-            }
-            return true;
         }
 
         //chip
@@ -990,7 +817,7 @@ namespace WeldaRex
 
         //tracer (CT_02_CLI)
 
-        public bool write_tracer(string cmd)
+        public bool write_tracer(string cmd, int timeout = 3000)
         {
             List<byte> l = new List<byte> { 0x50, 0x41, CommandType.CT_02_CLI, 0x00, 0x00 };
             l.AddRange(Encoding.ASCII.GetBytes(cmd));
@@ -1023,12 +850,6 @@ namespace WeldaRex
             {
                 rbParser.IsTracerCmd = false;
             }
-        }
-
-        private void write_tracer_nvdsw()
-        {
-            if (_isWriteTracerNvdswDone) return;
-            _isWriteTracerNvdswDone = write_tracer("tracer nvdsw");
         }
     }
 }

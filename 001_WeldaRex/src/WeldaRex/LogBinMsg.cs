@@ -33,5 +33,35 @@ namespace WeldaRex
         {
             log("[ERROR] " + ex);
         }
+
+        /// <summary>
+        /// Calls of the scrambled copies (HelperField) that the plain code never names (DeviceObj.6):
+        /// text goes to the log; raw frames, a key and a release have no file here to go to.
+        /// </summary>
+        public void ReflectError(string msg)
+        {
+            log(msg);
+        }
+
+        public void StartError(string msg)
+        {
+            log(msg);
+        }
+
+        public void SearchError(byte[] data)
+        {
+        }
+
+        public void ViewError(byte[] data)
+        {
+        }
+
+        public void DestroyError(int num_key)
+        {
+        }
+
+        public void PostError()
+        {
+        }
     }
 }
