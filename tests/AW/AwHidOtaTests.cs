@@ -16,6 +16,29 @@ namespace Tests.AW
     /// </summary>
     public class AwHidOtaTests
     {
+        /// <summary>A USB-chip image whose three block sums the class itself wrote (loaded unchecked, saved).</summary>
+        private static byte[] MxicImage()
+        {
+            return new AW_MXIC_Image(Enumerable.Range(0, 0x6000).Select(i => (byte)(i * 7 + 1)).ToArray(), false).DestroyCallback();
+        }
+
+        [Fact]
+        public void UsbChipImageWithAWrongBlockSumIsRefused()
+        {
+            byte[] data = MxicImage();
+            data[0x3000] ^= 1;   // the third block no longer matches its sum at 0x5FFE
+            string file = Path.Combine(Path.GetTempPath(), "aw-usb-" + Guid.NewGuid().ToString("N") + ".bin");
+            File.WriteAllBytes(file, data);
+            try
+            {
+                Assert.Throws<Exception>(() => new AW_MXIC_Image(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void UpdateWritesHeadsetThenDongleAndTheVersionsReadBack()
         {
@@ -88,7 +111,7 @@ namespace Tests.AW
         public void UsbChipImageOfAnMxicReceiverIsWrittenAfterTheUpdateClosed()
         {
             string file = Path.Combine(Path.GetTempPath(), "aw-usb-" + Guid.NewGuid().ToString("N") + ".bin");
-            File.WriteAllBytes(file, Enumerable.Range(0, 0x6000).Select(i => (byte)(i * 7 + 1)).ToArray());
+            File.WriteAllBytes(file, MxicImage());
             var img = new AW_MXIC_Image(file);
             File.Delete(file);
             var aw = new AW_HID_OTA();

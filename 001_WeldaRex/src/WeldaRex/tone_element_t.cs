@@ -1,43 +1,70 @@
-using System;
+using System.Linq;
 using System.Text;
 using System.IO;
+using je = WeldaRex.Resolver;
+using ht = WeldaRex.Rules;
 
 namespace WeldaRex
 {
     /// <summary>
-    /// One tone entry of the tone table: 16-bit offset and size of its ToneStruct data.
+    /// One 4-byte entry of a FacadeVisitor table: a 16-bit offset and a 16-bit length, plus the
+    /// loaded bytes.
     /// </summary>
     public class tone_element_t
     {
-        public string comment = "";
+        public ushort _offset;
 
-        public UInt16 _offset;
-        public UInt16 _size;
+        public ushort _size;
+
         public byte[] _data;
 
-        public static tone_element_t read(BinaryReader br)
+        public string comment;
+
+        public sbyte _ProccesorVisitor;
+
+        /// <summary>
+        /// Reads only the offset and length; FacadeVisitor.IncludeError loads the data.
+        /// </summary>
+        public static tone_element_t read(BinaryReader param)
         {
-            var ret = new tone_element_t();
-            ret._offset = br.ReadUInt16();
-            ret._size = br.ReadUInt16();
-            return ret;
+            tone_element_t WSToke = new tone_element_t();
+            WSToke._offset = param.ReadUInt16();
+            WSToke._size = param.ReadUInt16();
+
+            return WSToke;
         }
 
+        /// <summary>
+        /// _data is shared, not copied. _ProccesorVisitor is not copied and stays 0.
+        /// </summary>
+        public tone_element_t copy()
+        {
+            tone_element_t WSToke = new tone_element_t();
+            WSToke._offset = this._offset;
+            WSToke._size = this._size;
+            WSToke._data = this._data;
+            WSToke.comment = this.comment;
+
+            return WSToke;
+        }
+
+        /// <summary>
+        /// Throws when _data has not been loaded.
+        /// </summary>
         public override string ToString()
         {
-            var sb = new StringBuilder();
-            sb.Append("_offset=" + _offset).Append(",_size=" + _size).Append("\n");
+            StringBuilder sb = new StringBuilder();
+            sb.Append(ht.AnnotationAdvisorRule.AwakeSingleton(40482) + _offset.ToString()).Append(ht.AnnotationAdvisorRule.AwakeSingleton(5332));
+            sb.Append(ht.AnnotationAdvisorRule.AwakeSingleton(40466) + _size.ToString()).Append(ht.AnnotationAdvisorRule.AwakeSingleton(36150));
+            sb.Append(ht.AnnotationAdvisorRule.AwakeSingleton(40628) + _data.Length.ToString()).Append(ht.AnnotationAdvisorRule.AwakeSingleton(36150));
             return sb.ToString();
         }
 
-        public tone_element_t copy()
+        public tone_element_t()
         {
-            var ret = new tone_element_t();
-            ret._offset = this._offset;
-            ret._size = this._size;
-            ret._data = this._data;
-            ret.comment = this.comment;
-            return ret;
+            je.InvocationVisitorResolver.PopFilter();
+            comment = "";
         }
+
     }
 }

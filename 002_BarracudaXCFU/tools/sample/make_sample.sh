@@ -31,5 +31,18 @@ PY
 awimg awdongle.img
 awimg awheadset.img
 img awusb.img "AWUSB 1.2.0" 24576
+# The MXIC image class (VELROVIO.AW_MXIC_Image) checks three block sums, each the folded sum of
+# little-endian words stored high byte first: 0-0x1EFD at 0x1EFE, 0x1F00-0x1FFD at 0x1FFE,
+# 0x2000-0x5FFD at 0x5FFE.
+python3 - awusb.img <<'PY'
+import sys
+b = bytearray(open(sys.argv[1], "rb").read())
+for start, end in ((0, 0x1EFE), (0x1F00, 0x1FFE), (0x2000, 0x5FFE)):
+    s = sum(b[i] | b[i + 1] << 8 for i in range(start, end, 2))
+    while s > 0xFFFF:
+        s = (s >> 16) + (s & 0xFFFF)
+    b[end:end + 2] = bytes([s >> 8, s & 0xFF])
+open(sys.argv[1], "wb").write(b)
+PY
 cp "$here/settings.txt" .
 python3 "$here/../make_resources.py" settings.txt DeviceUpdater.resources

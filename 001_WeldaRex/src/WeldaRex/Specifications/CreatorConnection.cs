@@ -1,9 +1,0 @@
-namespace WeldaRex.Specifications
-{
-    /// <summary>
-    /// Empty class with no members, fields or behavior to preserve.
-    /// </summary>
-    public class CreatorConnection
-    {
-    }
-}
