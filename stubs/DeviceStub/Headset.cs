@@ -249,13 +249,15 @@ namespace DeviceStub
         uint SlotOffset(int slot) { return BitConverter.ToUInt32(Flash, 12 + slot * 8); }
         uint SlotSize(int slot) { return BitConverter.ToUInt32(Flash, 16 + slot * 8); }
 
+        // Code header (48 bytes): section signature at 24, six version bytes at 26, optional-data
+        // length at 36, body length at 40. Data header (16 bytes): signature at 8, version at 10.
         static bool IsCode(byte[] b, int p) { string s = Encoding.ASCII.GetString(b, p, 4); return s == "PXAT" || s == "AWDC"; }
         static bool IsData(byte[] b, int p) { return Encoding.ASCII.GetString(b, p, 4) == "PXDC"; }
 
         static string SignOf(byte[] b, int p)
         {
             if (b.Length < p + 16) return null;
-            if (IsCode(b, p)) return Encoding.ASCII.GetString(b, p + 6, 2);
+            if (IsCode(b, p)) return Encoding.ASCII.GetString(b, p + 24, 2);
             if (IsData(b, p)) return Encoding.ASCII.GetString(b, p + 8, 2);
             return null;
         }
@@ -277,13 +279,13 @@ namespace DeviceStub
                 {
                     return type == 0 && SignOf(Flash, p) == s ? Flash.Skip(p + 10).Take(2).ToArray() : null;
                 }
-                int optLen = (int)BitConverter.ToUInt32(Flash, p + 32);
-                int bodyLen = (int)BitConverter.ToUInt32(Flash, p + 36);
+                int optLen = (int)BitConverter.ToUInt32(Flash, p + 36);
+                int bodyLen = (int)BitConverter.ToUInt32(Flash, p + 40);
                 if (SignOf(Flash, p) == s)
                 {
                     if (type == 0)
                     {
-                        found = Flash.Skip(p + 24).Take(6).ToArray();
+                        found = Flash.Skip(p + 26).Take(6).ToArray();
                     }
                     else
                     {

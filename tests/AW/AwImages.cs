@@ -15,7 +15,7 @@ namespace Tests.AW
         /// </summary>
         internal static byte[] Code(byte[] sign, byte[] ver, int bodyLength = 3000)
         {
-            var h = new fs_code_image_header_t();
+            var h = fs_code_image_header_t.toDefault("IMGDATA");
             h._image_signature = BitConverter.ToUInt16(sign, 0);
             h._image_offset = 16;
             h._optional_data = new byte[] { 7, 4, ver[0], ver[1], ver[2], ver[3] };

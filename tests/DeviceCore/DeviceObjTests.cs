@@ -31,7 +31,7 @@ namespace Tests.DeviceCore
         /// </summary>
         internal static byte[] McuImage(byte[] ver, int bodyLength)
         {
-            var h = new fs_code_image_header_t();
+            var h = fs_code_image_header_t.toDefault("IMGDATA");
             h._image_signature = BitConverter.ToUInt16(ImageSignature.MCU_Code, 0);
             h._image_offset = 16;
             h._optional_data = new byte[] { 7, 4, ver[0], ver[1], ver[2], ver[3] };

@@ -42,7 +42,7 @@ namespace Tests
                 string file = PairedFile + ".img";
                 foreach (var v in versions)
                 {
-                    var h = new fs_code_image_header_t();
+                    var h = fs_code_image_header_t.toDefault("IMGDATA");
                     h._image_signature = BitConverter.ToUInt16(v.Key, 0);
                     h._image_offset = 16;
                     h._optional_data = new byte[] { 7, 4 }.Concat(v.Value.Split('.').Select(byte.Parse)).ToArray();

@@ -19,16 +19,16 @@ namespace Tests.Images
             var ms = new MemoryStream();
             var bw = new BinaryWriter(ms);
             bw.Write(Encoding.ASCII.GetBytes("PXAT"));
-            bw.Write((ushort)48);
-            bw.Write(signature);
+            bw.Write(48u);
             bw.Write((ushort)5);                 // CRC32 format
-            bw.Write(new byte[6]);               // body sum copy, encrypt config, header sum
+            bw.Write(new byte[6]);               // body sum copy, two flag bytes, header sum
             bw.Write(Encoding.ASCII.GetBytes("NORMAL\0\0"));
+            bw.Write(signature);
             bw.Write(version);
-            bw.Write((ushort)0);
+            bw.Write(0u);                        // mic
             bw.Write(16u);                       // optional data length
             bw.Write((uint)body.Length);
-            bw.Write(new byte[8]);               // mic, reserved, body sum
+            bw.Write(new byte[4]);               // encrypt config, body sum
             bw.Write(new byte[] { 7, 4 });
             bw.Write(customerVersion);
             bw.Write(new byte[10]);

@@ -21,7 +21,7 @@ namespace Tests.Tuning
         /// <summary>A PAU18xx DSP parameter image of the built-in table with every value 0.</summary>
         static List<byte> ZeroImage()
         {
-            var header = new img_header_data_t();
+            var header = img_header_data_t.toDefault();
             header.format_version = 1;
             header.image_signature = BitConverter.ToUInt16(ImageSignature.DSP_Parameter, 0);
             List<byte> raw = PackImageData.packHeaderBody(header, new List<byte>(new byte[3 * 400]));
@@ -35,7 +35,7 @@ namespace Tests.Tuning
         /// <summary>A customer-data image with an empty body (readFlash reads it beside the DSP parameters).</summary>
         static List<byte> EmptyCustImage()
         {
-            var header = new img_header_data_t();
+            var header = img_header_data_t.toDefault();
             header.format_version = 1;
             header.image_signature = BitConverter.ToUInt16(ImageSignature.CUST_DATA, 0);
             return PackImageData.packHeaderBody(header, new List<byte>(new byte[4]));

@@ -20,8 +20,8 @@ def crc(b, c=0xFFFFFFFF):
             c = ((c << 1) ^ 0x04C11DB7 if c & 0x80000000 else c << 1) & 0xFFFFFFFF
     return c & 0xFFFF
 body = bytes((i * 7 + 5) & 0xFF for i in range(2000))
-h = bytearray(b"PXAT" + struct.pack("<H", 48) + b"MC" + struct.pack("<H", 5) + bytes(6) + b"NORMAL\0\0"
-              + bytes([3, 1, 0, 0, 0, 0]) + bytes(2) + struct.pack("<II", 16, len(body)) + bytes(8)
+h = bytearray(b"PXAT" + struct.pack("<IH", 48, 5) + bytes(6) + b"NORMAL\0\0" + b"MC"
+              + bytes([3, 1, 0, 0, 0, 0]) + struct.pack("<III", 0, 16, len(body)) + bytes(4)
               + bytes([7, 4, 3, 1, 5, 1]) + bytes(10))
 h[46:48] = struct.pack("<H", crc(body))
 h[14:16] = struct.pack("<H", crc(bytes(h[16:64])))

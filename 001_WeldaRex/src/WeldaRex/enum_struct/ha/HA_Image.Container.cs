@@ -29,7 +29,7 @@ namespace WeldaRex.enum_struct.ha
 
         public HA_Image()
         {
-            _header = new img_header_data_t();
+            _header = img_header_data_t.toDefault();
             _header.format_version = 1;
             _header.image_signature = BitConverter.ToUInt16(ImageSignature.CUST_2, 0);
             _header._image_version[0] = 2;
