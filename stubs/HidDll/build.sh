@@ -4,5 +4,6 @@ set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p bin
 gcc -shared -fPIC -O2 -o bin/libhid.so hidshim.c
-cp bin/libhid.so bin/libsetupapi.so
-cp bin/libhid.so bin/libKernel32.so
+# Links, not copies: the three names load as one library, whose handle table all the calls share.
+ln -sf libhid.so bin/libsetupapi.so
+ln -sf libhid.so bin/libKernel32.so

@@ -140,8 +140,11 @@ BOOL CancelIoEx(intptr_t h, void *ovl)
 
 BOOL CloseHandle(intptr_t h)
 {
+    int found = 0;
     for (int i = 0; i < 256; i++)
-        if (handles[i].path && handles[i].fd == (int)h) { free(handles[i].path); handles[i].path = NULL; }
+        if (handles[i].path && handles[i].fd == (int)h) { free(handles[i].path); handles[i].path = NULL; found = 1; }
+    /* Only handles CreateFile gave out: a NULL or stale handle must not close another file. */
+    if (!found) return 0;
     shutdown((int)h, SHUT_RDWR);
     return close((int)h) == 0;
 }

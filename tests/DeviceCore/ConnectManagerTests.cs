@@ -24,7 +24,8 @@ namespace Tests.DeviceCore
                 : Stub.Tty(ct == ConnectionType.BLE112 || ct == ConnectionType.BLE267 ? ct.ToString() : ct == ConnectionType.AWSPP2 ? "Dongle" : "Headset");
             var cm = new ConnectManager();
             cm.IsEnterOTAMode = false;
-            cm.openPort(ct, port, 115200, HID.VendorType.none);
+            // The joined HID takes the kind from the caller (or from a path of the boards HID_LIST names).
+            cm.openPort(ct, port, 115200, ct == ConnectionType.HID ? HID.VendorType.AWTXh : HID.VendorType.none);
             try
             {
                 if (ct == ConnectionType.BLE112 || ct == ConnectionType.BLE267)

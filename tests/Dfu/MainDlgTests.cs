@@ -95,6 +95,9 @@ namespace Tests.Dfu
             public bool Close()
             {
                 Run(() => { dlg.Close(); return ""; });
+                // Unloading the domain finalizes its Console before the Flasher, whose finalizer
+                // closes the receiver again, and HID.close logs: Mono's Console then throws.
+                WeldaRex.ConsoleX.DisableLog = true;
                 return ui.Join(10000);
             }
         }

@@ -7,20 +7,15 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using LantaDex.Stubs;
 
-using LantaDex.Readers;
-using WeldaRex.Rules;
-using WeldaRex.Services;
-
-namespace LantaDex.Composer
+namespace WeldaRex.hid
 {
     /// <summary>
     /// Communicates with composer devices over USB HID.
     /// </summary>
-    public class ListDatabaseComp
+    public class HID
     {
-        private HelperField _AuthenticationDatabase = HelperField.CalculateError();
+        private LogBinMsg _AuthenticationDatabase = LogBinMsg.getLog();
 
         /// <summary>
         /// Vendor and product id of the device, set by the connect methods.
@@ -31,14 +26,14 @@ namespace LantaDex.Composer
         /// Board kind of the connection; none until a connect sets it. It also selects the parsing
         /// in NewParams.
         /// </summary>
-        private JobPriorityClass _RepositoryDatabase = JobPriorityClass.none;
+        private VendorType _RepositoryDatabase = VendorType.none;
 
         /// <summary>
         /// Compared against every newly opened handle.
         /// </summary>
-        public static IntPtr expressionDatabase = new IntPtr(-1);
+        public static IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
         private string _RegDatabase;
-        private FileStream modelDatabase;
+        private Stream modelDatabase;
 
         private IntPtr _MessageDatabase;
         private bool _ProccesorDatabase = false;
@@ -77,13 +72,13 @@ namespace LantaDex.Composer
         private bool m_IndexerDatabase = false;
         private List<string> m_AlgoDatabase = new List<string>();
         /// <summary>
-        /// Records whether automatic mode was turned on, so CallParams turns it off again.
+        /// Records whether automatic mode was turned on, so close turns it off again.
         /// </summary>
         private bool requestDatabase = false;
         /// <summary>
         /// The AWTXhm mode that last completed a handshake; it is tried first next time.
         /// </summary>
-        private JobPriorityClass bridgeDatabase = JobPriorityClass.AWTXh;
+        private VendorType bridgeDatabase = VendorType.AWTXh;
         /// <summary>
         /// Retry counter shared by EnableParams and ValidateParams.
         /// </summary>
@@ -94,7 +89,7 @@ namespace LantaDex.Composer
         /// </summary>
         private bool factoryDatabase = true;
         /// <summary>
-        /// Progress of AddParams, in bytes.
+        /// Progress of MXIC_WriteImage, in bytes.
         /// </summary>
         public int m_TaskDatabase = 0;
         private AdvisorRoleModel definitionDatabase = new AdvisorRoleModel();
@@ -118,7 +113,7 @@ namespace LantaDex.Composer
         /// </summary>
         public delegate bool DescriptorResolverFilter(byte[] data);
 
-        public enum JobPriorityClass
+        public enum VendorType
         {
             AWTXh,
             RTK,
@@ -126,25 +121,33 @@ namespace LantaDex.Composer
             AWTXm,
             AWTX_enduro,
             AWTXhm,
-            none 
+            none,
+            // DeviceObj and ConnectObj name these two kinds; nothing here connects them.
+            RenteRa,
+            YSTech
         }
-        public ushort VerifyDecorator()
+        public ushort VID
         {
-            return interceptorDatabase;
+            get { return interceptorDatabase; }
         }
-        public ushort PopDecorator()
+        public ushort PID
         {
-            return _StubDatabase;
+            get { return _StubDatabase; }
         }
-        public JobPriorityClass QueryParams()
+        // DeviceObj skips the file system table on the dock (HID_LIST.isLogiDock).
+        public bool _is_logi_dock
+        {
+            get { return HID_LIST.isLogiDock(interceptorDatabase, _StubDatabase); }
+        }
+        public VendorType getVendorType()
         {
             return _RepositoryDatabase;
         }
-        public void RateDecorator(MethodDatabaseComp handler)
+        public void addDataHandler(MethodDatabaseComp handler)
         {
             _ReponseDatabase += handler;
         }
-        public void ResetDecorator(MethodDatabaseComp handler)
+        public void removeDataHandler(MethodDatabaseComp handler)
         {
             _ReponseDatabase -= handler;
         }
@@ -175,20 +178,17 @@ namespace LantaDex.Composer
         {
             classDatabase = endv;
         }
-        public bool GetDecorator()
+        public bool IsConnected
         {
-            return _ProccesorDatabase;
-        }
-        public bool CloneDecorator()
-        {
-            return facadeDatabase;
+            get { return _ProccesorDatabase; }
         }
         /// <summary>
         /// Selects whether the RTK reader thread also wakes every second without a pulse.
         /// </summary>
-        public void ResolveDecorator(bool havekey)
+        public bool IsScanning
         {
-            facadeDatabase = havekey;
+            get { return facadeDatabase; }
+            set { facadeDatabase = value; }
         }
         public void ExcludeParams()
         {
@@ -212,26 +212,26 @@ namespace LantaDex.Composer
         /// <summary>
         /// Transmit setup through HID channel. It will separate into several pieces send-able.
         /// </summary>
-        public void PushParams(byte[] res, string pred = "")
+        public void write(byte[] res, string pred = "")
         {
             // Dispatch on the board kind. AWTXhm and none send nothing, but after a successful
             // AWTXhm connect the kind is already AWTXh or AWTXm.
-            if (_RepositoryDatabase == JobPriorityClass.AWTXh)
+            if (_RepositoryDatabase == VendorType.AWTXh)
             {
                 // AWTXh sends each piece with command 0x80 and waits for the reply. The piece size
                 // AwakeDecorator() - 5 matches the 5-byte header EnableParams adds.
-                List<List<byte>> algo_collect = PrototypeObserverService.ChangeSerializer(res, AwakeDecorator() - 5, false);
+                List<List<byte>> algo_collect = Utils.formBatch(res, AwakeDecorator() - 5, false);
                 foreach (List<byte> subpack in algo_collect)
                 {
                     EnableParams(0x80, subpack.ToArray());
                 }
             }
-            else if (_RepositoryDatabase == JobPriorityClass.AWTXm)
+            else if (_RepositoryDatabase == VendorType.AWTXm)
             {
                 // AWTXm pieces are accepted only in APP mode. factoryDatabase starts true and is
                 // updated by MXIC_GetMode_IsAPP.
                 if (factoryDatabase == false) throw new Exception("Arduino package must be done.");
-                List<List<byte>> algo_collect = PrototypeObserverService.ChangeSerializer(res, AwakeDecorator() - 3, false);
+                List<List<byte>> algo_collect = Utils.formBatch(res, AwakeDecorator() - 3, false);
                 foreach (List<byte> subpack in algo_collect)
                 {
                     // Each piece is prefixed with its own length, and ValidateParams then adds
@@ -241,21 +241,21 @@ namespace LantaDex.Composer
                     ValidateParams(0x80, subpack.ToArray());
                 }
             }
-            else if (_RepositoryDatabase == JobPriorityClass.RTK)
+            else if (_RepositoryDatabase == VendorType.RTK)
             {
                 SortDecorator(res, pred);
             }
-            else if (_RepositoryDatabase == JobPriorityClass.FT260)
+            else if (_RepositoryDatabase == VendorType.FT260)
             {
                 // FT260 uses 60-byte pieces, because RunParams adds two header bytes and
                 // OrderParams only accepts 62-byte reports. No reply is awaited.
-                List<List<byte>> algo_collect = PrototypeObserverService.ChangeSerializer(res, 60, false);
+                List<List<byte>> algo_collect = Utils.formBatch(res, 60, false);
                 foreach (List<byte> subpack in algo_collect)
                 {
                     RunParams(subpack.ToArray());
                 }
             }
-            else if (_RepositoryDatabase == JobPriorityClass.AWTX_enduro)
+            else if (_RepositoryDatabase == VendorType.AWTX_enduro)
             {
                 // AWTX_enduro needs the whole setup to fit one report. Larger data is refused
                 // before anything is written.
@@ -263,7 +263,7 @@ namespace LantaDex.Composer
                 {
                     throw new Exception("Arduino package should not transmit size greater than " + (AwakeDecorator() - 3) + " or " + res.Length);
                 }
-                List<List<byte>> algo_collect = PrototypeObserverService.ChangeSerializer(res, AwakeDecorator() - 3, false);
+                List<List<byte>> algo_collect = Utils.formBatch(res, AwakeDecorator() - 3, false);
                 foreach (List<byte> subpack in algo_collect)
                 {
                     List<byte> set = new List<byte>();
@@ -337,10 +337,10 @@ namespace LantaDex.Composer
             _AuthenticationDatabase.log(loadconfig ? "OKOK" : "OK");
         }
 
-        internal void StartParams(bool testres)
+        internal void ystech_DFU_mode(bool testres)
         {
             // Only AWTXh has automatic mode; other kinds return without sending.
-            if (QueryParams() != JobPriorityClass.AWTXh)
+            if (getVendorType() != VendorType.AWTXh)
                 return;
             _AuthenticationDatabase.log("ystech_set_Automatic_Mode = "+testres.ToString());
             byte b = (byte)(testres ? 1 : 2);
@@ -348,6 +348,9 @@ namespace LantaDex.Composer
             _AuthenticationDatabase.log(testres ? "OK" : "YES");
             requestDatabase = testres;
         }
+        // The DFU-mode calls DeviceObj.beforeOTA/afterOTA make for AWTXh and RenteRa.
+        public void cynovik_DFU_mode(bool is_enter) { ystech_DFU_mode(is_enter); }
+        public void TELNELIX_SetDFUmode(bool is_enter) { MXIC_SetDFUmode(is_enter); }
         private byte[] EnableParams(byte versionident, byte[] caller)
         {
             // Frame layout: report id, command, payload length, CRC low, CRC high, then the
@@ -401,25 +404,25 @@ namespace LantaDex.Composer
                 // Every failure path closes the native handle and marks the connection down
                 // through DestroyParams. Later calls fail as not connected until a connect runs
                 // again.
-                _AuthenticationDatabase.CompareError(mm);
+                _AuthenticationDatabase.writeError(mm);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : Win32Exception, " + mm.Message);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
+                _AuthenticationDatabase.writeError(xm);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : AccessViolationException, " + xm.Message);
             }
             catch (SEHException lf)
             {
-                WeldaRex.Rules.HelperField.CalculateError().log("Error Code : " + lf.ErrorCode);
+                LogBinMsg.getLog().log("Error Code : " + lf.ErrorCode);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : " + lf.Message);
             }
             catch (Exception e)
             {
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
 
                 // A reply with status 'F' (see CalculateParams) is retried up to three times, 50
                 // ms apart, by resending the same frame. m_MapperDatabase is shared with
@@ -479,7 +482,7 @@ namespace LantaDex.Composer
             // report lengths. It returns null when the read fails, so the caller keeps polling.
             byte[] page = new byte[64];
             page[0] = 0x01;
-            bool flag = PropertySerializerReader.CalculateDecorator(_MessageDatabase, page, page.Length);
+            bool flag = HID_WIN.HidD_GetInputReport(_MessageDatabase, page, page.Length);
             if (m_IndexerDatabase & flag)
             {
                 m_AlgoDatabase.Add("received >>> " + BitConverter.ToString(page).Replace("-", " "));
@@ -502,7 +505,7 @@ namespace LantaDex.Composer
             {
                 usefile[0] = 0x02;
             }
-            bool result = PropertySerializerReader.CalculateDecorator(_MessageDatabase, usefile, usefile.Length);
+            bool result = HID_WIN.HidD_GetInputReport(_MessageDatabase, usefile, usefile.Length);
             _AuthenticationDatabase.log("readResponse Reault : " + result.ToString());
             _AuthenticationDatabase.log("RdData : " + BitConverter.ToString(usefile));
             if (!result)
@@ -575,22 +578,22 @@ namespace LantaDex.Composer
         /// Reconnects to the last path with the current kind. For an AWTXhm device, that kind is
         /// already AWTXh or AWTXm after the first connect.
         /// </summary>
-        public void ViewParams()
+        public void reconnect()
         {
-            _AuthenticationDatabase.log("ComposerV55.ViewParams()");
-            CallParams();
-            _AuthenticationDatabase.log("ComposerV55.CallParams() DONE.");
+            _AuthenticationDatabase.log("ComposerV55.reconnect()");
+            close();
+            _AuthenticationDatabase.log("ComposerV55.close() DONE.");
             SearchParams(_RegDatabase);
             _AuthenticationDatabase.log("ComposerV55.connect() DONE.");
         }
 
         public void connect_auto_select(string path)
         {
-            IteratorAnnotationStub.SetterCandidate pdp = IteratorAnnotationStub.FlushDecorator(path);
+            HID_LIST.HID_Info pdp = HID_LIST.getCaps(path);
             if (pdp == null) throw new Exception("Composer is not connected.");
-            JobPriorityClass vt = IteratorAnnotationStub.PushDecorator(pdp);
+            VendorType vt = HID_LIST.getVendorType(pdp);
             // FT260 and AWTX_enduro are not accepted here.
-            if (vt == JobPriorityClass.AWTXm || vt == JobPriorityClass.AWTXh || vt == JobPriorityClass.AWTXhm || vt == JobPriorityClass.RTK)
+            if (vt == VendorType.AWTXm || vt == VendorType.AWTXh || vt == VendorType.AWTXhm || vt == VendorType.RTK)
             {
             }
             else
@@ -598,8 +601,8 @@ namespace LantaDex.Composer
                 throw new Exception("Composer is not connected.");
             }
             _RepositoryDatabase = vt;
-            SearchParams(pdp.m_ContainerCandidate);
-            _AuthenticationDatabase.log("Composer is connected => " + pdp.m_ContainerCandidate);
+            SearchParams(pdp.Path);
+            _AuthenticationDatabase.log("Composer is connected => " + pdp.Path);
         }
         public void connect_auto_select(ushort vid, ushort pid)
         {
@@ -607,23 +610,23 @@ namespace LantaDex.Composer
             this.interceptorDatabase = vid;
             this._StubDatabase = pid;
 
-            List<IteratorAnnotationStub.SetterCandidate> items = IteratorAnnotationStub.ReadDecorator();
+            List<HID_LIST.HID_Info> items = HID_LIST.GetHidDeviceAllListInfo();
             Exception cx = null;
             // Matching devices are tried in enumeration order, and the first that connects wins.
             // _RepositoryDatabase keeps the kind of the last device tried, even on failure.
-            foreach (IteratorAnnotationStub.SetterCandidate i in items)
+            foreach (HID_LIST.HID_Info i in items)
             {
-                if (i.m_CollectionCandidate != vid) { continue; }
-                if (i.interpreterCandidate != pid) { continue; }
-                JobPriorityClass vt = IteratorAnnotationStub.PushDecorator(i);
-                if (vt == JobPriorityClass.AWTXm || vt == JobPriorityClass.AWTXh || vt == JobPriorityClass.AWTXhm || vt == JobPriorityClass.RTK)
+                if (i.VID != vid) { continue; }
+                if (i.PID != pid) { continue; }
+                VendorType vt = HID_LIST.getVendorType(i);
+                if (vt == VendorType.AWTXm || vt == VendorType.AWTXh || vt == VendorType.AWTXhm || vt == VendorType.RTK)
                 {
                 }
                 else
                 {
                     continue;
                 }
-                string path = i.m_ContainerCandidate;
+                string path = i.Path;
                 _AuthenticationDatabase.log("Load Composer => " + path);
                 try
                 {
@@ -634,7 +637,7 @@ namespace LantaDex.Composer
                 }
                 catch (Exception ar)
                 {
-                    _AuthenticationDatabase.CompareError(ar);
+                    _AuthenticationDatabase.writeError(ar);
                     cx = ar;
                 }
             }
@@ -644,29 +647,29 @@ namespace LantaDex.Composer
             if (!_ProccesorDatabase) throw new Exception("Composer is not connected.");
         }
 
-        public void connect(ushort vid, ushort pid, JobPriorityClass vt, string serial_number = null)
+        public void connect(ushort vid, ushort pid, VendorType vt, string serial_number = null)
         {
             this._RepositoryDatabase = vt;
             this.interceptorDatabase = vid;
             this._StubDatabase = pid;
 
-            List<IteratorAnnotationStub.SetterCandidate> items = IteratorAnnotationStub.ReadDecorator();
+            List<HID_LIST.HID_Info> items = HID_LIST.GetHidDeviceAllListInfo();
             Exception cx = null;
-            foreach (IteratorAnnotationStub.SetterCandidate i in items)
+            foreach (HID_LIST.HID_Info i in items)
             {
-                if (i.m_CollectionCandidate != vid) { continue; }
-                if (i.interpreterCandidate != pid) { continue; }
+                if (i.VID != vid) { continue; }
+                if (i.PID != pid) { continue; }
                 // The serial filter applies only to a non-empty serial_number. The device kind
                 // must equal vt.
                 if (serial_number != null && serial_number.Length > 0)
                 {
-                    if (!i.merchantCandidate.Equals(serial_number))
+                    if (!i.SerialNumber.Equals(serial_number))
                     {
                         continue;
                     }
                 }
-                if (IteratorAnnotationStub.PushDecorator(i) != vt) { continue; }
-                string path = i.m_ContainerCandidate;
+                if (HID_LIST.getVendorType(i) != vt) { continue; }
+                string path = i.Path;
                 _AuthenticationDatabase.log("Load Composer => " + path);
                 try
                 {
@@ -676,7 +679,7 @@ namespace LantaDex.Composer
                 }
                 catch (Exception ar)
                 {
-                    _AuthenticationDatabase.CompareError(ar);
+                    _AuthenticationDatabase.writeError(ar);
                     cx = ar;
                 }
             }
@@ -684,12 +687,12 @@ namespace LantaDex.Composer
             if (!_ProccesorDatabase) throw new Exception("Composer is not connected.");
         }
 
-        public void connect(string path, JobPriorityClass vt)
+        public void connect(string path, VendorType vt)
         {
             // none derives the kind from the path.
-            if (vt == JobPriorityClass.none)
+            if (vt == VendorType.none)
             {
-                this._RepositoryDatabase = IteratorAnnotationStub.ListDecorator(path);
+                this._RepositoryDatabase = HID_LIST.getVendorType(path);
             }
             else
             {
@@ -697,19 +700,19 @@ namespace LantaDex.Composer
             }
 
             this._RegDatabase = path;
-            PropertySerializerReader.EnableDecorator(path, out this.interceptorDatabase, out this._StubDatabase);
+            HID_WIN.getVidPidFromPath(path, out this.interceptorDatabase, out this._StubDatabase);
             // Clears the retry counter shared by EnableParams and ValidateParams.
             this.m_MapperDatabase = 0;
             SearchParams(path);
         }
         private void SearchParams(string ident)
         {
-            if (_RepositoryDatabase == JobPriorityClass.AWTXh)
+            if (_RepositoryDatabase == VendorType.AWTXh)
             {
                 connect(ident);
                 PublishParams(ident);
             }
-            else if (_RepositoryDatabase == JobPriorityClass.RTK)
+            else if (_RepositoryDatabase == VendorType.RTK)
             {
                 SetDecorator(ident);
                 try
@@ -725,34 +728,34 @@ namespace LantaDex.Composer
                 }
                 catch (Exception ex)
                 {
-                    _AuthenticationDatabase.CompareError(ex);
+                    _AuthenticationDatabase.writeError(ex);
                 }
             }
-            else if (_RepositoryDatabase == JobPriorityClass.FT260)
+            else if (_RepositoryDatabase == VendorType.FT260)
             {
                 OrderParams(ident);
             }
-            else if (_RepositoryDatabase == JobPriorityClass.AWTXm)
+            else if (_RepositoryDatabase == VendorType.AWTXm)
             {
                 connect(ident);
             }
-            else if (_RepositoryDatabase == JobPriorityClass.AWTX_enduro)
+            else if (_RepositoryDatabase == VendorType.AWTX_enduro)
             {
                 connect(ident);
             }
-            else if (_RepositoryDatabase == JobPriorityClass.AWTXhm)
+            else if (_RepositoryDatabase == VendorType.AWTXhm)
             {
                 // AWTXhm tries the mode that last completed a handshake first, then the other
                 // after 1 s. bridgeDatabase starts as AWTXh. A failure to open the handle throws
                 // out of connect(path) and skips the second try; only a failed handshake falls
                 // through to it.
-                if(bridgeDatabase == JobPriorityClass.AWTXm)
+                if(bridgeDatabase == VendorType.AWTXm)
                 {
                     if (tryConnect_AWTXm(ident)) return;
                     Thread.Sleep(1000);
                     if (tryConnect_AWTXh(ident)) return;
                 }
-                else if(bridgeDatabase == JobPriorityClass.AWTXh)
+                else if(bridgeDatabase == VendorType.AWTXh)
                 {
                     if (tryConnect_AWTXh(ident)) return;
                     Thread.Sleep(1000);
@@ -768,11 +771,11 @@ namespace LantaDex.Composer
         private bool tryConnect_AWTXm(string path)
         {
             _AuthenticationDatabase.log("try2whs AWTXm");
-            this._RepositoryDatabase = JobPriorityClass.AWTXm;
+            this._RepositoryDatabase = VendorType.AWTXm;
             connect(path);
             if (CompareParams())
             {
-                bridgeDatabase = JobPriorityClass.AWTXm;
+                bridgeDatabase = VendorType.AWTXm;
                 return true;
             }
             return false;
@@ -780,12 +783,12 @@ namespace LantaDex.Composer
         private bool tryConnect_AWTXh(string path)
         {
             _AuthenticationDatabase.log("try2whs AWTXh");
-            this._RepositoryDatabase = JobPriorityClass.AWTXh;
+            this._RepositoryDatabase = VendorType.AWTXh;
             connect(path);
             if (ChangeParams())
             {
                 PublishParams(path);
-                bridgeDatabase = JobPriorityClass.AWTXh;
+                bridgeDatabase = VendorType.AWTXh;
                 return true;
             }
             return false;
@@ -799,7 +802,7 @@ namespace LantaDex.Composer
             }
             catch (Exception e)
             {
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
             }
             return false;
         }
@@ -812,7 +815,7 @@ namespace LantaDex.Composer
             }
             catch (Exception e)
             {
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
             }
             return false;
         }
@@ -835,8 +838,8 @@ namespace LantaDex.Composer
             {
                 // Any failure here drops the connection before rethrowing, so a failed AWTXh
                 // connect leaves no open handle.
-                _AuthenticationDatabase.ChangeError("Not compatible with this composere tool. " + e.Message);
-                CallParams();
+                _AuthenticationDatabase.writeError("Not compatible with this composere tool. " + e.Message);
+                close();
                 throw e;
             }
         }
@@ -863,10 +866,10 @@ namespace LantaDex.Composer
             return total;
         }
 
-        private void UpdateParams(PropertySerializerReader.AlgoPublisherConnector value)
+        private void UpdateParams(HID_WIN.HIDP_CAPS value)
         {
-            _AuthenticationDatabase.log("command :: " + value._InvocationCandidate);
-            _AuthenticationDatabase.log("Rule(Size) :: " + value.m_ExporterCandidate);
+            _AuthenticationDatabase.log("command :: " + value.InputReportByteLength);
+            _AuthenticationDatabase.log("Rule(Size) :: " + value.OutputReportByteLength);
         }
 
         public void connect(string path)
@@ -874,25 +877,25 @@ namespace LantaDex.Composer
             try
             {
                 this._RegDatabase = path;
-                IntPtr test = PropertySerializerReader.DestroyDecorator(path, 0xC0000000u, 0u, 0u, 3u, 0x40000000u, 0u);
-                // expressionDatabase holds -1, the value the Win32 API returns for a failed open.
-                if (ListDatabaseComp.expressionDatabase == test) throw new Exception("Invalid handle.");
+                IntPtr test = HID_WIN.CreateFile(path, 0xC0000000u, 0u, 0u, 3u, 0x40000000u, 0u);
+                // INVALID_HANDLE_VALUE holds -1, the value the Win32 API returns for a failed open.
+                if (HID.INVALID_HANDLE_VALUE == test) throw new Exception("Invalid handle.");
                 IntPtr unit1;
-                PropertySerializerReader.AlgoPublisherConnector pacclient;
-                PropertySerializerReader.InsertDecorator(test, out unit1);
-                PropertySerializerReader.SearchDecorator(unit1, out pacclient);
-                PropertySerializerReader.ViewDecorator(unit1);
+                HID_WIN.HIDP_CAPS pacclient;
+                HID_WIN.HidD_GetPreparsedData(test, out unit1);
+                HID_WIN.HidP_GetCaps(unit1, out pacclient);
+                HID_WIN.HidD_FreePreparsedData(unit1);
 
-                // The caps give two lengths. m_ExporterCandidate becomes AwakeDecorator(), used
-                // for writes and packet splitting. _InvocationCandidate becomes MapDecorator(),
+                // The caps give two lengths. OutputReportByteLength becomes AwakeDecorator(), used
+                // for writes and packet splitting. InputReportByteLength becomes MapDecorator(),
                 // used for reads and EnableParams frames.
-                LoginDecorator(pacclient.m_ExporterCandidate);
-                ForgotDecorator(pacclient._InvocationCandidate);
+                LoginDecorator(pacclient.OutputReportByteLength);
+                ForgotDecorator(pacclient.InputReportByteLength);
                 UpdateParams(pacclient);
                 // ownsHandle is false, so closing this FileStream does not close the native
-                // handle; CallParams and DestroyParams close it through _MessageDatabase. The
+                // handle; close and DestroyParams close it through _MessageDatabase. The
                 // stream is asynchronous so VisitParams can keep a read pending.
-                this.modelDatabase = new FileStream(new SafeFileHandle(test, false), FileAccess.ReadWrite, MapDecorator(), true);
+                this.modelDatabase = HidStream.Open(test, MapDecorator());
                 // Marked connected before VisitParams so the read callback re-arms.
                 // _MessageDatabase is assigned only after the first read is queued.
                 this._ProccesorDatabase = true;
@@ -902,40 +905,40 @@ namespace LantaDex.Composer
             }
             catch (Win32Exception mm)
             {
-                _AuthenticationDatabase.CompareError(mm);
+                _AuthenticationDatabase.writeError(mm);
                 // A failed open runs the full disconnect for the current kind, then rethrows with
                 // the message wrapped.
-                CallParams();
+                close();
                 throw new Exception("Error Code : Win32Exception, " + mm.Message);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
-                CallParams();
+                _AuthenticationDatabase.writeError(xm);
+                close();
                 throw new Exception("Error Code : AccessViolationException, " + xm.Message);
             }
             catch (SEHException lf)
             {
-                _AuthenticationDatabase.CompareError(lf);
-                CallParams();
+                _AuthenticationDatabase.writeError(lf);
+                close();
                 throw new Exception("Error Code : " + lf.Message);
             }
             catch (Exception kk)
             {
-                _AuthenticationDatabase.CompareError(kk);
-                CallParams();
+                _AuthenticationDatabase.writeError(kk);
+                close();
                 throw new Exception("Error Code : " + kk.Message);
             }
         }
 
         /// <summary>
-        /// Drops the connection without the device-side steps of CallParams. It closes the native
+        /// Drops the connection without the device-side steps of close. It closes the native
         /// handle, clears the flag that keeps the read chain going, and forgets the stream, which
         /// does not own the handle.
         /// </summary>
         private void DestroyParams(IntPtr last)
         {
-            PropertySerializerReader.CloseHandleX(last);
+            HID_WIN.CloseHandleX(last);
             _ProccesorDatabase = false;
             modelDatabase = null;
         }
@@ -944,9 +947,9 @@ namespace LantaDex.Composer
         /// Disconnect for every kind. Each step has its own try, so one failure does not skip the
         /// rest. The native handle is closed last in all cases.
         /// </summary>
-        public void CallParams()
+        public void close()
         {
-            if (_RepositoryDatabase == JobPriorityClass.RTK)
+            if (_RepositoryDatabase == VendorType.RTK)
             {
                 try
                 {
@@ -964,7 +967,7 @@ namespace LantaDex.Composer
                 }
                 catch (Exception ex)
                 {
-                    _AuthenticationDatabase.CompareError(ex);
+                    _AuthenticationDatabase.writeError(ex);
                 }
                 // Clearing the flag and pulsing _TokenDatabase wakes the reader thread, so it sees
                 // the flag and ends.
@@ -974,7 +977,7 @@ namespace LantaDex.Composer
                     Monitor.Pulse(_TokenDatabase);
                 }
             }
-            else if (_RepositoryDatabase == JobPriorityClass.FT260)
+            else if (_RepositoryDatabase == VendorType.FT260)
             {
                 try
                 {
@@ -983,7 +986,7 @@ namespace LantaDex.Composer
                 }
                 catch(Exception ex)
                 {
-                    _AuthenticationDatabase.CompareError(ex);
+                    _AuthenticationDatabase.writeError(ex);
                 }
             }
 
@@ -995,57 +998,57 @@ namespace LantaDex.Composer
             {
                 try
                 {
-                    if (_RepositoryDatabase == JobPriorityClass.AWTXh)
+                    if (_RepositoryDatabase == VendorType.AWTXh)
                     {
                         FlushParams(true);
                     }
                 }
                 catch (Exception ex)
                 {
-                    _AuthenticationDatabase.CompareError(ex);
+                    _AuthenticationDatabase.writeError(ex);
                 }
                 try
                 {
-                    if (_RepositoryDatabase == JobPriorityClass.AWTXh)
+                    if (_RepositoryDatabase == VendorType.AWTXh)
                     {
-                        // Automatic mode is switched off only if StartParams(true) turned it on.
+                        // Automatic mode is switched off only if ystech_DFU_mode(true) turned it on.
                         if (requestDatabase)
                         {
-                            StartParams(false);
+                            ystech_DFU_mode(false);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    _AuthenticationDatabase.CompareError(ex);
+                    _AuthenticationDatabase.writeError(ex);
                 }
 
                 try
                 {
-                    // Checked again because a failed FlushParams or StartParams above runs
+                    // Checked again because a failed FlushParams or ystech_DFU_mode above runs
                     // DestroyParams, which sets modelDatabase to null.
                     if (modelDatabase != null) modelDatabase.Close();
                     _AuthenticationDatabase.log("Close Composer.");
                 }
                 catch (Exception kk)
                 {
-                    _AuthenticationDatabase.CompareError(kk);
+                    _AuthenticationDatabase.writeError(kk);
                 }
             }
             modelDatabase = null;
             try
             {
-                PropertySerializerReader.CloseHandleX(_MessageDatabase);
+                HID_WIN.CloseHandleX(_MessageDatabase);
                 _AuthenticationDatabase.log("Release Handle.");
             }
             catch (SEHException lf)
             {
                 _AuthenticationDatabase.log("Error Code : " + lf.ErrorCode);
-                _AuthenticationDatabase.CompareError(lf);
+                _AuthenticationDatabase.writeError(lf);
             }
             catch (Exception kk)
             {
-                _AuthenticationDatabase.CompareError(kk);
+                _AuthenticationDatabase.writeError(kk);
             }
         }
 
@@ -1066,23 +1069,23 @@ namespace LantaDex.Composer
                 // A disposed stream means the connection is already closed, so this is only
                 // logged. Other errors disconnect.
                 Console.WriteLine(tt.Message);
-                _AuthenticationDatabase.CompareError(tt);
+                _AuthenticationDatabase.writeError(tt);
             }
             catch (IOException oo)
             {
-                _AuthenticationDatabase.CompareError(oo);
-                CallParams();
+                _AuthenticationDatabase.writeError(oo);
+                close();
             }
             catch (SEHException ll)
             {
                 _AuthenticationDatabase.log("Error Code : " + ll.ErrorCode);
-                _AuthenticationDatabase.CompareError(ll);
-                CallParams();
+                _AuthenticationDatabase.writeError(ll);
+                close();
             }
             catch (Exception kk)
             {
-                _AuthenticationDatabase.CompareError(kk);
-                CallParams();
+                _AuthenticationDatabase.writeError(kk);
+                close();
             }
         }
 
@@ -1104,7 +1107,7 @@ namespace LantaDex.Composer
                 _AuthenticationDatabase.log("ReadBuffer : " + BitConverter.ToString(param));
                 if (param.Length == 0) return;
 
-                if (_RepositoryDatabase == JobPriorityClass.RTK)
+                if (_RepositoryDatabase == VendorType.RTK)
                 {
                     // RTK acknowledgement: byte 1 equal to 0x5A marks the request accepted. Either
                     // way the waiting PrepareDecorator or SortDecorator is woken.
@@ -1119,7 +1122,7 @@ namespace LantaDex.Composer
                     }
                     
                 }
-                else if (_RepositoryDatabase == JobPriorityClass.AWTXh)
+                else if (_RepositoryDatabase == VendorType.AWTXh)
                 {
                     // Report id 0x00 or 0x02 matches the id EnableParams picks, and byte 1 is the
                     // payload length. A length larger than the report makes Array.Copy throw; that
@@ -1136,11 +1139,11 @@ namespace LantaDex.Composer
                         }
                     }
                 }
-                else if (_RepositoryDatabase == JobPriorityClass.AWTXm)
+                else if (_RepositoryDatabase == VendorType.AWTXm)
                 {
                     ConnectParams(param);
                 }
-                else if (_RepositoryDatabase == JobPriorityClass.FT260)
+                else if (_RepositoryDatabase == VendorType.FT260)
                 {
                     // FT260 data reports use ids 0xF0 to 0xFE, with byte 1 as the length.
                     // RunParams sends with 0xFE.
@@ -1153,9 +1156,9 @@ namespace LantaDex.Composer
                         _ReponseDatabase?.Invoke(newaccept);
                     }
                 }
-                else if (_RepositoryDatabase == JobPriorityClass.AWTX_enduro)
+                else if (_RepositoryDatabase == VendorType.AWTX_enduro)
                 {
-                    // Same 08 80 length header that PushParams uses for enduro.
+                    // Same 08 80 length header that write uses for enduro.
                     if (param[0] == 0x08 && param[1] == 0x80)
                     { // "Standard OT write and read" or "Stacking OT write and read".
                         byte orgsize = param[2];
@@ -1168,19 +1171,19 @@ namespace LantaDex.Composer
             }
             catch (Win32Exception mm)
             {
-                HelperField.CalculateError().CompareError(mm);
+                LogBinMsg.getLog().writeError(mm);
             }
             catch (AccessViolationException xm)
             {
-                HelperField.CalculateError().CompareError(xm);
+                LogBinMsg.getLog().writeError(xm);
             }
             catch (SEHException lf)
             {
-                HelperField.CalculateError().log("Error Code : " + lf.ErrorCode);
+                LogBinMsg.getLog().log("Error Code : " + lf.ErrorCode);
             }
             catch (Exception e)
             {
-                HelperField.CalculateError().CompareError(e);
+                LogBinMsg.getLog().writeError(e);
             }
             finally
             {
@@ -1209,13 +1212,13 @@ namespace LantaDex.Composer
         /// </summary>
         public static void PostParams()
         {
-            HelperField log = HelperField.CalculateError();
+            LogBinMsg log = LogBinMsg.getLog();
 
             uint vendor_id = 0x0403;
             uint product_id = 0x6030;
 
-            List<string> algoing = PropertySerializerReader.CheckDecorator(vendor_id, product_id);
-            ListDatabaseComp tool = new ListDatabaseComp();
+            List<string> algoing = HID_WIN.CountProduct(vendor_id, product_id);
+            HID tool = new HID();
 
             foreach (string path in algoing)
             {
@@ -1231,11 +1234,11 @@ namespace LantaDex.Composer
                     log.log("--------------funcA.Scan All-------------");
                     tool.ftdi_GetSystemStatus();
                     log.log("--------------funcB.Stop General I/O-------------");
-                    tool.LogoutParams(3250000);
+                    tool.ftdi_ConfigureUART(3250000);
                     log.log("--------------funcA.Scan All-------------");
                     tool.ftdi_GetSystemStatus();
                     log.log("--------------funcC.Blinking-------------");
-                    tool.SelectParams();
+                    tool.ftdi_GetUARTSettings();
                     byte[] buf = new byte[60];
                     // Ten 60-byte packets whose first byte counts 1 to 10. 60 bytes is the largest
                     // payload RunParams accepts with 62-byte reports.
@@ -1262,19 +1265,19 @@ namespace LantaDex.Composer
                     tool.StopParams(32, false);
                     bool r321 = tool.InitParams(32);
                     log.log("level == " + (r321 ? 1 : 0));
-                    tool.CallParams();
+                    tool.close();
                     log.log("-----------End------------   " + path);
                 }
                 catch (Exception ee)
                 {
-                    log.CompareError(ee);
+                    log.writeError(ee);
                 }
             }
         }
         /// <summary>
         /// The UART DCD/RI disable always goes out first. With is_on, bit 0x10 is set through
         /// StopParams, cleared through ConcatParams, and then it waits 500 ms. Without is_on it
-        /// does the opposite. CallParams calls it with false when an FT260 disconnects.
+        /// does the opposite. close calls it with false when an FT260 disconnects.
         /// </summary>
         public void ftdi_keep_MCU_alive(bool is_on)
         {
@@ -1299,7 +1302,7 @@ namespace LantaDex.Composer
             algoing[0] = 0xA1;
             algoing[1] = 0x07;
             algoing[2] = enable ? (byte)1 : (byte)0;
-            bool flag = PropertySerializerReader.InitDecorator(_MessageDatabase, algoing, algoing.Length);
+            bool flag = HID_WIN.HidD_SetFeature(_MessageDatabase, algoing, algoing.Length);
             _AuthenticationDatabase.log("Result :: " + flag.ToString());
             if (flag)
             {
@@ -1330,11 +1333,11 @@ namespace LantaDex.Composer
             _AuthenticationDatabase.log("WrData : " + BitConverter.ToString(algo_insert));
         }
 
-        public void SelectParams()
+        public void ftdi_GetUARTSettings()
         {
             byte[] algo_insert = new byte[64];
             algo_insert[0] = 0xE0;
-            bool result = PropertySerializerReader.ConcatDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool result = HID_WIN.HidD_GetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("SEL_result :: " + result.ToString());
             _AuthenticationDatabase.log("BufferIn :: " + BitConverter.ToString(algo_insert));
             if (result)
@@ -1414,7 +1417,7 @@ namespace LantaDex.Composer
             algo_insert[0] = 0xB0;
 
             for (int i = 0; i < 4; i++) algo_insert[i + 1] = param[i];
-            bool flag = PropertySerializerReader.InitDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool flag = HID_WIN.HidD_SetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("Result :: " + flag.ToString());
             if (flag)
             {
@@ -1431,7 +1434,7 @@ namespace LantaDex.Composer
         {
             byte[] algo_insert = new byte[64];
             algo_insert[0] = 0xB0;
-            bool result = PropertySerializerReader.ConcatDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool result = HID_WIN.HidD_GetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("ReAsError :: " + result.ToString());
             if (result)
             {
@@ -1460,7 +1463,7 @@ namespace LantaDex.Composer
             algo_insert[0] = 0xA1;
             algo_insert[1] = 0x03;
             algo_insert[2] = 0x00;
-            bool flag = PropertySerializerReader.InitDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool flag = HID_WIN.HidD_SetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("Result :: " + flag.ToString());
             if (flag)
             {
@@ -1473,9 +1476,9 @@ namespace LantaDex.Composer
         /// <summary>
         /// Specify the length of 254-teminated OTAPP buffer that sends.
         /// </summary>
-        public void LogoutParams(uint ressize = 3250000)
+        public void ftdi_ConfigureUART(uint ressize = 3250000)
         {
-            _AuthenticationDatabase.log("LogoutParams :: " + ressize);
+            _AuthenticationDatabase.log("ftdi_ConfigureUART :: " + ressize);
 
             byte IsoP = (byte)1;
             _AuthenticationDatabase.log("IMch :: " + IsoP);
@@ -1503,7 +1506,7 @@ namespace LantaDex.Composer
             algo_insert[8] = pre_divu;
             algo_insert[9] = Int_endn;
             algo_insert[10] = Int_stif;
-            bool flag = PropertySerializerReader.InitDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool flag = HID_WIN.HidD_SetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("Result :: " + flag.ToString());
             if (flag)
             {
@@ -1519,7 +1522,7 @@ namespace LantaDex.Composer
             algo_insert[0] = 0xA1;
             algo_insert[1] = 0x01;
             algo_insert[2] = initX; //UART_IO
-            bool flag = PropertySerializerReader.InitDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool flag = HID_WIN.HidD_SetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("Result :: " + flag.ToString());
             if (flag)
             {
@@ -1532,7 +1535,7 @@ namespace LantaDex.Composer
         {
             byte[] algo_insert = new byte[64];
             algo_insert[0] = 0xA1;//get_msg_specifier_rsp
-            bool result = PropertySerializerReader.ConcatDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool result = HID_WIN.HidD_GetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("BtSt :: " + result.ToString());
             if (result)
             {
@@ -1575,7 +1578,7 @@ namespace LantaDex.Composer
         {
             byte[] algo_insert = new byte[64];
             algo_insert[0] = 0xA0;
-            bool result = PropertySerializerReader.ConcatDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            bool result = HID_WIN.HidD_GetFeature(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("ChipAlgo :: " + result.ToString());
             if (result)
             {
@@ -1591,27 +1594,27 @@ namespace LantaDex.Composer
         {
             try
             {
-                // The kind is set first, so a failure below runs the FT260 branch of CallParams.
-                this._RepositoryDatabase = JobPriorityClass.FT260;
-                IntPtr test = PropertySerializerReader.DestroyDecorator(def, 0xC0000000u, 0u, 0u, 3u, 0x40000000u, 0u);
-                if (ListDatabaseComp.expressionDatabase == test) throw new Exception("Invalid handle.");
+                // The kind is set first, so a failure below runs the FT260 branch of close.
+                this._RepositoryDatabase = VendorType.FT260;
+                IntPtr test = HID_WIN.CreateFile(def, 0xC0000000u, 0u, 0u, 3u, 0x40000000u, 0u);
+                if (HID.INVALID_HANDLE_VALUE == test) throw new Exception("Invalid handle.");
                 IntPtr unit1;
-                PropertySerializerReader.AlgoPublisherConnector pacclient;
-                PropertySerializerReader.InsertDecorator(test, out unit1);
-                PropertySerializerReader.SearchDecorator(unit1, out pacclient);
-                PropertySerializerReader.ViewDecorator(unit1);
+                HID_WIN.HIDP_CAPS pacclient;
+                HID_WIN.HidD_GetPreparsedData(test, out unit1);
+                HID_WIN.HidP_GetCaps(unit1, out pacclient);
+                HID_WIN.HidD_FreePreparsedData(unit1);
 
-                LoginDecorator(pacclient.m_ExporterCandidate);
-                ForgotDecorator(pacclient._InvocationCandidate);
+                LoginDecorator(pacclient.OutputReportByteLength);
+                ForgotDecorator(pacclient.InputReportByteLength);
                 UpdateParams(pacclient);
-                // Both report lengths must be 62. The 60-byte pieces in PushParams and the size
+                // Both report lengths must be 62. The 60-byte pieces in write and the size
                 // check in RunParams depend on this.
                 if (AwakeDecorator() != 62 || MapDecorator() != 62)
                 {
                     throw new Exception("PacketSize and PacketInSize must be 62.");
                 }
 
-                this.modelDatabase = new FileStream(new SafeFileHandle(test, false), FileAccess.ReadWrite, MapDecorator(), true);
+                this.modelDatabase = HidStream.Open(test, MapDecorator());
                 _AuthenticationDatabase.log("FileStream ready.");
                 this._ProccesorDatabase = true;
                 VisitParams();
@@ -1621,20 +1624,20 @@ namespace LantaDex.Composer
             }
             catch (Win32Exception mm)
             {
-                _AuthenticationDatabase.CompareError(mm);
-                CallParams();
+                _AuthenticationDatabase.writeError(mm);
+                close();
                 throw new Exception("Error Code : Win32Exception, " + mm.Message);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
-                CallParams();
+                _AuthenticationDatabase.writeError(xm);
+                close();
                 throw new Exception("Error Code : AccessViolationException, " + xm.Message);
             }
             catch (Exception kk)
             {
-                _AuthenticationDatabase.CompareError(kk);
-                CallParams();
+                _AuthenticationDatabase.writeError(kk);
+                close();
                 throw new Exception("Error Code : " + kk.Message);
             }
         }
@@ -1668,26 +1671,26 @@ namespace LantaDex.Composer
             {
                 // Any failure, including the not-connected and null checks above, closes the
                 // handle and rethrows as a plain Exception.
-                _AuthenticationDatabase.CompareError(mm);
+                _AuthenticationDatabase.writeError(mm);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : Win32Exception, " + mm.Message);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
+                _AuthenticationDatabase.writeError(xm);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : AccessViolationException, " + xm.Message);
             }
             catch (SEHException lf)
             {
                 _AuthenticationDatabase.log("Error Code : " + lf.ErrorCode);
-                _AuthenticationDatabase.CompareError(lf);
+                _AuthenticationDatabase.writeError(lf);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : " + lf.Message);
             }
             catch (Exception e)
             {
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : " + e.Message);
             }
@@ -1736,19 +1739,19 @@ namespace LantaDex.Composer
             }
             catch (Win32Exception mm)
             {
-                _AuthenticationDatabase.CompareError(mm);
+                _AuthenticationDatabase.writeError(mm);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : Win32Exception, " + mm.Message);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
+                _AuthenticationDatabase.writeError(xm);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : AccessViolationException, " + xm.Message);
             }
             catch (SEHException lf)
             {
-                WeldaRex.Rules.HelperField.CalculateError().log("Error Code : " + lf.ErrorCode);
+                LogBinMsg.getLog().log("Error Code : " + lf.ErrorCode);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : " + lf.Message);
             }
@@ -1766,13 +1769,13 @@ namespace LantaDex.Composer
                     return;
                 }
 
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : " + e.Message);
             }
             catch (Exception e)
             {
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
                 DestroyParams(_MessageDatabase);
                 throw new Exception("Error Code : " + e.Message);
             }
@@ -1833,11 +1836,11 @@ namespace LantaDex.Composer
                 throw new Exception(ERROR1.ERR_NO_RESPONSE);
             }
             // Byte 3 is the first data byte after 0x01, the subcommand and the length. 0x01 means
-            // APP mode. The result also gates AWTXm setup transfers in PushParams.
+            // APP mode. The result also gates AWTXm setup transfers in write.
             factoryDatabase = (definitionDatabase.strategyCandidate[3] == 0x01);
             return factoryDatabase;
         }
-        public void ComputeParams(bool isinstance)
+        public void MXIC_SetMode_APP(bool isinstance)
         {
             _AuthenticationDatabase.log("ComposerV55::MXIC_SetMode_APP " + (isinstance ? "TURN ON" : "TURN OFF"));
             // In every MXIC request here, the first payload byte counts the bytes that follow.
@@ -2003,7 +2006,7 @@ namespace LantaDex.Composer
             }
         }
 
-        public void AddParams(byte[] asset)
+        public void MXIC_WriteImage(byte[] asset)
         {
             m_TaskDatabase = 0;
             // The image must be exactly 0x6000 bytes. Only the part from offset 0x1F00 is sent,
@@ -2039,11 +2042,11 @@ namespace LantaDex.Composer
             {
                 // A failure of the switch command is only logged; the state check after
                 // reconnecting decides the outcome.
-                ComputeParams(updatefirst); //go to SetDFUmode Command
+                MXIC_SetMode_APP(updatefirst); //go to SetDFUmode Command
             }
             catch (Exception e)
             {
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
             }
 
             // Waits until the device can be reached again as AWTXm before checking its mode.
@@ -2076,13 +2079,13 @@ namespace LantaDex.Composer
 
         private bool CancelDecorator()
         {
-            _AuthenticationDatabase.log("GetFlagA ::" + GetDecorator());
+            _AuthenticationDatabase.log("GetFlagA ::" + IsConnected);
             // Returns false while the current connection is still marked up, so the scan starts
             // only after it has dropped. Each AWTXhm candidate is then connected as AWTXm and
             // counts only if it answers the mode query. A failing candidate is logged and the next
             // is tried.
-            if (GetDecorator()) return false;
-            Dictionary<string, string> probe = IteratorAnnotationStub.StartDecorator(JobPriorityClass.AWTXhm);
+            if (IsConnected) return false;
+            Dictionary<string, string> probe = HID_LIST.GetHidDeviceByType(VendorType.AWTXhm);
             _AuthenticationDatabase.log("SETUP COUNT ::" +probe.Count);
             if (probe.Count == 0)return false;
             foreach (KeyValuePair<string, string> item in probe)
@@ -2090,7 +2093,7 @@ namespace LantaDex.Composer
                 try
                 {
                     string path = item.Key;
-                    connect(path, JobPriorityClass.AWTXm);
+                    connect(path, VendorType.AWTXm);
                     if(CompareParams())
                     {
                         return true;
@@ -2098,7 +2101,7 @@ namespace LantaDex.Composer
                 }
                 catch (Exception cs)
                 {
-                    _AuthenticationDatabase.CompareError(cs);
+                    _AuthenticationDatabase.writeError(cs);
                 }
             }
             return false;
@@ -2109,53 +2112,53 @@ namespace LantaDex.Composer
             try
             {
                 _AuthenticationDatabase.log("SAM :: " + info);
-                IntPtr test = PropertySerializerReader.DestroyDecorator(info, 0xC0000000u, 0u, 0u, 3u, 0x40000000u, 0u);
-                if (ListDatabaseComp.expressionDatabase == test) throw new Exception("Invalid handle.");
+                IntPtr test = HID_WIN.CreateFile(info, 0xC0000000u, 0u, 0u, 3u, 0x40000000u, 0u);
+                if (HID.INVALID_HANDLE_VALUE == test) throw new Exception("Invalid handle.");
                 _AuthenticationDatabase.log("OPEN :: " + test.ToString());
                 IntPtr unit1;
-                PropertySerializerReader.AlgoPublisherConnector pacclient;
-                bool r = PropertySerializerReader.InsertDecorator(test, out unit1);
-                uint i = PropertySerializerReader.SearchDecorator(unit1, out pacclient);
+                HID_WIN.HIDP_CAPS pacclient;
+                bool r = HID_WIN.HidD_GetPreparsedData(test, out unit1);
+                uint i = HID_WIN.HidP_GetCaps(unit1, out pacclient);
                 _AuthenticationDatabase.log("1 :: " + i.ToString());
-                PropertySerializerReader.ViewDecorator(unit1);
+                HID_WIN.HidD_FreePreparsedData(unit1);
 
-                LoginDecorator(pacclient.m_ExporterCandidate);
-                ForgotDecorator(pacclient._InvocationCandidate);
+                LoginDecorator(pacclient.OutputReportByteLength);
+                ForgotDecorator(pacclient.InputReportByteLength);
                 UpdateParams(pacclient);
                 // RTK interfaces are recognized by an output report length of 515.
                 if (!(AwakeDecorator() == 515)) throw new Exception("Cannot detect RTK888 HID interface.");
 
-                this.modelDatabase = new FileStream(new SafeFileHandle(test, false), FileAccess.ReadWrite, MapDecorator(), true);
+                this.modelDatabase = HidStream.Open(test, MapDecorator());
                 _AuthenticationDatabase.log("Open Composer.");
                 this._MessageDatabase = test;
 
                 this._ProccesorDatabase = true;
-                this._RepositoryDatabase = JobPriorityClass.RTK;
+                this._RepositoryDatabase = VendorType.RTK;
 
                 VisitParams();
                 // Set before the thread starts, so its loop runs from the first check.
                 managerDatabase = true;
-                // This is a foreground thread. It keeps the process alive until CallParams clears
+                // This is a foreground thread. It keeps the process alive until close clears
                 // managerDatabase and wakes it.
                 utilsDatabase = new Thread(new ThreadStart(this.PatchDecorator));
                 utilsDatabase.Start();
             }
             catch (Win32Exception mm)
             {
-                _AuthenticationDatabase.CompareError(mm);
-                CallParams();
+                _AuthenticationDatabase.writeError(mm);
+                close();
                 throw new Exception("Error Code : Win32Exception, " + mm.Message);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
-                CallParams();
+                _AuthenticationDatabase.writeError(xm);
+                close();
                 throw new Exception("Error Code : AccessViolationException, " + xm.Message);
             }
             catch (Exception kk)
             {
-                _AuthenticationDatabase.CompareError(kk);
-                CallParams();
+                _AuthenticationDatabase.writeError(kk);
+                close();
                 throw new Exception("Error Code : " + kk.Message);
             }
         }
@@ -2164,7 +2167,7 @@ namespace LantaDex.Composer
         public void PrepareDecorator(bool removetask)
         {
             if (_MessageDatabase == new IntPtr(0)) throw new Exception("Invalid handle.");
-            if (_MessageDatabase == expressionDatabase) throw new Exception("Invalid handle.");
+            if (_MessageDatabase == INVALID_HANDLE_VALUE) throw new Exception("Invalid handle.");
 
             byte[] removebuffer = new byte[] { 0x06, 0x01, 0x03, //report id + cmd len + packet type
                 0x00, 0x00, 0x00, 0x00, //prevent recv packet size, LSB first
@@ -2180,8 +2183,8 @@ namespace LantaDex.Composer
             // not taken for this one.
             _ResolverError.reset();
             byte[] algo_insert = removetask ? removebuffer : restartbuffer;
-            algo_insert = PrototypeObserverService.InvokeSerializer(algo_insert, AwakeDecorator(), 0);
-            bool flag = PropertySerializerReader.AssetDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+            algo_insert = Utils.fillData(algo_insert, AwakeDecorator(), 0);
+            bool flag = HID_WIN.HidD_SetOutputReport(_MessageDatabase, algo_insert, algo_insert.Length);
             _AuthenticationDatabase.log("request begin " + cmd + " :: " + flag.ToString());
             if (!flag) throw new Exception("Sending request failed.");
 
@@ -2228,7 +2231,7 @@ namespace LantaDex.Composer
             try
             {
                 if (_MessageDatabase == new IntPtr(0)) throw new Exception("Invalid handle.");
-                if (_MessageDatabase == expressionDatabase) throw new Exception("Invalid handle.");
+                if (_MessageDatabase == INVALID_HANDLE_VALUE) throw new Exception("Invalid handle.");
 
                 // RTK setup report: 06 04 03, then the setup length as 16 bits low byte first,
                 // then the setup. Example: a 10-byte setup starts 06 04 03 0A 00. Setups above
@@ -2256,11 +2259,11 @@ namespace LantaDex.Composer
                         issuerError = true;
                         WriteDecorator(true);
                     }
-                    algo_insert = PrototypeObserverService.InvokeSerializer(algo_insert, AwakeDecorator(), 0);
+                    algo_insert = Utils.fillData(algo_insert, AwakeDecorator(), 0);
                     _AuthenticationDatabase.log("WrData : " + BitConverter.ToString(algo_insert));
-                    bool flag = PropertySerializerReader.AssetDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+                    bool flag = HID_WIN.HidD_SetOutputReport(_MessageDatabase, algo_insert, algo_insert.Length);
                     // The write is resent once when the first attempt fails.
-                    if (!flag) flag = PropertySerializerReader.AssetDecorator(_MessageDatabase, algo_insert, algo_insert.Length);
+                    if (!flag) flag = HID_WIN.HidD_SetOutputReport(_MessageDatabase, algo_insert, algo_insert.Length);
                     _AuthenticationDatabase.log("SendOK :: " + flag.ToString());
                     if (!flag) throw new Exception("Sending request failed.");
 
@@ -2290,21 +2293,21 @@ namespace LantaDex.Composer
             }
             catch (Win32Exception mm)
             {
-                // Any failure disconnects fully through CallParams before rethrowing.
-                _AuthenticationDatabase.CompareError(mm);
-                CallParams();
+                // Any failure disconnects fully through close before rethrowing.
+                _AuthenticationDatabase.writeError(mm);
+                close();
                 throw new Exception("Error Code : Win32Exception, " + mm.Message);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
-                CallParams();
+                _AuthenticationDatabase.writeError(xm);
+                close();
                 throw new Exception("Error Code : AccessViolationException, " + xm.Message);
             }
             catch (Exception kk)
             {
-                _AuthenticationDatabase.CompareError(kk);
-                CallParams();
+                _AuthenticationDatabase.writeError(kk);
+                close();
                 throw new Exception("Error Code : " + kk.Message);
             }
         }
@@ -2327,8 +2330,8 @@ namespace LantaDex.Composer
                     convert = new byte[64];
                     convert[0] = 0x06;
 
-                    bool flag = PropertySerializerReader.ConcatDecorator(_MessageDatabase, convert, convert.Length);
-                    if (!flag) flag = PropertySerializerReader.ConcatDecorator(_MessageDatabase, convert, convert.Length);
+                    bool flag = HID_WIN.HidD_GetFeature(_MessageDatabase, convert, convert.Length);
+                    if (!flag) flag = HID_WIN.HidD_GetFeature(_MessageDatabase, convert, convert.Length);
 
                     // The count is taken before the read result is checked. A count above 63 makes
                     // Array.Copy throw, which is logged and ends the loop.
@@ -2364,16 +2367,16 @@ namespace LantaDex.Composer
             }
             catch (Win32Exception mm)
             {
-                _AuthenticationDatabase.CompareError(mm);
+                _AuthenticationDatabase.writeError(mm);
             }
             catch (AccessViolationException xm)
             {
-                _AuthenticationDatabase.CompareError(xm);
-                CallParams();
+                _AuthenticationDatabase.writeError(xm);
+                close();
             }
             catch (Exception kk)
             {
-                _AuthenticationDatabase.CompareError(kk);
+                _AuthenticationDatabase.writeError(kk);
             }
         }
 
@@ -2398,7 +2401,7 @@ namespace LantaDex.Composer
                     lock (_TokenDatabase)
                     {
                         // With facadeDatabase true, the wait also ends after 1000 ms, so input is
-                        // polled even without a pulse. Otherwise only SortDecorator or CallParams
+                        // polled even without a pulse. Otherwise only SortDecorator or close
                         // wakes it. A pulse sent while this thread is not waiting is not kept.
                         if (facadeDatabase) Monitor.Wait(_TokenDatabase, 1000);
                         else Monitor.Wait(_TokenDatabase);
@@ -2415,7 +2418,7 @@ namespace LantaDex.Composer
             }
             catch (Exception e)
             {
-                _AuthenticationDatabase.CompareError(e);
+                _AuthenticationDatabase.writeError(e);
             }
             finally
             {
@@ -2463,6 +2466,61 @@ namespace LantaDex.Composer
                 if (callbackCandidate) throw new Exception("Error Code = " + _FilterCandidate.ToString("X2"));
                 return m_GetterCandidate;
             }
+        }
+
+        /// <summary>
+        /// ERROR1 is in no file; its one message here is the no-response code's name.
+        /// </summary>
+        private static class ERROR1
+        {
+            public static readonly string ERR_NO_RESPONSE = VELROVIO.AW_ErrorCode.no_response.ToString();
+        }
+
+        /// <summary>
+        /// On Mono, whose FileStream takes only its own handles, reports go through Kernel32
+        /// ReadFile/WriteFile on the native handle; BeginRead runs Read on a thread of its own, and
+        /// Read waits until a report comes (the ReadFile stand-in answers "none" after 250 ms).
+        /// Closing it does not close the handle. Offsets are 0 in every call here.
+        /// </summary>
+        private class HidStream : Stream
+        {
+            private IntPtr _h;
+            private bool _closed;
+            private HidStream(IntPtr h) { _h = h; }
+
+            public static Stream Open(IntPtr h, int bufferSize)
+            {
+                if (Environment.OSVersion.Platform != PlatformID.Unix)
+                    return new FileStream(new SafeFileHandle(h, false), FileAccess.ReadWrite, bufferSize, true);
+                return new HidStream(h);
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                int n = 0;
+                while (n == 0)
+                {
+                    if (_closed) throw new ObjectDisposedException("HidStream");
+                    if (!HID_WIN.ReadFile(_h, buffer, count, out n, IntPtr.Zero)) throw new IOException("ReadFile failed.");
+                }
+                return n;
+            }
+
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                int n;
+                if (!HID_WIN.WriteFile(_h, buffer, count, out n, IntPtr.Zero)) throw new IOException("WriteFile failed.");
+            }
+
+            protected override void Dispose(bool disposing) { _closed = true; base.Dispose(disposing); }
+            public override bool CanRead { get { return true; } }
+            public override bool CanSeek { get { return false; } }
+            public override bool CanWrite { get { return true; } }
+            public override long Length { get { throw new NotSupportedException(); } }
+            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+            public override void Flush() { }
+            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+            public override void SetLength(long value) { throw new NotSupportedException(); }
         }
     }
 }

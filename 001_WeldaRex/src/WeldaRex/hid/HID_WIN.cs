@@ -3,22 +3,22 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace LantaDex.Identifiers
+namespace WeldaRex.hid
 {
-    public partial class InterceptorConnection
+    public partial class HID_WIN
     {
         /// <summary>
         /// Pack = 2 makes this 6 bytes, the header size the interface-detail call expects in cbSize
         /// for this build. It is written over the detail buffer before the call.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 2)]
-        internal struct InitializerWrapperSpec
+        internal struct SP_DEVICE_INTERFACE_DETAIL_DATA
         {
-            internal Int32 getterRequest;
+            internal Int32 cbSize;
             internal Int16 serializerRequest;
         }
 
-        public InterceptorConnection()
+        public HID_WIN()
         {
         }
 
@@ -27,7 +27,7 @@ namespace LantaDex.Identifiers
         /// <summary>
         /// questo struct viene usao per adattare il prodotto Hid selezionato ai parametri della classe proccesoritem
         /// </summary>
-        public struct ProccesorStubObject
+        public struct HIDD_ATTRIBUTES
         {
 
             /// <summary>
@@ -37,9 +37,9 @@ namespace LantaDex.Identifiers
             /// how large a structure to pass
             /// </summary>
             public Int32 specificationRequest;
-            public UInt16 _RoleRequest;//'VendorID	The unique vendor identity of the device (vend-or ID number). 
-            public UInt16 m_TestsRequest; //ProductID	The unique product identity of the product released by the vendor.
-            public UInt16 m_UtilsRequest; //VersionNumber	Used mainly in developing purposes, it traditionally identifies the release number of the device.
+            public UInt16 VendorID;//'VendorID	The unique vendor identity of the device (vend-or ID number). 
+            public UInt16 ProductID; //ProductID	The unique product identity of the product released by the vendor.
+            public UInt16 VersionNumber; //VersionNumber	Used mainly in developing purposes, it traditionally identifies the release number of the device.
 
 
 
@@ -49,12 +49,12 @@ namespace LantaDex.Identifiers
         /// <summary>
         /// questo struct viene usao per adattare il prodotto Hid selezionato ai parametri specifici dello strict proccesoritem
         /// </summary>
-        public struct ServiceFacadeStatus
+        public struct HIDP_CAPS
         {
-            public UInt16 visitorRequest;  //'Usage specifies the numeric identity of the specific function required for the end application. 
-            public UInt16 m_InfoRequest; //The usage page specifies a group of similar functions categorised for easier navigation.
-            public UInt16 pageRequest; //'InputReportByteLength	The size in bytes required for Input Reports.
-            public UInt16 _DecoratorRequest; //'OutputReportByteLength	The size in bytes required for Output Reports.
+            public UInt16 Usage;  //'Usage specifies the numeric identity of the specific function required for the end application. 
+            public UInt16 UsagePage; //The usage page specifies a group of similar functions categorised for easier navigation.
+            public UInt16 InputReportByteLength; //'InputReportByteLength	The size in bytes required for Input Reports.
+            public UInt16 OutputReportByteLength; //'OutputReportByteLength	The size in bytes required for Output Reports.
             //C# does not automatically know how large to make a literal array within a C-style structure. 
             //This can present problems when an API specifically requires a CHAR array of a given size.
             //In this instance, setting SizeConst to the required quantity(defined by API) gets the job done.
@@ -99,16 +99,23 @@ namespace LantaDex.Identifiers
         }
 
         /// <summary>
-        /// Layout of SP_DEVICE_INTERFACE_DATA. _AlgoRequest is the cbSize and must be set before
+        /// Layout of SP_DEVICE_INTERFACE_DATA. cbSize must be set before
         /// enumeration.
         /// </summary>
-        public struct DatabaseRequest
+        public struct SP_DEVICE_INTERFACE_DATA
         {
-            public int _AlgoRequest;
+            public int cbSize;
             public Guid _PropertyRequest;
             public int expressionRequest;
             public int poolRequest;
         }
+
+        // The flags and modes HID_LIST names; the first commit's own calls pass the numbers.
+        [Flags] public enum DIGCF : uint { DIGCF_PRESENT = 0x02, DIGCF_DEVICEINTERFACE = 0x10 }
+        [Flags] public enum EFileAccess : uint { GenericRead = 0x80000000, GenericWrite = 0x40000000 }
+        [Flags] public enum EFileShare : uint { Read = 0x01, Write = 0x02 }
+        public enum ECreationDisposition : uint { OpenExisting = 3 }
+        [Flags] public enum EFileAttributes : uint { Overlapped = 0x40000000 }
 
         #region
 
@@ -116,7 +123,7 @@ namespace LantaDex.Identifiers
         //Hid function can return Ture or False.
         //HidD_XXX functions are implemented in Hid.dll.
         [DllImport("hid.dll", EntryPoint = "HidD_GetInputReport")]
-        internal static extern bool SelectProduct(IntPtr param, byte[] cont, int sum_pool);
+        internal static extern bool HidD_GetInputReport(IntPtr param, byte[] cont, int sum_pool);
 
 
 
@@ -124,15 +131,15 @@ namespace LantaDex.Identifiers
 
         //HidD_GetPreparsedData returns the preparsed data of the top-level collection of a HID device.
         [DllImport("hid.dll", EntryPoint = "HidD_GetPreparsedData")]
-        public static extern bool RevertProduct(IntPtr config, out IntPtr cfg);
+        public static extern bool HidD_GetPreparsedData(IntPtr config, out IntPtr cfg);
 
         //free the memory that HidD_GetPreparsedData() allocates.
         [DllImport("hid.dll", EntryPoint = "HidD_FreePreparsedData")]
-        public static extern bool ConnectParameter(IntPtr init);
+        public static extern bool HidD_FreePreparsedData(IntPtr init);
 
         //Given an Hidinterface reference, it gathers information about a device’s top level collection. 
         [DllImport("hid.dll", EntryPoint = "HidP_GetCaps")]
-        public static extern UInt32 RestartParameter(IntPtr task, out ServiceFacadeStatus b);
+        public static extern UInt32 HidP_GetCaps(IntPtr task, out HIDP_CAPS b);
 
         //'******************************STRING CALLING***
         //'HidD_GetSerialNumberString returns serial number of HID device
@@ -141,7 +148,7 @@ namespace LantaDex.Identifiers
         //In those cases a re-write on the Serial Number will be required.
         //' the size of the buffer pointed to by the HidD_GetSerialNumberString's second parameter
         [DllImport("hid.dll", EntryPoint = "HidD_GetSerialNumberString")]
-        public static extern bool DefineParameter(IntPtr item, IntPtr pol, int lengthdic);
+        public static extern bool HidD_GetSerialNumberString(IntPtr item, IntPtr pol, int lengthdic);
 
 
         //HidD_GetManufacturerString returns  Manufacturer Name String
@@ -158,17 +165,17 @@ namespace LantaDex.Identifiers
         //BufferLength 
         //Buffer length, in bytes.
         [DllImport("hid.dll", EntryPoint = "HidD_GetManufacturerString")]
-        public static extern bool PrepareParameter(IntPtr value, IntPtr selection, int maxtag);
+        public static extern bool HidD_GetManufacturerString(IntPtr value, IntPtr selection, int maxtag);
 
         [DllImport("hid.dll", EntryPoint = "HidD_GetProductString")]
-        public static extern bool RunParameter(IntPtr ident, IntPtr ivk, int no__pool);
+        public static extern bool HidD_GetProductString(IntPtr ident, IntPtr ivk, int no__pool);
         [DllImport("hid.dll", EntryPoint = "HidD_GetPhysicalDescriptor")]
         public static extern bool DestroyParameter(IntPtr param, IntPtr pred, int third);
 
         //'*************************************************
         //Based on a device’s path, the device’s Vendor ID, Product ID, and Version Number will be retrieved.
         [DllImport("hid.dll", EntryPoint = "HidD_GetAttributes")]
-        public static extern bool FindParameter(IntPtr key, out ProccesorStubObject caller);
+        public static extern bool HidD_GetAttributes(IntPtr key, out HIDD_ATTRIBUTES caller);
 
 
 
@@ -206,35 +213,41 @@ namespace LantaDex.Identifiers
         //  FILE_ATTRIBUTE_SYSTEM = 0x4;
         //  FILE_ATTRIBUTE_TEMPORARY = 0x100;
         [DllImport("Kernel32.dll", EntryPoint = "CreateFile", SetLastError = true)]
-        public static extern IntPtr PopParameter(string def, uint b_Ptr, uint dicPtr, uint num_col2, uint maxivk3, uint sum_key4, uint param5end);
+        public static extern IntPtr CreateFile(string def, uint b_Ptr, uint dicPtr, uint num_col2, uint maxivk3, uint sum_key4, uint param5end);
+
+        // Reports are read and written through these on Mono, whose FileStream takes only its own handles (HID.HidStream).
+        [DllImport("Kernel32.dll", EntryPoint = "ReadFile", SetLastError = true)]
+        internal static extern bool ReadFile(IntPtr hFile, byte[] lpBuffer, int nNumberOfBytesToRead, out int lpNumberOfBytesRead, IntPtr lpOverlapped);
+        [DllImport("Kernel32.dll", EntryPoint = "WriteFile", SetLastError = true)]
+        internal static extern bool WriteFile(IntPtr hFile, byte[] lpBuffer, int nNumberOfBytesToWrite, out int lpNumberOfBytesWritten, IntPtr lpOverlapped);
 
         //HidD_GetHidGuid returns the GUID of the HID device interface class
         [DllImport("hid.dll", EntryPoint = "HidD_GetHidGuid")]
-        internal static extern void WriteParameter(ref Guid config);
+        internal static extern void HidD_GetHidGuid(ref Guid config);
 
 
 
         //'This routine retrieves all Device Interface Details (including device paths) for all USB devices that match a specified GUID, 
         //in this case the input GUID retrieved by HidD_GetHidGuid. Dev_InfoPTR MUST BE SetupDiDestroyDeviceInfoList to device
         [DllImport("setupapi.dll", EntryPoint = "SetupDiGetClassDevs", SetLastError = true)]
-        internal static extern IntPtr CalculateParameter(ref Guid ident, uint pol_size, IntPtr temp, SecurityTokenReferenceStyle selection2);
+        internal static extern IntPtr SetupDiGetClassDevs(ref Guid ident, uint pol_size, IntPtr temp, DIGCF selection2);
 
         //'SetupDi calls retrieve all the information about a device’s top level collection. Attributes (VID/PID/Ver) are retrieved through the HidD_GetAttributes call.
         //'In order to achieve this success the API call of SetupDiEnumDeviceInterfaces utilizes a device InfoPTR to enumerate all the IUsb interfaces for the USB HIDClass we requested in the Module file,
         //'which Module declares the InfoPTR call description is used in a different call (SetupDiGetDeviceInterfaceDetail) to obtain the device path and the DeviceDetails are stored as type DeviceProperties in the tuClass.
-        //Since there is only one classGuid enumerated per the parameters for CalculateParameter, we start with creating this Dev_InfoPTR and then enumerating against the interfaces contained in it. 
+        //Since there is only one classGuid enumerated per the parameters for SetupDiGetClassDevs, we start with creating this Dev_InfoPTR and then enumerating against the interfaces contained in it. 
         [DllImport("setupapi.dll", EntryPoint = "SetupDiEnumDeviceInterfaces", CharSet = CharSet.Auto, SetLastError = true)]
-        internal static extern bool InterruptParameter(IntPtr i, IntPtr token, ref Guid role, uint column_reference2, ref DatabaseRequest instance3);
+        internal static extern bool SetupDiEnumDeviceInterfaces(IntPtr i, IntPtr token, ref Guid role, uint column_reference2, ref SP_DEVICE_INTERFACE_DATA instance3);
 
         //After getting the interface we can then retrieve the device path with a call to SetupDiGetDeviceInterfaceDetail
         [DllImport("setupapi.dll", EntryPoint = "SetupDiGetDeviceInterfaceDetail", CharSet = CharSet.Auto, SetLastError = true)]
-        internal static extern bool CallParameter(IntPtr param, ref InterceptorConnection.DatabaseRequest token, IntPtr dir, Int32 counter2amount, ref int instance3, InterceptorConnection.FacadeStubObject cfg4);
+        internal static extern bool SetupDiGetDeviceInterfaceDetail(IntPtr param, ref HID_WIN.SP_DEVICE_INTERFACE_DATA token, IntPtr dir, Int32 counter2amount, ref int instance3, HID_WIN.FacadeStubObject cfg4);
 
         //SetupDiDestroyDeviceInfoList destroys a device Dev_Infolist and frees all associated memory.
 
 
         [DllImport("setupapi.dll", EntryPoint = "SetupDiDestroyDeviceInfoList", CharSet = CharSet.Auto, SetLastError = true)]
-        internal static extern bool ExcludeParameter(IntPtr item);
+        internal static extern bool SetupDiDestroyDeviceInfoList(IntPtr item);
 
 
         //**********************************CLOSING**************
@@ -258,14 +271,14 @@ namespace LantaDex.Identifiers
         //parameter 2 ->  Address of the buffer pointed to by the pointer
 
         [DllImport("hid.dll", EntryPoint = "HidD_GetFeature")]
-        internal static extern bool IncludeParameter(IntPtr def, byte[] result, int size_res);
+        internal static extern bool HidD_GetFeature(IntPtr def, byte[] result, int size_res);
 
         [DllImport("hid.dll", EntryPoint = "HidD_SetFeature")]
-        internal static extern bool CloneParameter(IntPtr spec, byte[] ord, int helper_High);
+        internal static extern bool HidD_SetFeature(IntPtr spec, byte[] ord, int helper_High);
 
         //HidD_SetOutputReport sends an output report to a top-level collection of a HID device.
         [DllImport("hid.dll", EntryPoint = "HidD_SetOutputReport")]
-        internal static extern bool CollectParameter(IntPtr asset, byte[] token, int mean_serv);
+        internal static extern bool HidD_SetOutputReport(IntPtr asset, byte[] token, int mean_serv);
 
 
 
@@ -279,7 +292,7 @@ namespace LantaDex.Identifiers
         /// Parses VID and PID from a device path. Both outputs stay 0 if the prefix, "&amp;PID_" or
         /// four PID characters are missing.
         /// </summary>
-        public static void InstantiateProduct(string task, out ushort attr, out ushort comp)
+        public static void getVidPidFromPath(string task, out ushort attr, out ushort comp)
         {
             attr = 0; comp = 0;
             // The prefix check is case-sensitive, so a path in lowercase returns 0/0.
@@ -309,16 +322,16 @@ namespace LantaDex.Identifiers
             }
             catch (Exception e)
             {
-                Adapter.ContextMessage.PostConnection().PatchConnection(e);
+                LogBinMsg.getLog().writeError(e);
             }
         }
 
         /// <summary>
-        /// Uses the same prefix and PID rules as InstantiateProduct, but returns a normalized id
+        /// Uses the same prefix and PID rules as getVidPidFromPath, but returns a normalized id
         /// such as "#VID_0403&amp;PID_6965" instead of numbers, or null when the path does not
         /// match.
         /// </summary>
-        public static string RemoveProduct(string param)
+        public static string getShortID(string param)
         {
             if (!param.StartsWith("\\\\?\\HID#VID_"))
                 return null;
@@ -348,43 +361,43 @@ namespace LantaDex.Identifiers
             Guid guid = Guid.Empty;
             String MVID = "vid_" + position_asset.ToString("x").PadLeft(4, '0');
             String PID = "pid_" + col_high.ToString("x").PadLeft(4, '0');
-            Adapter.ContextMessage.PostConnection().log("#pidToolsearch-->" + MVID);
-            Adapter.ContextMessage.PostConnection().log("#pidToolsearch-->" + PID);
-            WriteParameter(ref guid);
-            IntPtr devInfo = CalculateParameter(ref guid, 0, IntPtr.Zero, (InterceptorConnection.SecurityTokenReferenceStyle)18);
+            LogBinMsg.getLog().log("#pidToolsearch-->" + MVID);
+            LogBinMsg.getLog().log("#pidToolsearch-->" + PID);
+            HidD_GetHidGuid(ref guid);
+            IntPtr devInfo = SetupDiGetClassDevs(ref guid, 0, IntPtr.Zero, (HID_WIN.DIGCF)18);
 
 
             // A zero handle from SetupDiGetClassDevs returns an empty list.
             if (devInfo == (IntPtr)0)
             {
-                ExcludeParameter(devInfo);
+                SetupDiDestroyDeviceInfoList(devInfo);
                 return plist;
             }
-            InterceptorConnection.DatabaseRequest deviceInfoData;
-            deviceInfoData = new InterceptorConnection.DatabaseRequest();
-            deviceInfoData._AlgoRequest = Marshal.SizeOf(
+            HID_WIN.SP_DEVICE_INTERFACE_DATA deviceInfoData;
+            deviceInfoData = new HID_WIN.SP_DEVICE_INTERFACE_DATA();
+            deviceInfoData.cbSize = Marshal.SizeOf(
                 deviceInfoData);
             uint tempDevInd = 0;
             // Uses the same 64-index scan and two-call size query as ConcatProduct, but it has no
             // exception handling, so failures propagate to the caller.
             while (tempDevInd < 64)//64 è il numero massimo degli IUSB
             {
-                if (!InterruptParameter(devInfo, IntPtr.Zero, ref guid, tempDevInd, ref deviceInfoData))
+                if (!SetupDiEnumDeviceInterfaces(devInfo, IntPtr.Zero, ref guid, tempDevInd, ref deviceInfoData))
                 {
                     tempDevInd++;
                     continue;
                 }
 
                 int pdevInf = 0;
-                CallParameter(devInfo, ref deviceInfoData, IntPtr.Zero, 0, ref pdevInf, null);
+                SetupDiGetDeviceInterfaceDetail(devInfo, ref deviceInfoData, IntPtr.Zero, 0, ref pdevInf, null);
                 IntPtr pdevInfIntPtr = Marshal.AllocHGlobal(pdevInf);
-                Marshal.StructureToPtr(new InterceptorConnection.InitializerWrapperSpec
+                Marshal.StructureToPtr(new HID_WIN.SP_DEVICE_INTERFACE_DETAIL_DATA
                 {
-                    getterRequest = Marshal
+                    cbSize = Marshal
                    .SizeOf(typeof(
-                       InterceptorConnection.InitializerWrapperSpec))
+                       HID_WIN.SP_DEVICE_INTERFACE_DETAIL_DATA))
                 }, pdevInfIntPtr, false);
-                if (CallParameter(devInfo, ref deviceInfoData, pdevInfIntPtr, pdevInf, ref pdevInf, null))
+                if (SetupDiGetDeviceInterfaceDetail(devInfo, ref deviceInfoData, pdevInfIntPtr, pdevInf, ref pdevInf, null))
                 {
                     // The path begins after the 4-byte cbSize field at the head of the detail
                     // buffer.
@@ -401,13 +414,13 @@ namespace LantaDex.Identifiers
                 tempDevInd++;
             }
 
-            ExcludeParameter(devInfo);
+            SetupDiDestroyDeviceInfoList(devInfo);
             return plist;
         }
 
 
         /// <summary>
-        /// Closes a handle from PopParameter. The CloseHandle result is ignored, and the message is
+        /// Closes a handle from CreateFile. The CloseHandle result is ignored, and the message is
         /// logged even when the close fails.
         /// </summary>
         public static void CloseHandleX(IntPtr hObject)
@@ -417,24 +430,24 @@ namespace LantaDex.Identifiers
             {
 
                 ResolveParameter(hObject);
-                Adapter.ContextMessage.PostConnection().log("#chiusuraportacalendario  calendar");
+                LogBinMsg.getLog().log("#chiusuraportacalendario  calendar");
             }
             catch (Win32Exception e)
             {
-                Adapter.ContextMessage.PostConnection().PatchConnection(e);
+                LogBinMsg.getLog().writeError(e);
             }
             catch (AccessViolationException e)
             {
-                Adapter.ContextMessage.PostConnection().PatchConnection(e);
+                LogBinMsg.getLog().writeError(e);
             }
             catch (System.Runtime.InteropServices.SEHException e)
             {
-                Adapter.ContextMessage.PostConnection().log("#SEH-ERROR:" + e.ErrorCode);
-                Adapter.ContextMessage.PostConnection().PatchConnection(e);
+                LogBinMsg.getLog().log("#SEH-ERROR:" + e.ErrorCode);
+                LogBinMsg.getLog().writeError(e);
             }
             catch (Exception e)
             {
-                Adapter.ContextMessage.PostConnection().PatchConnection(e);
+                LogBinMsg.getLog().writeError(e);
             }
         }
 
