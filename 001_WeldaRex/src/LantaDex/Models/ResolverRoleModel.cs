@@ -13,13 +13,13 @@ namespace LantaDex.Models
     /// </summary>
     public class ResolverRoleModel
     {
-        private WeldaRex.Rules.HelperField _PropertyThread;
+        private WeldaRex.LogBinMsg _PropertyThread;
         private VisitorRoleModel m_PolicyThread;
 
         public ResolverRoleModel()
         {
             InvocationVisitorResolver.PopFilter();
-            _PropertyThread = WeldaRex.Rules.HelperField.CalculateError();
+            _PropertyThread = WeldaRex.LogBinMsg.getLog();
 
             m_PolicyThread = new VisitorRoleModel();
         }
@@ -30,7 +30,7 @@ namespace LantaDex.Models
         public ResolverRoleModel(byte[] param)
         {
             InvocationVisitorResolver.PopFilter();
-            _PropertyThread = WeldaRex.Rules.HelperField.CalculateError();
+            _PropertyThread = WeldaRex.LogBinMsg.getLog();
 
             ResetReader();
 
