@@ -68,7 +68,7 @@ namespace JalriRix
         {
 
             // Only the data bytes of the message are passed on to subscribers.
-            onHAMessageNotify(sender, rm.getData());
+            onHAMessageNotify?.Invoke(sender, rm.getData());
         }
         
         /* JalriRix API */        
