@@ -200,8 +200,10 @@ namespace LantaDex.Adapter
             }
 
             // The kept entries are the same objects, not copies.
-            m_EventVisitor._MethodVisitor = m_ParamVisitor;
-            itemVisitor._InterceptorVisitor = queueVisitor;
+            if (m_EventVisitor != null)
+                m_EventVisitor._MethodVisitor = m_ParamVisitor;
+            if (itemVisitor != null)
+                itemVisitor._InterceptorVisitor = queueVisitor;
 
             // Indices are rewritten only after both maps are complete and the tables are replaced.
             // The skip rules must match the first pass, or a lookup here finds no key.
@@ -247,9 +249,9 @@ namespace LantaDex.Adapter
 
             // Example: both tables, 3 value blocks, 3 producers and 3 identifier blocks give 2 +
             // 3*2 + 3 = 11. The byte casts wrap above 255.
-            int count = _ValueVisitor.Count < m_ProducerVisitor.Count ? _ValueVisitor.Count : m_ProducerVisitor.Count;
-            this._ClientVisitor += (byte)(count * 2);
-            this._ClientVisitor += (byte)(identifierVisitor.Count);
+            this._ClientVisitor += (byte)Math.Min(m_ProducerVisitor.Count, 10);
+            this._ClientVisitor += (byte)Math.Min(_ValueVisitor.Count, 10);
+            this._ClientVisitor += (byte)Math.Min(identifierVisitor.Count, 10);
 
             for (int ji=0;ji<m_ProducerVisitor.Count; ji++)
             {
@@ -388,6 +390,8 @@ namespace LantaDex.Adapter
             byte ActivationDescriptor = excludevisitor ? (byte)0 : (byte)(2 * 2 * 2 * 2 * 2 * 2 * 2);
             foreach (cp.MockCustomerObject i in m_ProducerVisitor)
             {
+                if (i.taskVisitor == null)
+                    continue;
                 foreach (bo.ReponseVisitor algoVisitor in i.taskVisitor)
                 {
                     if (algoVisitor.m_AlgoVisitor == ActivationDescriptor && algoVisitor.m_RequestVisitor == task_size)
