@@ -435,8 +435,9 @@ namespace LantaDex.Adapter
                 ContextMessage.PostConnection().log("#DETAIL-PID=" + attr.m_TestsRequest.ToString("x"));
 
                 // Each string buffer is 4093 bytes and read as UTF-16. The HID call's result is
-                // not checked, so a failed read yields whatever the uninitialized buffer holds.
+                // not checked, so each buffer starts with a terminator and a failed read yields an empty string.
                 IntPtr pDevSerialNum = Marshal.AllocHGlobal(4093);
+                Marshal.WriteInt16(pDevSerialNum, 0);
                 InterceptorConnection.DefineParameter(iusbPtr, pDevSerialNum, 4093);
                 string mydevSerialNum = Marshal.PtrToStringUni(pDevSerialNum);
                 Marshal.FreeHGlobal(pDevSerialNum);
@@ -444,12 +445,14 @@ namespace LantaDex.Adapter
                 ContextMessage.PostConnection().log("#DETAIL-SERIAL-NUMBER=" + mydevSerialNum);
 
                 IntPtr ptrManufact = Marshal.AllocHGlobal(4093); //py
+                Marshal.WriteInt16(ptrManufact, 0);
                 InterceptorConnection.PrepareParameter(iusbPtr, ptrManufact, 4093);
                 string manufact = Marshal.PtrToStringUni(ptrManufact);
                 Marshal.FreeHGlobal(ptrManufact);
                 ContextMessage.PostConnection().log("#DETAIL-MANUFACT-STRING=" + manufact);
 
                 IntPtr ptrProduct = Marshal.AllocHGlobal(4093); //py
+                Marshal.WriteInt16(ptrProduct, 0);
                 InterceptorConnection.RunParameter(iusbPtr, ptrProduct, 4093);
                 string product = Marshal.PtrToStringUni(ptrProduct);
                 Marshal.FreeHGlobal(ptrProduct);
