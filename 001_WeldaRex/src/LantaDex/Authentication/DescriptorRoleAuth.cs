@@ -123,7 +123,9 @@ namespace LantaDex.Authentication
             {
                 // The number of Cable delays may not be the same as number of Sys Phase delays, 
                 // So Normalise caller
-                caller = VerifyTag(caller, instance)[1];
+                List<List<double[]>> norm = VerifyTag(caller, instance);
+                instance = norm[0];
+                caller = norm[1];
                 // Merge the 2
                 for (int i = 0; i < instance.Count && i < caller.Count; i++)
                 {
