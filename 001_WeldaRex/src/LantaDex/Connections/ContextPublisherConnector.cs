@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -113,9 +114,9 @@ namespace LantaDex.Connections
             // value reads as true, and anything else reads as false.
             sb.Append(AnnotationAdvisorRule.AwakeSingleton(33068)).Append(_IdentifierResolver ? AnnotationAdvisorRule.AwakeSingleton(19730) : AnnotationAdvisorRule.AwakeSingleton(12890)).
                 Append(AnnotationAdvisorRule.AwakeSingleton(33098));
-            sb.Append(AnnotationAdvisorRule.AwakeSingleton(33130)).Append(m_ProducerResolver).
+            sb.Append(AnnotationAdvisorRule.AwakeSingleton(33130)).Append(SecurityElement.Escape(m_ProducerResolver)).
                 Append(AnnotationAdvisorRule.AwakeSingleton(33170));
-            sb.Append(AnnotationAdvisorRule.AwakeSingleton(33212)).Append(testsResolver).
+            sb.Append(AnnotationAdvisorRule.AwakeSingleton(33212)).Append(SecurityElement.Escape(testsResolver)).
                 Append(AnnotationAdvisorRule.AwakeSingleton(33246));
             sb.Append(AnnotationAdvisorRule.AwakeSingleton(33282));
             for (int n = 0; n < spec.m_EventVisitor._MethodVisitor.Count; n++)
@@ -124,7 +125,7 @@ namespace LantaDex.Connections
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(33300));
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(33316)).Append(n).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33334));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33354)).Append(message.m_MessageVisitor).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33354)).Append(SecurityElement.Escape(message.m_MessageVisitor)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33376));
                 // BitConverter.ToString gives hyphenated hex, so bytes 0x0A and 0xFF become
                 // "0A-FF". A null array throws ArgumentNullException.
@@ -172,15 +173,15 @@ namespace LantaDex.Connections
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(33506));
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(33316)).Append(i).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33334));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33524)).Append(info.m_PoolVisitor).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33524)).Append(SecurityElement.Escape(info.m_PoolVisitor)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33540));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33354)).Append(info._CreatorVisitor).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33354)).Append(SecurityElement.Escape(info._CreatorVisitor)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33376));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33558)).Append(info.dicVisitor).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33558)).Append(SecurityElement.Escape(info.dicVisitor)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33582));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33608)).Append(info.m_ConnectionVisitor).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33608)).Append(SecurityElement.Escape(info.m_ConnectionVisitor)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33638));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33670)).Append(info.m_TestsVisitor).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33670)).Append(SecurityElement.Escape(info.m_TestsVisitor)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33704));
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(33740)).Append(_index).
                     
@@ -203,9 +204,9 @@ namespace LantaDex.Connections
                 string identifierText = Encoding.UTF8.GetString(identifierBytes);
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(33850));
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(33874));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33354)).Append(objectInfo.m_DefinitionVisitor).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33354)).Append(SecurityElement.Escape(objectInfo.m_DefinitionVisitor)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(33376));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33894)).Append(identifierText).
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33894)).Append(SecurityElement.Escape(identifierText)).
                 Append(AnnotationAdvisorRule.AwakeSingleton(33920));
                 for (int prop1 = 0; prop1 < objectInfo.taskVisitor.Count; prop1++)
                 {
@@ -225,7 +226,7 @@ namespace LantaDex.Connections
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(34244));
                 sb.Append(AnnotationAdvisorRule.AwakeSingleton(34278)).Append(messageInfo.stubVisitor ? AnnotationAdvisorRule.AwakeSingleton(19730) : AnnotationAdvisorRule.AwakeSingleton(12890)).
                     Append(AnnotationAdvisorRule.AwakeSingleton(34318));
-                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33558)).Append(messageInfo._RepositoryVisitor).Append(AnnotationAdvisorRule.AwakeSingleton(33582));
+                sb.Append(AnnotationAdvisorRule.AwakeSingleton(33558)).Append(SecurityElement.Escape(messageInfo._RepositoryVisitor)).Append(AnnotationAdvisorRule.AwakeSingleton(33582));
                 for (int k = 0; k < messageInfo._InterceptorVisitor.Count; k++)
                 {
                     StubAdvisorMapper info = messageInfo._InterceptorVisitor[k];
@@ -266,11 +267,11 @@ namespace LantaDex.Connections
                     sb.Append(AnnotationAdvisorRule.AwakeSingleton(34424));
                     sb.Append(AnnotationAdvisorRule.AwakeSingleton(33316)).Append(k).
                         Append(AnnotationAdvisorRule.AwakeSingleton(33334));
-                    sb.Append(AnnotationAdvisorRule.AwakeSingleton(33524)).Append(info.m_PoolVisitor).
+                    sb.Append(AnnotationAdvisorRule.AwakeSingleton(33524)).Append(SecurityElement.Escape(info.m_PoolVisitor)).
                         Append(AnnotationAdvisorRule.AwakeSingleton(33540));
-                    sb.Append(AnnotationAdvisorRule.AwakeSingleton(33558)).Append(info.dicVisitor).
+                    sb.Append(AnnotationAdvisorRule.AwakeSingleton(33558)).Append(SecurityElement.Escape(info.dicVisitor)).
                         Append(AnnotationAdvisorRule.AwakeSingleton(33582));
-                    sb.Append(AnnotationAdvisorRule.AwakeSingleton(33608)).Append(info.m_ConnectionVisitor).
+                    sb.Append(AnnotationAdvisorRule.AwakeSingleton(33608)).Append(SecurityElement.Escape(info.m_ConnectionVisitor)).
                         Append(AnnotationAdvisorRule.AwakeSingleton(33638));
                     sb.Append(AnnotationAdvisorRule.AwakeSingleton(33740)).Append(_index).
                         
