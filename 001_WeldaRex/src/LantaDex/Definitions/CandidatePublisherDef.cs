@@ -20,7 +20,7 @@ namespace LantaDex.Definitions
 		
 		public List<double[]> RemoveIterator(double i, double ivk)
 		{
-			double d = ivk / 2 / 4096.0;
+			double d = ivk / 2.0 / m_SchemaError;
 			List<double[]> value = new List<double[]>();
 			for(int j = 0; j < m_ValueError.Count; j++)
 			{
