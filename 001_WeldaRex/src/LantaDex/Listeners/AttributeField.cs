@@ -478,7 +478,8 @@ public 	class AttributeField
 					cv = m_GlobalField.Count - 1;
 					}
 				}
-			_CallbackField.log(AnnotationAdvisorRule.AwakeSingleton(41790)+BitConverter.ToString(m_GlobalField.GetRange(0,cv).ToArray()));
+			if(_CallbackField != null)
+				_CallbackField.log(AnnotationAdvisorRule.AwakeSingleton(41790)+BitConverter.ToString(m_GlobalField.GetRange(0,cv).ToArray()));
 			m_GlobalField.RemoveRange(0,cv);
 			}
 		 if(m_GlobalField.Count < 10)
