@@ -126,9 +126,11 @@ namespace LantaDex.Models
             List<byte[]> a = new List<byte[]>();
             while (m_ModelAdvisor.Count > 0)
             {
+                int n = m_ModelAdvisor.Count;
                 byte[] x = CustomizeAnnotation();
                 if (x == null)
                 {
+                    if (m_ModelAdvisor.Count != n) continue;
                     break;
                 }
                 a.Add(x);
