@@ -43,13 +43,16 @@ namespace LantaDex.Readers
                     string v_m = item[x];
                     tr[x] = new Thread(() => CancelAnnotation(v_m, cust_offset));
                 }
-                foreach (var itemThread in tr)
-                {
-                    itemThread.Start();
-                }
                 lock (_TokenizerAdvisor)
                 {
-                    Monitor.Wait(_TokenizerAdvisor, 61 * 1000);
+                    foreach (var itemThread in tr)
+                    {
+                        itemThread.Start();
+                    }
+                    if (tr.Length > 0)
+                    {
+                        Monitor.Wait(_TokenizerAdvisor, 61 * 1000);
+                    }
                 }
             }
             catch (Exception ex)
