@@ -207,12 +207,14 @@ namespace LantaDex.Readers
             return (context[0] & 0x02) > 0;
         }
         /// <summary>
-        /// Sets or clears only bit 0x02 under tag 0xC9 and keeps the other bits; a missing record
-        /// or tag starts from a single zero byte. 0xFD is the mask with just that bit cleared, e.g.
+        /// Sets or clears only bit 0x02 under tag 0xC9 and keeps the other bits; an empty record
+        /// or missing tag starts from a single zero byte, and with no header or record entry this
+        /// does nothing. 0xFD is the mask with just that bit cleared, e.g.
         /// 0x03 becomes 0x01.
         /// </summary>
         public void MoveInfo(bool isasset)
         {
+            if (m_PrinterSerializer == null || m_PrinterSerializer.ResetListener() == null) return;
             StrategyResolver ss = RevertProcess();
             if (ss == null) ss = new StrategyResolver();
 
