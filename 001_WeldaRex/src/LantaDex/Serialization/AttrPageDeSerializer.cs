@@ -131,7 +131,7 @@ namespace LantaDex.Serialization
             public List<List<ItemErrorAdapter.ModelAdapter>> RegisterProduct()
             {
                 var q = new List<List<ItemErrorAdapter.ModelAdapter>>();
-                for (int i = 0; i < _IndexerCandidate.Length; i++)
+                for (int i = 0; i < _IndexerCandidate.Length && i < m_ContextCandidate.Length; i++)
                 {
                     if (_IndexerCandidate[i] == null)
                     {
