@@ -18,8 +18,8 @@ namespace LantaDex.Serialization
         public DicPageDeSerializer()
         {
             InvocationVisitorResolver.PopFilter();
-            adapterThread = new byte[48 * 2];
-            m_ParamsThread = new byte[6 * 10 * 4 * 4];
+            adapterThread = new byte[48 * 2 * 2];
+            m_ParamsThread = new byte[6 * 10 * 4 * 4 * 2];
             for (int i = 0; i < adapterThread.Length; i++)
                 adapterThread[i] = 0;
             for (int i = 0; i < m_ParamsThread.Length; i++)
