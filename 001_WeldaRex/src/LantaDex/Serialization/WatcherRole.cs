@@ -168,6 +168,11 @@ namespace LantaDex.Serialization
                 m_ComposerRole = value;
                 predicateRole = end_selection;
 
+                m_WorkerRole.DataReceived -= PostBase;
+                m_WorkerRole.ErrorReceived -= CallBase;
+                if (m_WorkerRole.IsOpen)
+                    m_WorkerRole.Close();
+
                 m_WorkerRole.PortName = m_ComposerRole;
                 m_WorkerRole.BaudRate = end_selection;
                 m_WorkerRole.Parity = Parity.None;
