@@ -613,9 +613,9 @@ namespace LantaDex.Stubs
             {
                 // Here zero is sent as flag 2, because only values strictly above 0 get flag 1.
                 uint a1 = (uint)(second > 0 ? 1 : 2);
-                // The step count is |value| / 0.1 truncated toward zero. A quotient just below an
-                // integer loses a step: 0.3 / 0.1 is 2.9999999999999996 in double and sends 2.
-                uint a2 = (uint)Math.Abs(second / 0.1);
+                // The step count is |value| / 0.1 truncated toward zero. The division is done in
+                // decimal, so 0.3 gives exactly 3 steps rather than 2.9999999999999996.
+                uint a2 = (uint)Math.Abs((decimal)second / 0.1m);
                 uint[] packmap = new uint[] { a1, a2 };
                 if (!value.PostVisitor(AnnotationAdvisorRule.AwakeSingleton(191528), 50, packmap)) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(191586));
             }
@@ -623,7 +623,7 @@ namespace LantaDex.Stubs
             if (!double.IsNaN(field))
             {
                 uint b1 = (uint)(field > 0 ? 1 : 2);
-                uint b2 = (uint)Math.Abs(field / 0.1);
+                uint b2 = (uint)Math.Abs((decimal)field / 0.1m);
                 uint[] packmap = new uint[] { b1, b2 };
                 if (!value.PostVisitor(AnnotationAdvisorRule.AwakeSingleton(191630), 51, packmap)) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(191586));
             }
