@@ -140,9 +140,8 @@ namespace LantaDex.Visitors
             List<List<ProducerWorkerFilter>> ss = new List<List<ProducerWorkerFilter>>();
             ss.AddRange(annotationCreator);
             ss.AddRange(nw);
-            // The object count grows on every call, so calling this repeatedly counts the patch
-            // groups again each time.
-            accountCreator += nw.Count;
+            // The object count is the entry count plus the patch groups, recomputed on each call.
+            accountCreator = annotationCreator.Sum(g => g.Count) + nw.Count;
             return ss;
         }
 
