@@ -220,6 +220,7 @@ namespace LantaDex.Wrappers {
             if (read <= 0) return;
             if (read != expected) {
                 observerRole.PublishError("[" + _ListenerRole + "] port read: expected at least " + expected.ToString() + " but read " + read.ToString());
+                Array.Resize(ref data, read);
             }
             if (Thread.CurrentThread.Name == null) {
                 Thread.CurrentThread.Name = _ListenerRole;
