@@ -344,6 +344,7 @@ namespace LantaDex.Wrappers
                 def.Add(ef);
                 SetThread(node, ef, item);
             }
+            CancelThread();
             return def;
         }
         /// <summary>
