@@ -1155,7 +1155,7 @@ namespace LantaDex.Wrappers
         {
             if (!ResetSystem())
                 throw new Exception(AnnotationAdvisorRule.AwakeSingleton(187690));
-            if (map == null || helper == null)
+            if (map == null)
             {
                 return;
             }
