@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Security;
 using System.Text;
 using System.Xml;
 
@@ -110,8 +111,8 @@ namespace WeldaRex
             #region common
             sb.Append("<setting>");
             sb.Append("<include_all>").Append(_includeAll ? "Y" : "N").Append("</include_all>");
-            sb.Append("<build_image_path>").Append(_buildImagePath).Append("</build_image_path>");
-            sb.Append("<image_version>").Append(_image_version).Append("</image_version>");
+            sb.Append("<build_image_path>").Append(SecurityElement.Escape(_buildImagePath)).Append("</build_image_path>");
+            sb.Append("<image_version>").Append(SecurityElement.Escape(_image_version)).Append("</image_version>");
             #endregion common
 
 
@@ -124,7 +125,7 @@ namespace WeldaRex
                 tone_element_t tone = fs.TONE_TABLE._element[idx];
                 sb.Append("<tone>");
                 sb.Append("<index>").Append(idx.ToString()).Append("</index>");
-                sb.Append("<comment>").Append(tone.comment).Append("</comment>");
+                sb.Append("<comment>").Append(SecurityElement.Escape(tone.comment)).Append("</comment>");
                 sb.Append("<data>").Append(BitConverter.ToString(tone._data)).Append("</data>");
                 sb.Append("</tone>");
             }
@@ -156,12 +157,13 @@ namespace WeldaRex
 
                 // Only the file name is kept in the project, never the directory. For example,
                 // "C:\snd\beep.wav" becomes "beep.wav".
-                if (my.path.Length > 0) my.path = new FileInfo(my.path).Name;
+                string xmlPath = my.path;
+                if (xmlPath.Length > 0) xmlPath = new FileInfo(xmlPath).Name;
 
                 sb.Append("<audio>");
                 sb.Append("<index>")     .Append(idx.ToString()).Append("</index>");
-                sb.Append("<path>")      .Append(my.path).Append("</path>");
-                sb.Append("<comment>")   .Append(my.comment).Append("</comment>");
+                sb.Append("<path>")      .Append(SecurityElement.Escape(xmlPath)).Append("</path>");
+                sb.Append("<comment>")   .Append(SecurityElement.Escape(my.comment)).Append("</comment>");
                 sb.Append("<bit_rate>")  .Append(my.bit_rate).Append("</bit_rate>");
                 sb.Append("<sample_rate>").Append(my.sample_rate).Append("</sample_rate>");
                 sb.Append("<wave_duration>").Append(my.wave_duration).Append("</wave_duration>");
@@ -182,8 +184,8 @@ namespace WeldaRex
                 string lang_code = Encoding.UTF8.GetString(buf);
                 sb.Append("<language>");
                 sb.Append("<events>");
-                sb.Append("<comment>")   .Append(hel.comment).Append("</comment>");
-                sb.Append("<lang_code>") .Append(lang_code).Append("</lang_code>");
+                sb.Append("<comment>")   .Append(SecurityElement.Escape(hel.comment)).Append("</comment>");
+                sb.Append("<lang_code>") .Append(SecurityElement.Escape(lang_code)).Append("</lang_code>");
                 for (int idx_event = 0; idx_event < hel._element.Count; idx_event++)
                 {
                     event_element_t evt = hel._element[idx_event];
@@ -224,14 +226,15 @@ namespace WeldaRex
                     // Makes the path relative to the current directory first, then to the project
                     // folder, and drops the leading backslash. For example, "<cur>\num\1.wav"
                     // becomes "num\1.wav".
-                    if (fl.path.StartsWith(PATH_CURRENT)) fl.path = fl.path.Substring(PATH_CURRENT.Length);
-                    else if(fl.path.StartsWith(PATH_DIR)) fl.path = fl.path.Substring(PATH_DIR.Length);
+                    string xmlPath = fl.path;
+                    if (xmlPath.StartsWith(PATH_CURRENT)) xmlPath = xmlPath.Substring(PATH_CURRENT.Length);
+                    else if(xmlPath.StartsWith(PATH_DIR)) xmlPath = xmlPath.Substring(PATH_DIR.Length);
 
-                    if (fl.path.StartsWith("\\")) fl.path = fl.path.Substring(1);
+                    if (xmlPath.StartsWith("\\")) xmlPath = xmlPath.Substring(1);
 
                     sb.Append("<phone_number>");
                     sb.Append("<index>").Append(idx_nfl.ToString()).Append("</index>");
-                    sb.Append("<path>").Append(fl.path).Append("</path>");
+                    sb.Append("<path>").Append(SecurityElement.Escape(xmlPath)).Append("</path>");
                     sb.Append("<bit_rate>").Append(fl.bit_rate).Append("</bit_rate>");
                     sb.Append("<sample_rate>").Append(fl.sample_rate).Append("</sample_rate>");
                     sb.Append("<zip_id>").Append(id).Append("</zip_id>");
