@@ -354,8 +354,8 @@ namespace WeldaRex
         {
             // Both maps are cleared first so nothing from a previous mapping is left if
             // initEventId fails.
-            dicEventIdName.Clear();
-            dicEventNameId.Clear();
+            dicEventIdName = new Dictionary<byte, String>();
+            dicEventNameId = new Dictionary<string, byte>();
             initEventId(mm);
         }
 
@@ -483,9 +483,8 @@ namespace WeldaRex
                     myProcess.Start();
 
                     DateTime now = DateTime.Now;
-                    // The wait gives up after about 3 seconds without killing the process, so a
-                    // slow decoder may leave the output file missing or partly written when it is
-                    // read below.
+                    // Progress is printed for about 3 seconds; then the wait goes on silently
+                    // until the decoder has written its output file.
                     while (!myProcess.HasExited)
                     {
                         Thread.Sleep(100);
@@ -495,6 +494,7 @@ namespace WeldaRex
                         }
                         Console.WriteLine("waiting...");
                     }
+                    myProcess.WaitForExit();
                 }
                 Console.WriteLine("process end");
 
@@ -586,8 +586,8 @@ namespace WeldaRex
 
                     Console.WriteLine("myProcess.StartInfo.Arguments=" + myProcess.StartInfo.Arguments);
                     DateTime now = DateTime.Now;
-                    // Waits at most about 3 seconds; the process is left running if it has not
-                    // exited by then.
+                    // Progress is printed for about 3 seconds; then the wait goes on silently
+                    // until the process has exited.
                     while (!myProcess.HasExited)
                     {
                         Thread.Sleep(100);
@@ -597,6 +597,7 @@ namespace WeldaRex
                         }
                         Console.WriteLine("waiting...");
                     }
+                    myProcess.WaitForExit();
                 }
                 Console.WriteLine("process end");
 
@@ -719,6 +720,7 @@ namespace WeldaRex
                         }
                         Console.WriteLine("waiting...");
                     }
+                    myProcess.WaitForExit();
                 }
                 Console.WriteLine("process end");
                 
