@@ -91,9 +91,9 @@ namespace WeldaRex.Common
                 string[] vals = _line.Split(new char[] { ',', ' ', '\t' });
 
                 string starter = vals[0].Trim();
-                // Lines whose first token does not begin with A or B are dropped silently, and so
-                // are A or B tokens found in neither list.
-                if (!starter.StartsWith("A") && !starter.StartsWith("B"))
+                // Lines whose first token does not begin with A, B, P or S are dropped silently, and
+                // so are tokens found in neither list.
+                if (!starter.StartsWith("A") && !starter.StartsWith("B") && !starter.StartsWith("P") && !starter.StartsWith("S"))
                     continue;
                 try
                 {
