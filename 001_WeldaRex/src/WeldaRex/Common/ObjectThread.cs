@@ -1257,7 +1257,7 @@ namespace WeldaRex.Common
                     x++;
                 }
 
-                s = this.PopComparator("Trigger") as StrategyAdapter;
+                s = this.m_MerchantAdapter.FindLast(ele => ele.name_ == "Trigger") as StrategyAdapter;
                 s.ChangeBroadcaster(11);
 
                 if (_ConfigurationAdapter.Length > 189)
