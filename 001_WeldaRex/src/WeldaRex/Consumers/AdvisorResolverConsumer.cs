@@ -153,6 +153,7 @@ namespace WeldaRex.Consumers
         public void AwakeRef(ItemErrorAdapter.CheckinOptions reference, Control cust, Control role)
         {
             ProxyVisitorResolver pv = PopRef(reference);
+            if (pv == null) return;
             String value = pv._BridgeAdapter.Length > 0 ? pv._BridgeAdapter : pv._IndexerAdapter;
             bool check = false;
             if (role is ComboBox)
