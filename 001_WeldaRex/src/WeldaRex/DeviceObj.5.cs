@@ -776,9 +776,9 @@ namespace WeldaRex
         }
         public bool send_MMI_command(byte mmi_cmd, byte[] param=null, int timeout = 3000)
         {
-            // In both modes codes 0xF1 and above go to the serial-line handler and return true
-            // without any device reply, so the 0xFB to 0xFE volume branches below are never
-            // reached.
+            // In 279 mode codes 0xF1 and above go to the serial-line handler and return true
+            // without any device reply; in the other mode 0xFB to 0xFE are volume adjustments
+            // and the remaining codes from 0xF1 go to the serial-line handler.
             if (_is_279_mmmi_cmd)
             {
                 if (mmi_cmd >= 0xF1)
@@ -789,7 +789,7 @@ namespace WeldaRex
             }
             else
             {
-                if (mmi_cmd >= 0xF1)
+                if (mmi_cmd >= 0xF1 && (mmi_cmd < 0xFB || mmi_cmd > 0xFE))
                 {
                     send_MMI_command_tool_define(mmi_cmd, param);
                     return true;
