@@ -722,6 +722,11 @@ namespace WeldaRex.Filters
                     }
                 }
             }
+            if (ii02Adapter.Count > 0 && tmpMerge.m_AlgoError == null)
+            {
+                tmpMerge.m_AlgoError = new List<ListenerAdvisorRule>();
+                if (!tmpMerge.issuerSerializer.Contains(0x03)) tmpMerge.issuerSerializer.Add(0x03);
+            }
             foreach (var itemX in ii02Adapter)
             {
                 bool bFound = false;
@@ -831,7 +836,7 @@ namespace WeldaRex.Filters
                 }
 
                 // 0x1x,0x2x
-                var curInfo = aError.Split(',');
+                var curInfo = aError.Split(',', ':');
                 key._PropertyPublisher[i] = new ExceptionAnnotationStub();
                 key._PropertyPublisher[i].workerPublisher = Convert.ToSByte(curInfo[0]);
                 key._PropertyPublisher[i].parameterPublisher = Convert.ToByte(curInfo[1].StartsWith("0x") ? curInfo[1].Substring(2) : curInfo[1], 16);
@@ -1209,6 +1214,7 @@ namespace WeldaRex.Filters
             {
                 var curData = helper._PropertyPublisher[i];
                 var order = vis + ":" + i.ToString();
+                if (curData == null) { SortProcess(last, keyBase, order, ""); continue; }
                 var value = curData.workerPublisher.ToString() + ":" + curData.parameterPublisher.ToString("X2").PadLeft(2, '0') + ":" + curData.composerPublisher.ToString("X4").PadLeft(4, '0');
                 SortProcess(last, keyBase, order, value);
             }
