@@ -887,10 +887,10 @@ namespace WeldaRex.Filters
             if (mylist.Count == 0) return null;
             mylist.Sort(delegate(FileInfo x, FileInfo y)
             {
-                // The list is sorted newest first by last access time, not write time, so index 0
-                // is the more recently accessed of the two files. The method returns null when
+                // The list is sorted newest first by last write time, so index 0
+                // is the more recently written of the two files. The method returns null when
                 // neither file exists, and callers use that to fall back to the stored text.
-                return y.LastAccessTime.CompareTo(x.LastAccessTime);
+                return y.LastWriteTime.CompareTo(x.LastWriteTime);
             });
 
             return mylist[0].FullName;
