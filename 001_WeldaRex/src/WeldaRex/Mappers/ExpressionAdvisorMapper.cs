@@ -90,6 +90,7 @@ namespace WeldaRex.Mappers
     static public DataTable RevertState(MySqlConnection asset, string col)
     {
       DataTable table_registry = new DataTable();
+      asset = null;
       try
       {
         asset = FillState();
@@ -98,6 +99,7 @@ namespace WeldaRex.Mappers
         adapter_dictionary.Fill(table_registry);
       }
       catch (Exception err) { throw err; }
+      finally { if (asset != null) asset.Close(); }
       return table_registry;
     }
     /// <summary>
