@@ -103,7 +103,7 @@ namespace WeldaRex.Mappers
             // Only bit 0 is kept; the other seven bits of this byte are dropped.
             m_WorkerThread = (byte)(x & 0x01);        // bit 0
 
-            parameterThread = config.ReadBytes(PARAMETERS_COUNT - 1);
+            parameterThread = config.ReadBytes(PARAMETERS_COUNT);
         }
 
         private void CloneReader()
