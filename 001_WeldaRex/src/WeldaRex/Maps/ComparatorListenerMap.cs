@@ -266,9 +266,8 @@ namespace WeldaRex.Maps
         }
         public static void ConcatDatabase(MappingThreadWrapper res)
         {
-            // If an earlier InitDatabase received a MappingThreadWrapper, this Clear also empties
-            // that wrapper's m_PropertyAdvisor. Passing the same wrapper again then hits the
-            // empty-map exception, which is caught and reported, and both maps stay empty.
+            // InitDatabase keeps a copy of a supplied map, so this Clear leaves the wrapper's
+            // m_PropertyAdvisor intact, and the same wrapper can be passed again.
             ruleVisitor.Clear();
             _ComparatorVisitor.Clear();
             InitDatabase(res);
@@ -285,10 +284,10 @@ namespace WeldaRex.Maps
                     // An empty or missing supplied map throws before any assignment. The catch
                     // reports it, and ruleVisitor keeps its previous contents.
                     if (res.m_PropertyAdvisor == null || res.m_PropertyAdvisor.Count == 0) throw new Exception(AnnotationAdvisorRule.AwakeSingleton(37772));
-                    // After this, ruleVisitor refers to the caller's own dictionary rather than a
-                    // copy. Later changes to either one, including the Clear in ConcatDatabase,
-                    // affect both.
-                    ruleVisitor = res.m_PropertyAdvisor;
+                    // After this, ruleVisitor holds a copy of the caller's dictionary. Later
+                    // changes to either one, including the Clear in ConcatDatabase, do not
+                    // affect the other.
+                    ruleVisitor = new Dictionary<byte, string>(res.m_PropertyAdvisor);
 
                 }
                 else
