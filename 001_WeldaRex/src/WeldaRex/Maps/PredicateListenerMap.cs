@@ -282,8 +282,8 @@ namespace WeldaRex.Maps
             // 0x123456FF.
             if (ProcConsumer.ViewException(_ComparatorRole._TestsAdapter))
             {
-                v = InterruptBase(0, 0x4001CF40);
-                kk = BitConverter.ToUInt32(v, 0) & 0XFFFFFF00;
+                byte[] cf = InterruptBase(0, 0x4001CF40);
+                kk = BitConverter.ToUInt32(cf, 0) & 0XFFFFFF00;
                 kk = kk | 0xA5;
                 EnableBase(0, 0x4001CF40, kk);
             }
