@@ -1251,6 +1251,10 @@ namespace WeldaRex.Maps
             _WatcherSerializer = null;
             _WorkerSerializer = null;
             parameterSerializer = null;
+            m_BroadcasterSerializer = null;
+            m_ComposerSerializer = null;
+            _PredicateSerializer = null;
+            m_AccountSerializer = null;
         }
 
         /// <summary>
