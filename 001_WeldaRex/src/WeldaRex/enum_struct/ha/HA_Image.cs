@@ -111,7 +111,7 @@ namespace WeldaRex.enum_struct.ha
 
             // Which of the two six-byte header values is written depends on the MESSAGEPAGE,
             // MESSAGEMAPPER and PARAMERRORS bits of res_count.
-            if (!((res_count & (int)PageFlagValuePage.MESSAGEPAGE) != (int)PageFlagValuePage.MESSAGEPAGE && (res_count & (int)PageFlagValuePage.MESSAGEMAPPER) != (int)PageFlagValuePage.MESSAGEPAGE) || ((res_count & ((int)PageFlagValuePage.MESSAGEPAGE | (int)PageFlagValuePage.MESSAGEMAPPER | (int)PageFlagValuePage.PARAMERRORS)) == ((int)PageFlagValuePage.MESSAGEPAGE | (int)PageFlagValuePage.MESSAGEMAPPER | (int)PageFlagValuePage.PARAMERRORS)))
+            if (!((res_count & (int)PageFlagValuePage.MESSAGEPAGE) != (int)PageFlagValuePage.MESSAGEPAGE && (res_count & (int)PageFlagValuePage.MESSAGEMAPPER) != (int)PageFlagValuePage.MESSAGEMAPPER) || ((res_count & ((int)PageFlagValuePage.MESSAGEPAGE | (int)PageFlagValuePage.MESSAGEMAPPER | (int)PageFlagValuePage.PARAMERRORS)) == ((int)PageFlagValuePage.MESSAGEPAGE | (int)PageFlagValuePage.MESSAGEMAPPER | (int)PageFlagValuePage.PARAMERRORS)))
             {
                 _header.code_header.changeImageVersion(new byte[] { 2, 2, 0, 201, 0, 0 });
             }
