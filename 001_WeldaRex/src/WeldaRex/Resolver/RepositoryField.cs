@@ -323,6 +323,7 @@ namespace WeldaRex.Resolver
             clone._FacadeField = _FacadeField;
             clone.m_ManagerField = m_ManagerField;
             clone.tokenField = tokenField;
+            clone.m_UtilsField = m_UtilsField;
             return clone;
         }
         public bool FindPublisher(string v)
@@ -600,14 +601,14 @@ namespace WeldaRex.Resolver
             string separator = ST.AwakeSingleton(40502);
             if (getattr)
             {
-                if (m_ManagerField.IndexOf(poolMark) != -1)
+                if (name.IndexOf(poolMark) != -1)
                 {
-                    m_ManagerField = m_ManagerField.Replace(poolMark, ispool ? poolMark : otherMark);
+                    name = name.Replace(poolMark, ispool ? poolMark : otherMark);
                     replaced = true;
                 }
-                else if (m_ManagerField.IndexOf(otherMark) != -1)
+                else if (name.IndexOf(otherMark) != -1)
                 {
-                    m_ManagerField = m_ManagerField.Replace(otherMark, ispool ? poolMark : otherMark);
+                    name = name.Replace(otherMark, ispool ? poolMark : otherMark);
                     replaced = true;
                 }
             }
