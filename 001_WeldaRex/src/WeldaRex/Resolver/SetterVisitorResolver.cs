@@ -122,7 +122,7 @@ namespace WeldaRex.Resolver
             bands[9].m_ParserError = _DatabaseError._ReaderError.m_ParserError;
             bands[9].m_BaseError = _DatabaseError._ReaderError.m_BaseError;
 
-            frequencyStep = sampleRate / 2 / 1024;
+            frequencyStep = (float)sampleRate / 2 / 1024;
             gainShift = 0;
             // Halves the linear gain until it is below 1, so gain = mantissa × 2^shift. At 0 dB,
             // 1.0 is halved once to 0.5, giving shift 1 and mantissa 4194303 (8388607 = 2^23 − 1).
