@@ -99,7 +99,7 @@ namespace WeldaRex.Services
                     m_portNames[memname.ToUpper()] = devPath;
                     m_paramNames[devParam.ToUpper()] = devDesc;
                 }
-                Marshal.FreeHGlobal(handle);
+                DestroyRole(handle);
             }
         }
 
@@ -756,6 +756,9 @@ namespace WeldaRex.Services
             public System.Guid _FactoryHelper;
             public uint m_TaskHelper;
         };
+
+        [DllImport("setupapi.dll", EntryPoint = "SetupDiDestroyDeviceInfoList", SetLastError = true)]
+        private static extern bool DestroyRole(IntPtr DeviceInfoSet);
 
         [DllImport("setupapi.dll", EntryPoint = "SetupDiGetDeviceRegistryProperty", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern bool SelectRole(
