@@ -57,6 +57,7 @@ namespace WeldaRex.Services
                 sqlCmd.Parameters.Clear();
 
                 sqlCmd.Parameters.AddWithValue("@user_id", utilsListener);
+                sqlCmd.Parameters.AddWithValue("@modifyby", utilsListener);
                 sqlCmd.Parameters.AddWithValue("@modifydate", localDatetime);
                 sqlCmd.Parameters.AddWithValue("@version_item", def_low);
                 sqlCmd.ExecuteNonQuery();
@@ -99,8 +100,8 @@ namespace WeldaRex.Services
                 trans = conn.BeginTransaction();
 
                 StringBuilder SQL = new StringBuilder();
-                SQL.Append("UPDATE sys_master SET opr_status = @opr_status WHERE sw_id = "
-                    + ExpressionAdvisorMapper.SetAdapter(first));
+                SQL.Append("UPDATE sys_master SET opr_status = @opr_status WHERE sw_id IN ("
+                    + ExpressionAdvisorMapper.SetAdapter(first) + ")");
 
                 MySqlCommand sqlCmd = new MySqlCommand();
                 sqlCmd.CommandText = SQL.ToString();
@@ -145,8 +146,8 @@ namespace WeldaRex.Services
                 trans = conn.BeginTransaction();
 
                 StringBuilder SQL = new StringBuilder();
-                SQL.Append("UPDATE sys_master SET active_status = @active_status WHERE sw_id = "
-                    + ExpressionAdvisorMapper.SetAdapter(task));
+                SQL.Append("UPDATE sys_master SET active_status = @active_status WHERE sw_id IN ("
+                    + ExpressionAdvisorMapper.SetAdapter(task) + ")");
 
                 MySqlCommand sqlCmd = new MySqlCommand();
                 sqlCmd.CommandText = SQL.ToString();
@@ -195,15 +196,15 @@ namespace WeldaRex.Services
         public static DataTable NewCandidate(int param, int result_offset)
         {
             StringBuilder QUERY = new StringBuilder();
-            QUERY.Append("select distinct m.sw_id,m.sw_name,sw_us_channel,sw_img ");
+            QUERY.Append("(select distinct m.sw_id,m.sw_name,sw_us_channel,sw_img ");
             QUERY.Append("from t_login as m ");
             QUERY.Append("where coalesce(m.deleteflag,-1)=-1 ");
             QUERY.Append("and sw_type = '" + param + "' ");
-            QUERY.Append("order by m.sw_type,m.sw_name ");
+            QUERY.Append("order by m.sw_type,m.sw_name) ");
             QUERY.Append("union ");
             QUERY.Append("(select convert(-1, char) as sw_id, '" + "請選擇" + "' as sw_name,null as sw_us_channel,null as sw_img "
                 + "from sys_user_opr m5 join t_login m6 "
-                + "where m5.user_id = m.user_id),"
+                + "where m5.user_id = m6.user_id) union "
                 + "select m.sw_id,m.sw_name,sw_us_channel,sw_img ");
             QUERY.Append("from t_login as m ");
             QUERY.Append("where coalesce(m.deleteflag,-1)=-1 ");
@@ -539,6 +540,7 @@ namespace WeldaRex.Services
                 sqlCmd.Parameters.Clear();
 
                 sqlCmd.Parameters.AddWithValue("@user_id", utilsListener);
+                sqlCmd.Parameters.AddWithValue("@modifyby", utilsListener);
                 sqlCmd.Parameters.AddWithValue("@modifydate", DateTime.Now);
                 sqlCmd.ExecuteNonQuery();
 
@@ -693,7 +695,7 @@ namespace WeldaRex.Services
                 sqlCmd.Parameters.AddWithValue("@user_id", item.roleCandidate);
                 sqlCmd.Parameters.AddWithValue("@app_stamp", item._ConsumerCandidate);
                 sqlCmd.Parameters.AddWithValue("@app_facility", item.helperCandidate);
-                sqlCmd.Parameters.AddWithValue("@user_id", utilsListener);
+                sqlCmd.Parameters["@user_id"].Value = utilsListener;
                 sqlCmd.Parameters.AddWithValue("@modifydate", localDatetime);
                 sqlCmd.ExecuteNonQuery();
             }
@@ -744,7 +746,7 @@ namespace WeldaRex.Services
                 sqlCmd.Parameters.AddWithValue("@user_id", item.roleCandidate);
                 sqlCmd.Parameters.AddWithValue("@app_stamp", item._ConsumerCandidate);
                 sqlCmd.Parameters.AddWithValue("@app_facility", item.helperCandidate);
-                sqlCmd.Parameters.AddWithValue("@user_id", utilsListener);
+                sqlCmd.Parameters["@user_id"].Value = utilsListener;
                 sqlCmd.Parameters.AddWithValue("@modifydate", localDatetime);
                 sqlCmd.Parameters.AddWithValue("@sw_id", item.iteratorCandidate);
                 sqlCmd.ExecuteNonQuery();
@@ -1096,7 +1098,7 @@ namespace WeldaRex.Services
             QUERY.Append("SELECT * FROM IPROG WHERE " + connection + " is not NULL ");
             QUERY.Append("and ");
             QUERY.Append("version_item = '" + indexOf_spec + "' ");
-            QUERY.Append("and " + connection + ".prod_id is not NULL and " + connection + ".prummy_col is not NULL ");
+            QUERY.Append("and prod_id is not NULL and prummy_col is not NULL ");
             return ExpressionAdvisorMapper.CancelAdapter(QUERY.ToString());
         }
         public static DataTable DeleteState(int maxlast)
@@ -1186,8 +1188,8 @@ namespace WeldaRex.Services
             if (visitor3.Length > 0) QUERY.Append("AND prog_version = '" + EscapeValue(visitor3) + "' ");
             if (asset4.Length > 0) QUERY.Append("AND account = '" + EscapeValue(asset4) + "' ");
             if (reg5.Length > 0) QUERY.Append("AND user_pwd = '" + EscapeValue(reg5) + "' ");
-            if (isv6) QUERY.Append("LIMIT 1 ");
             QUERY.Append("ORDER BY prod_id ");
+            if (isv6) QUERY.Append("LIMIT 1 ");
             return ExpressionAdvisorMapper.CancelAdapter(QUERY.ToString());
         }
         public static DataTable ForgotState()
@@ -1324,7 +1326,7 @@ namespace WeldaRex.Services
                 else if (setup3.Equals(CompositionEventState.DSP_PARAM.ToString()))
                     item_type_code = LantaDex.Definitions.DatabaseDatabase.CoverageState.DP.ToString();
 
-                QUERY.Append("select distinct version_item as sw_id,item_type as last_end, ");
+                QUERY.Append("select distinct version_item as sw_id,prod_id,item_type as last_end, ");
                 QUERY.Append("'' as prod_prccy_type, 'A' as errors,  ");
                 QUERY.Append("item_type as sw_cause, item_type as sw_type, ");
                 QUERY.Append("modifydate,'' as user  ");
@@ -1372,7 +1374,7 @@ namespace WeldaRex.Services
                 // product wherever one is found.
                 if (setup3.Equals(LantaDex.Definitions.DatabaseDatabase.CoverageState.CDM.ToString()) && dbverDt.Rows.Count > 0)
                 {
-                    int verItem = Convert.ToInt32(dbverDt.Rows[0]["version_item"]);
+                    int verItem = Convert.ToInt32(dbverDt.Rows[0]["sw_id"]);
                     QUERY = new StringBuilder();
                     QUERY.Append("select i.* from IPROD as i  ");
                     QUERY.Append("join (select distinct prod_id,item_val,errors,sw_product,"
@@ -1750,7 +1752,7 @@ namespace WeldaRex.Services
             SQL.Append("(version_item, item_type, item_val, monkey_type, monkey_msg,info_name,info_code,version_date)  ");
             SQL.Append("VALUES(@version_item, @item_type, @item_val, @monkey_type, @monkey_msg,@info_name,@info_code, @version_date)");
             // On an existing key only monkey_type, monkey_msg and version_date change.
-            SQL.Append("ON DUPLICATE KEY UPDATE");
+            SQL.Append("ON DUPLICATE KEY UPDATE ");
             SQL.Append("monkey_type = @monkey_type, monkey_msg = @monkey_msg,version_date=@version_date ");
 
             MySqlCommand sqlCmd = new MySqlCommand();
@@ -1889,13 +1891,13 @@ namespace WeldaRex.Services
             // those columns are overwritten as well.
             if (isres)
             {
-                SQL.Append("ON DUPLICATE KEY UPDATE");
+                SQL.Append("ON DUPLICATE KEY UPDATE ");
                 SQL.Append("item_val = @item_val, monkey_type = @monkey_type, monkey_msg = @monkey_msg,memo=@memo,");
                 SQL.Append("modifydate = @modifydate, version_date=@version_date ");
             }
             else
             {
-                SQL.Append("ON DUPLICATE KEY UPDATE");
+                SQL.Append("ON DUPLICATE KEY UPDATE ");
                 SQL.Append("item_type = @item_type, item_val = @item_val,info_name = @info_name,info_code = @info_code,");
                 SQL.Append("monkey_type = @monkey_type, monkey_msg = @monkey_msg,memo=@memo,");
                 SQL.Append("modifydate = @modifydate, version_date=@version_date ");
@@ -2128,7 +2130,11 @@ namespace WeldaRex.Services
                 + "last_end,sw_item,remark,user_id,append_body_list,append_body_hex,CURRENT_TIMESTAMP() AS modifydate ");
             if (config2.Count > 0)
             {
-                SQL.Append(" FROM m_exception WHERE version_item IN " + ExpressionAdvisorMapper.SetAdapter(config2));
+                SQL.Append(" FROM m_exception WHERE version_item IN (" + ExpressionAdvisorMapper.SetAdapter(config2) + ")");
+            }
+            else
+            {
+                SQL.Append(" FROM m_exception WHERE 1=0");
             }
 
             MySqlCommand sqlCmd = new MySqlCommand();
