@@ -495,7 +495,7 @@ namespace WeldaRex.Services
             {
                 BinaryReader _byte = new BinaryReader(_reader);
 
-                while (true)
+                while (_byte.BaseStream.Position < _byte.BaseStream.Length)
                 {
                     byte _len = _byte.ReadByte();
 
