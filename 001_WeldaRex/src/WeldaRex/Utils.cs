@@ -412,6 +412,10 @@ namespace WeldaRex
                     byte len = br.ReadByte();
                     if (len == 0)
                     {
+                        if (br.BaseStream.Position == br.BaseStream.Length)
+                        {
+                            break;
+                        }
                         continue;
                     }
 
@@ -1314,7 +1318,7 @@ namespace WeldaRex
                             swOut.Write(",");
                         }
 
-                        value = dr.Cells[i].Value.ToString();
+                        value = Convert.ToString(dr.Cells[i].Value);
 
                         //replace comma's with spaces
                         value = value.Replace(',', ' ');
@@ -1613,7 +1617,7 @@ namespace WeldaRex
                     && mo.GetPropertyValue("Name") != null)
                 {
                     string s = mo.GetPropertyValue("Name").ToString();
-                    if (s.ToUpper().IndexOf("COM") != -1)
+                    if (s.ToUpper().IndexOf("COM") != -1 && s.LastIndexOf("(") != -1 && s.LastIndexOf(")") > s.LastIndexOf("("))
                     {
                         // The port name is the text inside the last pair of parentheses. For
                         // example "USB Serial Port (COM3)" gives "COM3".
