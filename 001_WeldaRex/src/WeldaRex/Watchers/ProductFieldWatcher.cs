@@ -153,7 +153,7 @@ namespace WeldaRex.Watchers
 
             // Only an exact, case-sensitive match to the fixed token gives true. Any other text,
             // including a missing attribute, gives false.
-            this._FilterError = last.GetAttribute(AnnotationAdvisorRule.AwakeSingleton(147022)).Equals(AnnotationAdvisorRule.AwakeSingleton(19730));
+            this._FilterError = this._FilterError && last.GetAttribute(AnnotationAdvisorRule.AwakeSingleton(147022)).Equals(AnnotationAdvisorRule.AwakeSingleton(19730));
 
             // The zero/pole view is read only when all six attributes are present; if any is
             // empty, all six keep their defaults. Only presence is checked, not format, so
@@ -241,6 +241,7 @@ namespace WeldaRex.Watchers
             parameter.mockError = this.mockError;
             parameter._PrinterError = this._PrinterError;
             parameter.m_ValError = this.m_ValError;
+            parameter._StructError = this._StructError;
 
             parameter.m_SetterError = this.m_SetterError;
             parameter.containerError = this.containerError;
