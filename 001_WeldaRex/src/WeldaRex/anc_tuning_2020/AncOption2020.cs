@@ -407,9 +407,9 @@ namespace WeldaRex.anc_tuning_2020
             {
                 return null;
             }
-            // The list is sorted by LastAccessTime, newest first, so the coefficient file read
-            // most recently wins. Write time plays no part in the choice.
-            s.Sort((x, y) => y.LastAccessTime.CompareTo(x.LastAccessTime));
+            // The list is sorted by LastWriteTime, newest first, so the coefficient file written
+            // most recently wins. Access time plays no part in the choice.
+            s.Sort((x, y) => y.LastWriteTime.CompareTo(x.LastWriteTime));
             return s[0].FullName;
 
         }
