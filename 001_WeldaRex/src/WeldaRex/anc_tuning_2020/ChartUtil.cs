@@ -143,7 +143,9 @@ namespace WeldaRex.anc_tuning_2020
             List<double[]> re = new List<double[]>();
             try
             {
-                listPhase = interpolation(listPhase, listMag)[1];
+                List<List<double[]>> tmp = interpolation(listPhase, listMag);
+                listMag = tmp[0];
+                listPhase = tmp[1];
 
                 for (int i = 0; i < listMag.Count && i < listPhase.Count; i++)
                 {
