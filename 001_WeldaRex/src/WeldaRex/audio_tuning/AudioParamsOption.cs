@@ -346,7 +346,7 @@ namespace WeldaRex.audio_tuning
             Dictionary<string, string> ed = dpa.dicCombo;
            
             // Only parameters that have an enum list can be bound.
-            if (ed.Count == 0)
+            if (ed == null || ed.Count == 0)
             {
                 return;
             }
