@@ -388,7 +388,7 @@ namespace WeldaRex.audio_tuning
 
         public void checkFromMMIV2()
         {
-            if (_is_from_mmi_v2)
+            if (_is_from_mmi_v2 && _listBuf_DSP1 != null)
             {
                 DSP_Param_Image img = new DSP_Param_Image(_listBuf_DSP1.ToArray());
                 uint chip_id = _dev1.getChipID();
