@@ -128,8 +128,8 @@ namespace WeldaRex.boot_mode
             }
             byte[] readbuf = new byte[count];
             Int32 readcount = port.Read(readbuf, 0, count);
-            // A short read is logged and only the bytes received are parsed. readbuf keeps its
-            // full length, so unfilled zero bytes reach the log and the parser.
+            // A short read is logged and only the bytes received are parsed. readbuf is trimmed
+            // to the bytes read, so no unfilled bytes reach the log or the parser.
             if (readcount <= 0)
             {
                 return;
@@ -137,6 +137,7 @@ namespace WeldaRex.boot_mode
             else if (readcount != count)
             {
                 _log.writeText("[" + _portname + "][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR]" + count + " data, but read only " + readcount);
+                Array.Resize(ref readbuf, readcount);
             }
             // Names this thread after the port the first time the handler runs, so its log lines
             // show which port they came from.
@@ -159,8 +160,11 @@ namespace WeldaRex.boot_mode
             // The handler is removed first so no new data reaches the parser while the port is
             // being disposed.
             _port.DataReceived -= port_DataReceived;
-            _port.DiscardInBuffer();
-            _port.DiscardOutBuffer();
+            if (_port.IsOpen)
+            {
+                _port.DiscardInBuffer();
+                _port.DiscardOutBuffer();
+            }
 
             _port.Dispose();
             _log.log("[" + _portname + "] closing serial");
