@@ -90,43 +90,48 @@ namespace WeldaRex.cbc
             dev.CMD_SET_ADAP_ON_DELAY_TIME(0);
             dev.CMD_SET_ADAP_AUTO_OFF(0);
             form.appendMsg("SET ADAP delay time to zero");
-            foreach (String[] strs in _listCmds)
+            try
             {
-                String cmd = strs[0];
-                String param = strs[1];
-                if (cmd.Equals(ADAP_ON))
+                foreach (String[] strs in _listCmds)
                 {
-                    dev.CMD_SET_ADAP(true);
-                }
-                else if (cmd.Equals(ADAP_OFF))
-                {
-                    dev.CMD_SET_ADAP(false);
-                }
-                else if (cmd.Equals(WAIT))
-                {
-                    // WAIT takes milliseconds and blocks the calling thread.
-                    Thread.Sleep(Convert.ToInt32(param));
-                }
-                else if (cmd.Equals(CBC_CMD))
-                {
-                   Byte cmd_id=Utils.toByte(param);
-                    dev.CMD_SEND_CBC_CMD(cmd_id);
-                }
-                else if (cmd.Equals(CBC_RAW))
-                {
-                    Byte[] raw = Utils.fromStr(param);
-                    dev.CMD_SEND_CBC_RAW(raw);
-                }
+                    String cmd = strs[0];
+                    String param = strs[1];
+                    if (cmd.Equals(ADAP_ON))
+                    {
+                        dev.CMD_SET_ADAP(true);
+                    }
+                    else if (cmd.Equals(ADAP_OFF))
+                    {
+                        dev.CMD_SET_ADAP(false);
+                    }
+                    else if (cmd.Equals(WAIT))
+                    {
+                        // WAIT takes milliseconds and blocks the calling thread.
+                        Thread.Sleep(Convert.ToInt32(param));
+                    }
+                    else if (cmd.Equals(CBC_CMD))
+                    {
+                       Byte cmd_id=Utils.toByte(param);
+                        dev.CMD_SEND_CBC_CMD(cmd_id);
+                    }
+                    else if (cmd.Equals(CBC_RAW))
+                    {
+                        Byte[] raw = Utils.fromStr(param);
+                        dev.CMD_SEND_CBC_RAW(raw);
+                    }
 
 
-                form.appendMsg("["+cmd+"] "+param);
+                    form.appendMsg("["+cmd+"] "+param);
+                }
             }
-            // This is reached only when every step succeeds; if a step throws, the delays stay at
-            // zero.
-            dev.CMD_SET_ADAP_OFF_DELAY_TIME(adap_off_delay_bak);
-            dev.CMD_SET_ADAP_ON_DELAY_TIME(adap_on_delay_bak);
-            dev.CMD_SET_ADAP_AUTO_OFF((byte)(adap_off_automode_bak? 1:0));
-            form.appendMsg($"Restore delay time, ADAP_off_delay={adap_off_delay_bak}, ADAP_on_delay={adap_on_delay_bak}" );
+            finally
+            {
+                // This is reached whether or not every step succeeds, so the saved delays are put back.
+                dev.CMD_SET_ADAP_OFF_DELAY_TIME(adap_off_delay_bak);
+                dev.CMD_SET_ADAP_ON_DELAY_TIME(adap_on_delay_bak);
+                dev.CMD_SET_ADAP_AUTO_OFF((byte)(adap_off_automode_bak? 1:0));
+                form.appendMsg($"Restore delay time, ADAP_off_delay={adap_off_delay_bak}, ADAP_on_delay={adap_on_delay_bak}" );
+            }
             form.appendMsg("finish successfully");
         }
     }
