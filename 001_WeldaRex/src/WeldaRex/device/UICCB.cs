@@ -174,9 +174,8 @@ namespace WeldaRex.device
                 }
                 _log.log("[ERROR1]" + BitConverter.ToString((_listBuf.GetRange(0, i).ToArray())));
                 _listBuf.RemoveRange(0, i);
-                // Null stops readNext after a resync; the rest of the buffer is parsed on the next
-                // data event.
-                return null;
+                // After a resync the rest of the buffer is parsed straight away.
+                return fetchNext();
             }
             if (_listBuf.Count < 4)
             {
