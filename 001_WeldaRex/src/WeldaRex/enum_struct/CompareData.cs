@@ -67,11 +67,12 @@ namespace WeldaRex.enum_struct
             }
 
             // Rows that match are removed from both inputs even when the result is false, so only
-            // the differences remain for a later comparison.
+            // the differences remain for a later comparison. Each match removes one row from each.
+            List<string> lstMatchedInA = new List<string>(lstExistInB);
             for (int i = cdb._listData.Count - 1; i >= 0; i--)
             {
                 string val = Utils.getVal(cdb._listData[i], full_key);
-                if (lstExistInB.Contains(val))
+                if (lstMatchedInA.Remove(val))
                 {
                     cdb._listData.RemoveAt(i);
                 }
@@ -79,7 +80,7 @@ namespace WeldaRex.enum_struct
             for (int i = cda._listData.Count - 1; i >= 0; i--)
             {
                 string val = Utils.getVal(cda._listData[i], full_key);
-                if (lstExistInB.Contains(val))
+                if (lstExistInB.Remove(val))
                 {
                     cda._listData.RemoveAt(i);
                 }
