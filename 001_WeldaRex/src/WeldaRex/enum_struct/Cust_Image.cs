@@ -893,6 +893,10 @@ namespace WeldaRex.enum_struct {
             _dicUnknowData.Clear();
             _img_header_data_t = null;
             _button_setting = null;
+            _button_setting2 = null;
+            _IO_MUX_SETTING = null;
+            _vr_key_setting_s = null;
+            _DongleState = null;
             _MMI_LED = null;
             _MMI_LEDV2 = null;
             _MMI_LEDV3 = null;
