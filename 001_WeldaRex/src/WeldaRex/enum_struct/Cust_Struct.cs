@@ -913,6 +913,7 @@ namespace WeldaRex.enum_struct
                 // turns each part into decimal.
                 if (this.type == Cust_Struct_item_type.U8 || this.type == Cust_Struct_item_type.U16 || this.type == Cust_Struct_item_type.U32)
                 {
+                    if (v.Length == 0) return v;
                     String[] vs = split_str(this.value_str);
                     List<String> ll = new List<string>();
                     for (int i = 0; i < vs.Length; i++)
