@@ -642,7 +642,8 @@ namespace WeldaRex.enum_struct {
             public List<byte> toImageData() {
                 List<byte> data = new List<byte>();
                 if (is_DSP_Table()) {
-                    data.AddRange(this._data); // for DSP_Table
+                    if (this._data != null)
+                        data.AddRange(this._data); // for DSP_Table
                     return data;
                 }
                 bool ff = (_parent._type == ICType.PRU327 && is_ANC());
