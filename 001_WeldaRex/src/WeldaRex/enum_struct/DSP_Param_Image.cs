@@ -231,7 +231,7 @@ namespace WeldaRex.enum_struct
         {
             anc_tuning_2020.manual.ICType icType = this.getICType();
 
-            // When ancfs is null or empty, the else branch indexes it anyway.
+            // When ancfs is null or empty, the else branch is still taken.
             if (ancfs != null && ancfs.Length != 0 && ancfs[0] != null && ancfs[0].anc_file_alltxt != null)
             {
                 //14.0 coef file for 350
@@ -243,7 +243,7 @@ namespace WeldaRex.enum_struct
                 //13.2 coef file
                 if (icType == anc_tuning_2020.manual.ICType.PRU327)
                 {
-                    for (int i = 0; i < DSP_Param_EQ.EQ_Names_ANC_FF.Length; i++)
+                    for (int i = 0; ancfs != null && i < ancfs.Length && i < DSP_Param_EQ.EQ_Names_ANC_FF.Length; i++)
                     {
                         if (ancfs[i] == null) continue;
                         if (ancfs[i].FF == null || ancfs[i].FB == null) continue;
