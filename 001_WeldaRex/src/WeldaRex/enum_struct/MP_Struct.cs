@@ -683,11 +683,18 @@ namespace WeldaRex.enum_struct
                     }
                 }
             }
+            if (arr.Count > 0 && msDUT._listTPMUInitEntry == null)
+            {
+                msDUT._listTPMUInitEntry = new List<TPMUInitEntry>();
+                if (!msDUT._listID_seq.Contains(MP_IDS_ONETIME_PMU_INIT_TABLE))
+                {
+                    msDUT._listID_seq.Add(MP_IDS_ONETIME_PMU_INIT_TABLE);
+                }
+            }
             foreach (TPMUInitEntry tt in arr)
             {
                 bool tag = false;
-                // This throws if the new image has no PMU table, because _listTPMUInitEntry stays
-                // null when no PMU record was read.
+                // The new image's PMU list is created above when no PMU record was read.
                 foreach (TPMUInitEntry t in msDUT._listTPMUInitEntry)
                 {
                     // A match needs both the register index and the mask. The same register with a
@@ -771,16 +778,15 @@ namespace WeldaRex.enum_struct
 
             for (int i = 0; i < list.Count; i++)
             {
-                // Power rows start from default_value, while other rows start from User_Value.
-                string user_value = list[i].default_value;
+                // Power rows start from User_Value, like the other rows.
+                string user_value = list[i].User_Value;
                 string key = list[i].name + "," + list[i].CUST_ID;
                 if (dicValue != null && dicValue.ContainsKey(key))
                 {
                     user_value = dicValue[key];
                 }
                 string s = user_value;
-                // A row without a comma leaves its slot in entry null, but the count still
-                // includes it.
+                // A row without a comma adds no entry, and it is not counted.
                 if (s.IndexOf(",") != -1)
                 {
                     string[] arr = s.Split(',');
@@ -790,6 +796,8 @@ namespace WeldaRex.enum_struct
                     t.entry[i].rawEbcValue = Convert.ToUInt16((arr[2].StartsWith("0x") ? arr[2].Substring(2) : arr[2]), 16);
                 }
             }
+            t.entry = t.entry.Where(e => e != null).ToArray();
+            t.num_of_power_step = (byte)t.entry.Length;
         }
 
         public string getVersion()
@@ -1170,7 +1178,7 @@ namespace WeldaRex.enum_struct
             string key1 = "MP_IDS_BR_PWR_TABLE_" + name;
             appendKeyValue(list, key1, "default_power_step", tt.default_power_step.ToString());
 
-            // A slot left null by a value without a comma makes this loop throw.
+            // A null slot in entry makes this loop throw.
             for (int i = 0; i < tt.entry.Length; i++)
             {
                 TRadioPowerEntry entry = tt.entry[i];
