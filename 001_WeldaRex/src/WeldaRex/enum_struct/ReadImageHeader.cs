@@ -141,8 +141,8 @@ namespace WeldaRex.enum_struct
                         headers.Add(readImageCodeHeader(fd.offset + start_address));
                     }
                     catch (Exception e) {
-                        // Only a "not_code_image" error is tolerated. Any other error is rethrown.
-                        if (e == null || e.Message == null || !e.Message.Equals("not_code_image")) { throw e; }
+                        // Only a "not_code_image" or "not image" error is tolerated. Any other error is rethrown.
+                        if (e == null || e.Message == null || !(e.Message.Equals("not_code_image") || e.Message.Equals("not image"))) { throw e; }
                     }
                 }
             }
