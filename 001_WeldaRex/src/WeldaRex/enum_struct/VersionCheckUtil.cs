@@ -83,7 +83,7 @@ namespace WeldaRex.enum_struct
                 if ((!is279c(chip_id)) && (!is279d(chip_id))) {
                     throw new Exception("DUT Not PAU18xx Series");
                 }
-            }else if (is281Cimage(image_version)) {
+            }else if (is281Cimage(image_version) || is281Cimage_dongle(image_version)) {
                 if (!is281c(chip_id)) { throw new Exception("DUT Not PAU17xxx/PAU19xxx Series"); }
             }else if (is281image(image_version)) {
                 if (!is281(chip_id)) { throw new Exception("DUT Not PAU17xx/PAU19xx Series"); }
