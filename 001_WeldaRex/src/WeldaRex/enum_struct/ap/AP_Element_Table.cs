@@ -266,12 +266,15 @@ namespace WeldaRex.enum_struct.ap
 			}
 
 			uint size = AP_Element_Table.getSize(_name, uuid);
+			if (size == 0) {// 0=no limit, so the slot takes the image length.
+				size = (uint)image.image_data.Length;
+			}
 			if (image.image_data.Length > size) {
 				throw new Exception("image length exceed allocated size");
 			}
 
-			// The check uses the fixed slot size from getSize(), not the image length. A module is
-			// charged its whole allocation however small its data is.
+			// The check uses the slot size from getSize() (the image length when that is 0). A
+			// module is charged its whole allocation however small its data is.
 			if (isExceedSize(uuid, size)) {
 				throw new Exception("size exceed AP Image size");
 			}
@@ -280,10 +283,11 @@ namespace WeldaRex.enum_struct.ap
 				if (e.uuid != uuid) {
 					continue;
 				}
-				// Only the refresh branch stores the image. Both branches lay the offsets out
+				// Both branches store the image and lay the offsets out
 				// again from the reserved sizes.
 				if (is_append) {
 					computeOffset_append(e, size);
+					e.image = image;
 				} else {
 					e.size = size;
 					e.image = image;
@@ -584,7 +588,7 @@ namespace WeldaRex.enum_struct.ap
 				return;
 			}
 			uint size = AP_Element_Table.getSize(imgName, uuid);
-			if (t.image_data.Length > size) {
+			if (size != 0 && t.image_data.Length > size) {
 				throw new Exception("image length exceed allocated size, UUID=" + uuid.ToString());
 			}
 			AP_Element_Table.AP_Element e = this.add(uuid, t, false);
