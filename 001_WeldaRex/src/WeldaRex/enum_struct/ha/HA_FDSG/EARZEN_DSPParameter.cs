@@ -78,7 +78,7 @@ namespace WeldaRex.enum_struct.ha.HA_FDSG
             this.Zen_Mode_Index_Power_On = (byte)(b & 0x01);  //[0]
             // The written size follows Reserved.Length, so after a parse the block is emitted with
             // whatever length this read produced.
-            this.Reserved = br.ReadBytes(26);  // 26
+            this.Reserved = br.ReadBytes(27);  // 27
         }
 
         private void clear()
