@@ -134,9 +134,9 @@ namespace WeldaRex.eq_tuning.filter
                 }
 
                 // Rounds the peak response up to a whole dB for non-integers: 3.2 gives 4 and 3.0
-                // gives 3. A negative fraction rounds toward zero instead, so -2.5 gives -1.
+                // gives 3. A negative fraction also rounds up, so -2.5 gives -2.
                 if(max_resp - (int)max_resp != 0){
-                    resp_gain_in_pc = (int)max_resp + 1;
+                    resp_gain_in_pc = (int)Math.Ceiling(max_resp);
                 }
                 else
                 {
