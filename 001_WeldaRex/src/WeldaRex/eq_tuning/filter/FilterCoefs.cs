@@ -289,7 +289,8 @@ namespace WeldaRex.eq_tuning.filter {
             if (this.FilterDataAll != null) {
                 fillter.FilterDataAll = new t_FilterData[FilterDataAll.Length];
                 for (int i = 0; i < this.FilterDataAll.Length; i++) {
-                    fillter.FilterDataAll[i] = this.FilterDataAll[i].copy();
+                    int j = this.FilterData == null ? -1 : Array.FindIndex(this.FilterData, x => ReferenceEquals(x, this.FilterDataAll[i]));
+                    fillter.FilterDataAll[i] = j >= 0 ? fillter.FilterData[j] : this.FilterDataAll[i].copy();
                 }
             }
             fillter.GlobalGainScale = this.GlobalGainScale;
