@@ -170,8 +170,7 @@ namespace WeldaRex.eq_tuning.filter
         static bool IS_DEBUG = false;
 
         /// <summary>
-        /// Field-by-field copy. pole_zero_system_gain is not copied, so the copy takes the default
-        /// of 1.
+        /// Field-by-field copy.
         /// </summary>
         public t_FilterData copy()
         {
@@ -209,6 +208,7 @@ namespace WeldaRex.eq_tuning.filter
                 pole2 = pole2,
                 zero1 = zero1,
                 zero2 = zero2,
+                pole_zero_system_gain = pole_zero_system_gain,
                 shelving_frequency_low = shelving_frequency_low,
                 shelving_frequency_high = shelving_frequency_high,
                 shelving_gain_l = shelving_gain_l,
@@ -230,13 +230,13 @@ namespace WeldaRex.eq_tuning.filter
 
             if (is_pole_pair)
             {
-                // With complex poles, pole1 is the radius, so a radius of exactly 1 means the
-                // poles lie on the unit circle. Only exact equality counts.
-                return pole1 == 1;
+                // With complex poles, pole1 is the radius, so a radius of 1 or more means the
+                // poles lie on or outside the unit circle.
+                return pole1 >= 1;
             }
             else
             {
-                return pole1 == 1 || pole2 == 1;
+                return pole1 >= 1 || pole1 <= 0 || pole2 >= 1 || pole2 <= 0;
             }
         }
         
