@@ -282,6 +282,8 @@ namespace WeldaRex.hc05
                 _thread = null;
             }catch(Exception e)
             {
+                _thread = null;
+                _log.writeError(e);
                 Console.WriteLine(e.Message);
                 Console.WriteLine(e.StackTrace);
             }
