@@ -219,8 +219,8 @@ namespace WeldaRex
             {
                 this._sub_media_count++;
             }
-            // The count assumes equal numbers of event and number tables. If they differ, or any
-            // list has more than 10 entries, the count no longer matches the entries written.
+            // This estimate assumes equal numbers of event and number tables; the final count is
+            // taken from the entries actually written, further below.
             int lang_count = this.NUMBER_FOR_LANG.Count < this.EVENT_TABLE_LANGUAGE.Count ? this.NUMBER_FOR_LANG.Count : this.EVENT_TABLE_LANGUAGE.Count;
             this._sub_media_count += (byte)(lang_count * 2);
             this._sub_media_count += (byte)(this.EVENT_TABLE_LANGUAGE_CODE.Count);
@@ -284,6 +284,8 @@ namespace WeldaRex
                 element._size = (UInt32)element._buffer.Length;
                 this._element.Add(element);
             }
+
+            this._sub_media_count = (byte)this._element.Count;
 
             // Offsets are measured from the start of the media area. E.g. two entries put the
             // first payload at 4 + 16 = 20.
