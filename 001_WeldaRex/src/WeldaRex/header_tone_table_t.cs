@@ -22,6 +22,11 @@ namespace WeldaRex
             ret._tone_count = br.ReadByte();
             ret._reserved_0 = br.ReadByte();
             ret._element = new List<tone_element_t>();
+            if (ret._version == 0xFFFF && ret._tone_count == 0xFF)
+            {
+                ret._tone_count = 0;
+                return ret;
+            }
             for (int i = 0; i < ret._tone_count; i++)
             {
                 ret._element.Add(tone_element_t.read(br));
