@@ -74,7 +74,7 @@ namespace WeldaRex.mmi_db
                 sb.Append("<product_info ");
                 foreach (String col in ROW_COL)
                 {
-                    sb.Append(" " + col + "='" + dr[col] + "' ");
+                    sb.Append(" " + col + "='" + System.Security.SecurityElement.Escape(dr[col].ToString()) + "' ");
                 }
                 sb.Append(" />").Append(Environment.NewLine);
             }
