@@ -70,14 +70,16 @@ namespace WeldaRex.mmi_db
         }
 
         /// <summary>
-        /// The connection is opened inside this method and is not closed here.
+        /// The connection is opened inside this method and is closed before it returns.
         /// </summary>
         public static DataTable query(MySqlConnection conn, string sql)
         {
             DataTable dataTable = new DataTable();
+            MySqlConnection opened = null;
             try
             {
-                conn = getConn();
+                opened = getConn();
+                conn = opened;
                 if (IS_DEBUG)
                 {
                     _log.log("[SQL]" + sql);
@@ -88,6 +90,13 @@ namespace WeldaRex.mmi_db
             catch (Exception exception)
             {
                 throw exception;
+            }
+            finally
+            {
+                if (null != opened)
+                {
+                    opened.Close();
+                }
             }
             return dataTable;
         }
