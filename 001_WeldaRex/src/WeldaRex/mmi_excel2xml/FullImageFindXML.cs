@@ -196,7 +196,7 @@ namespace WeldaRex.mmi_excel2xml
             var tv = WeldaRex.enum_struct.VersionCheckUtil.getCodeVersion(image_version);
             var files = Directory.GetFiles(
                 output_dir_config_cust,
-                "CUST_" + tv[0] + "_" + tv[1] + "*.xml.enc");
+                "CUST_" + tv[0] + "_" + tv[1] + "_*.xml.enc");
             // Only files with the same first two version fields are candidates. If none exist,
             // null is returned and the caller falls through to decrypt the missing exact file.
             if (files == null || files.Length == 0)
@@ -246,7 +246,7 @@ namespace WeldaRex.mmi_excel2xml
         {
             var files = Directory.GetFiles(
                 output_dir_config_cust,
-                "CUST_" + image_version_PRJ + "_" + image_version_MAIN + "*.xml.enc");
+                "CUST_" + image_version_PRJ + "_" + image_version_MAIN + "_*.xml.enc");
             if (files == null || files.Length == 0)
                 return null;
 
