@@ -43,6 +43,7 @@ namespace WeldaRex.mmi_excel2xml
 
             _part_no_current = part_no;
             _dicVisibleCurrent = dicVisible;
+            _userValueIndex = userValueIndex;
 
             string cust_ver = getCustVersion();
             string cust_sub_ver = getCustSubVersion();
@@ -80,7 +81,7 @@ namespace WeldaRex.mmi_excel2xml
             sb.Append("ECO='0x" + _ECO.ToString("X").PadLeft(2, '0') + "' ");
             sb.Append(" >").Append(Environment.NewLine);
 
-            // Define data must come first because it sets _userValueIndex to 0 through
+            // Define data must come first because it sets _userValueIndex through
             // to_DefineOut before the tree uses it.
             to_DefineData(sb);
             to_ui_display_tree(sb);
@@ -415,6 +416,11 @@ namespace WeldaRex.mmi_excel2xml
                 return "";
             }
 
+            if (str.IndexOf("&") != -1)
+            {
+                LogBinMsg.getLog().log("[removeInvalidXmlChar]" + str);
+                str = str.Replace("&", "&amp;");
+            }
             // Quotes and angle brackets are replaced rather than escaped because values are
             // written straight into attribute text.
             if (str.IndexOf("\"") != -1)
@@ -968,7 +974,7 @@ namespace WeldaRex.mmi_excel2xml
 
         private void to_DefineOut(StringBuilder sb)
         {
-            List<Cust_Struct> listCust = to_Cust_Struct(0);
+            List<Cust_Struct> listCust = to_Cust_Struct(_userValueIndex);
 
             foreach (Cust_Struct cs in listCust)
             {
@@ -2149,7 +2155,7 @@ namespace WeldaRex.mmi_excel2xml
 
         public List<Cust_Struct> to_Cust_Struct(int userValueIndex = 0, Dictionary<string,string> dicValue = null)
         {
-            // This index is kept for to_ui_display_tree_imp, so to_DefineOut's call with 0 decides
+            // This index is kept for to_ui_display_tree_imp, so to_DefineOut's call decides
             // which user value column the XML defaults use.
             _userValueIndex = userValueIndex;
             List<Cust_Struct> list = new List<Cust_Struct>();
