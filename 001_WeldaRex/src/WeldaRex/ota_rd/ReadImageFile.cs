@@ -49,6 +49,7 @@ namespace WeldaRex.ota_rd
             rif._fst = _fst;
             rif.filename = this.filename;
             rif._dsp_tbl_version = _dsp_tbl_version;
+            rif._nvds_data = _nvds_data;
             return rif;
         }
 
