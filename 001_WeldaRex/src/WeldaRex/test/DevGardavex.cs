@@ -86,7 +86,7 @@ namespace WeldaRex.test
                     // BT_SINK_SRV_EVENT_PLAY と BT_SINK_SRV_EVENT_INCOMING,BT_SINK_SRV_EVENT_OUTGOING は応答なし
                     if (race_id == 3905 || race_id == 3888 || race_id == 3904)
                     {
-                        return ret; // releaseが返る、ここでreturn;
+                        continue; // releaseが返る、ここでスキップ;
                     }
                 }
 
@@ -102,7 +102,7 @@ namespace WeldaRex.test
                 {
                     if (OnDataEvent != null)
                         OnDataEvent.Invoke(this, pl);
-                    return ret;
+                    continue;
                 }
 
                 //Responseのケース
@@ -181,8 +181,10 @@ namespace WeldaRex.test
 
 
                 if (nextpacket_pos < 6)
-                {   //次Packetまでのサイズが6Byteに満たないならreturn
-                    return null;    //header+payload を含め足りない場合があり
+                {   //次Packetまでのサイズが6Byteに満たないならsync_wordを捨てる
+                    _listBufDrop.Add(_listBuf[0]);
+                    _listBuf.RemoveAt(0);
+                    continue;
                 }
                 if (nextpacket_pos > _listBuf.Count)
                 {   //次Packet分のデータがまだバッファに受信されてないならreturn
