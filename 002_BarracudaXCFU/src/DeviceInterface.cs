@@ -130,15 +130,20 @@ namespace BarracudaXCFU
         public string GetFirmwareVer(IntPtr handle)
         {
             // The native call fills a fixed 20-byte buffer, and 5 is passed as the retry count.
-            // The result of GetFWVER is not checked, so a failed read still gets parsed.
+            // A failed read returns an empty string.
             byte[] firmwarever = new byte[20];
             bool res = GetFWVER(handle, 5, firmwarever);
+            if (!res)
+                return string.Empty;
             // Decodes with the system's default ANSI code page, so the bytes are read as
             // single-byte text.
             string fwver = System.Text.Encoding.Default.GetString(firmwarever);
-           // Keeps only the text before the first comma. If the buffer holds no comma, IndexOf
-           // returns -1 and Substring throws ArgumentOutOfRangeException.
-           return  fwver.Substring(0, fwver.IndexOf(',')); 
+           // Keeps only the text before the first comma. If the buffer holds no comma, an empty
+           // string is returned.
+           int comma = fwver.IndexOf(',');
+           if (comma < 0)
+               return string.Empty;
+           return  fwver.Substring(0, comma); 
         }
         
         public ushort GetCXFirmwareVer(string strvid, string strpid, int rpttype, int featurerptlen, int inputrptlen, int outputrptlen)
