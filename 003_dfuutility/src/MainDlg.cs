@@ -62,6 +62,7 @@ namespace dfu_utility
 
             if(m.Msg == UsbNotification.WmDevicechange &&
                m.WParam.ToInt32() == UsbNotification.DbcDevicearrival &&
+               _flasher != null &&
                _deviceState == DeviceState.NoDevicesFound)
             {
                 new Thread(() =>
