@@ -213,6 +213,7 @@ namespace dfu_utility
         private void flashDevice(byte[] hsData, byte[] dgData, Action<int> fProgHandler, Action<bool> fDone)
         {
             Thread progBarThread = new Thread(() => ProgBarHandler(fProgHandler));
+            bool updateThrew = false;
             try
             {
                 // Only the sides flagged by isFWUpToDate get an image, so that check has to run
@@ -232,6 +233,7 @@ namespace dfu_utility
             }
             catch (Exception)
             {
+                updateThrew = true;
             }
             finally
             {
@@ -243,9 +245,8 @@ namespace dfu_utility
                 {
                     progBarThread.Abort();
                 }
-                // Success is read from the OTA failure flags, not from whether update_diff_only
-                // threw.
-                bool success = !m_hidOta.IsUpdateFailHeadset && !m_hidOta.IsUpdateFailDongle;
+                // Success needs no exception during the update and clear OTA failure flags.
+                bool success = !updateThrew && !m_hidOta.IsUpdateFailHeadset && !m_hidOta.IsUpdateFailDongle;
                 fDone(success);
             }
         }
