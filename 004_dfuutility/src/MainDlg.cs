@@ -117,10 +117,10 @@ namespace dfu_utility
 
             if (m.Msg == 0x0219) // WM_DEVICECHANGE
             {
-                // Reacts only while _deviceState, which is set only in Init, still reads
-                // NoDevicesFound.
+                // Reacts only while _deviceState, which is set in Init and when a click finds no
+                // device, still reads NoDevicesFound.
                 if ((int)m.WParam == 0x8000 // DBT_DEVICEARRIVAL
-                    && _deviceState == DeviceState.NoDevicesFound)
+                    && _deviceState == DeviceState.NoDevicesFound && _flasher != null)
                 {
                     // Probing runs on a new thread after a 500 ms wait so the message loop is not
                     // blocked.
@@ -224,7 +224,7 @@ namespace dfu_utility
                         headsetImage.Image = Files.IMG_HEADSET;
                         continueButton.Text = Strings.IDS_CONTINUE;
 
-                        // This is the only assignment of _deviceState; WndProc reads it.
+                        // _deviceState is set here and when a click finds no device; WndProc reads it.
                         _deviceState = GetDeviceState();
 
                         if (_deviceState == DeviceState.NoDevicesFound)
@@ -447,6 +447,7 @@ namespace dfu_utility
                         switch (tempState)
                         {
                             case DeviceState.NoDevicesFound:
+                                _deviceState = tempState;
                                 Utils.UpdateLabel(descriptionLabel, Strings.IDS_NO_DEVICE_FOUND);
                                 break;
                             case DeviceState.Realtek_HeadsetNotConnected:
