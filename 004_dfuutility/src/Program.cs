@@ -56,7 +56,7 @@ namespace dfu_utility {
         private static System.Reflection.Assembly MyResolveEventHandler(object sender, ResolveEventArgs args) {
             System.Reflection.AssemblyName asm = new System.Reflection.AssemblyName(args.Name);
             if (asm.Name == "localization") {
-                return null;
+                return Localization;
             }
 
             if (asm.Name == "LantaDex") {
