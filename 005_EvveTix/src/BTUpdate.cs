@@ -277,9 +277,9 @@ namespace EvveTix
             string version = _AW_WIN_SPP.AW_GET_CUST_VERSION(name);
             int last = version.LastIndexOf(".");
             version = version.Substring(0, last);
-            // This is a culture-aware text comparison, not a numeric one. A negative result means
-            // the device string sorts before the target.
-            int i = String.Compare(version, Common.updateInfo.strTarBTFWVer);
+            // Dot-separated components are compared numerically where possible. A negative result
+            // means the device version is before the target.
+            int i = Common.CompareVersion(version, Common.updateInfo.strTarBTFWVer);
             if (i < 0)
             {
                 // A negative iSameBTVer is what the completion handler reads as "update required".
@@ -301,7 +301,7 @@ namespace EvveTix
 
             // A non-null result comes only from exhausting all ten attempts. Retry starts the
             // whole ten-attempt search again.
-            if (e.Result != null)
+            if (e.Error != null || e.Result != null)
             {
 
                 DialogResult result = MessageBox.Show(ResourceStr.checkverfail, Text,
@@ -621,7 +621,7 @@ namespace EvveTix
         {
             // 1 means update() returned. The version is then re-checked with curstate set so that
             // success shows the post-update screen.
-            if ((int)e.Result == 1)
+            if (e.Error == null && (int)e.Result == 1)
             {
                 curstate = eState.STATE_BTFW_AFTER;
                 if ( !backgroundWorkerCheckVer.IsBusy)
