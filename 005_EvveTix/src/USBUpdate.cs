@@ -721,9 +721,9 @@ namespace EvveTix
                     if (strVal != "" && strVal != "0.00.00" && strVal != "0")
                     {
                         Common.updateInfo.strActFlashFWVer = strVal;
-                        // Versions are compared as strings. The main firmware needs an update only
-                        // when the device's version sorts before the target version.
-                        if (string.Compare(strVal, Common.updateInfo.strTarFlashFWVer) < 0)
+                        // Versions are compared component by component. The main firmware needs an
+                        // update only when the device's version sorts before the target version.
+                        if (Common.CompareVersion(strVal, Common.updateInfo.strTarFlashFWVer) < 0)
                         {
                             Common.FlashFWNeedUpdate = true;
                             Common.updateInfo.iSameFlashVer = false;
@@ -782,9 +782,10 @@ namespace EvveTix
             if (curstate != eState.STATE_CMFW_AFTER && curstate != eState.STATE_FLASHFW_AFTER)
             {
                 // The serial number is skipped only when the main firmware is above "1.6.10"
-                // (string comparison) and the audio-chip version is at least 1033. In every other
-                // case the current serial is read now so it can be written back after flashing.
-                if (string.Compare(strVal, "1.6.10") > 0 && Common.updateInfo.uActCMFWVer >= 1033)
+                // (compared component by component) and the audio-chip version is at least 1033.
+                // In every other case the current serial is read now so it can be written back
+                // after flashing.
+                if (Common.CompareVersion(strVal, "1.6.10") > 0 && Common.updateInfo.uActCMFWVer >= 1033)
                 {
                     Common.SNNeedWrite = false;
                     Common.sn = "";
