@@ -89,10 +89,12 @@ namespace WeldaRex
 				{
 					return;
 				}
-				// Read may return fewer bytes than BytesToRead reported; the mismatch is logged.
+				// Read may return fewer bytes than BytesToRead reported; the mismatch is logged and
+				// only the bytes read are parsed.
 				if (num != bytesToRead)
 				{
 					this._log.writeText(AnnotationAdvisorRule.AwakeSingleton(28468) + bytesToRead.ToString() + AnnotationAdvisorRule.AwakeSingleton(28612) + num.ToString());
+					Array.Resize(ref array, num);
 				}
 				// The pool thread is named after the port once, so log lines can be told apart.
 				if (Thread.CurrentThread.Name == null)

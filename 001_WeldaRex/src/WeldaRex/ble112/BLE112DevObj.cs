@@ -505,6 +505,7 @@ namespace WeldaRex.ble112
             byte[] bytes = new byte[length];
             int readLen = port.Read(bytes, 0, length);
             if (readLen == 0) return;
+            if (readLen != length) Array.Resize(ref bytes, readLen);
 
             if (bytes.Length >= 4 && bytes[0] == 0x00)//收到数据命令回应
             {

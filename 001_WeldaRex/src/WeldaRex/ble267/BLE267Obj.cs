@@ -1007,6 +1007,10 @@ namespace WeldaRex.ble267
             {
                 return;
             }
+            if (n != inCount)
+            {
+                Array.Resize(ref data, n);
+            }
 
             if (HciBleParser._isLogTxRx)
             {

@@ -313,11 +313,11 @@ namespace WeldaRex.boot_mode
 
             if (rc <= 0)
                 return;
-            // A short read is only logged. The bytes that were read are still handed to the
-            // parser.
+            // A short read is logged, and only the bytes that were read are handed to the parser.
             if (rc != bytesToRead)
             {
                 _log.writeText("[" + _portname + "][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR]" + bytesToRead + " data, but read only " + rc);
+                Array.Resize(ref receiveData, rc);
             }
             try
             {

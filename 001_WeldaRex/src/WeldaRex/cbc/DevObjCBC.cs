@@ -285,6 +285,7 @@ namespace WeldaRex.cbc
             {
                 _log.writeText("[" + _portname + "][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR]"
                     + len + " data, but read only " + rcv_len);
+                Array.Resize(ref buf, rcv_len);
             }
 
             // Names the thread once so the RX log lines show the port.

@@ -98,6 +98,7 @@ namespace WeldaRex.device
             if (len1 != len0)
             {
                 _log.writeText("[ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR]" + len0 + " data, but read only " + len1);
+                Array.Resize(ref buf, len1);
             }
             _log.log("[RW]" + BitConverter.ToString(buf));
             Console.WriteLine("[RW]" + BitConverter.ToString(buf));
