@@ -284,6 +284,7 @@ namespace WeldaRex.mmi_mapping
                 ui.Visible = ie.GetAttribute("Visible");
                 toDisplayList(ie, ui, listID_NoData);
             }
+            group2enableName();
             return ret;
         }
 
