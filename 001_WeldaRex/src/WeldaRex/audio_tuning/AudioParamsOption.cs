@@ -189,6 +189,8 @@ namespace WeldaRex.audio_tuning
         /// <param name="c">要取界面值的combox</param>
         public void checkParamChange(AudioParams.ParamName pn, Control lab, Control c) {
             DspParamAttr dpa = getDspParamAttr(pn);
+            // Parameters that were not loaded from the table have nothing to compare with.
+            if (dpa == null) return;
             string dv = dpa.UserValue.Length > 0 ? dpa.UserValue : dpa.DefaultValue;
             // change is true when the control's value equals the user or default value. In that
             // case the label is shown in ControlText; when the value differs, it is shown in blue.
