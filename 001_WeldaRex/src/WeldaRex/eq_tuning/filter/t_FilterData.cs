@@ -82,8 +82,7 @@ namespace WeldaRex.eq_tuning.filter
             catch (Exception ee)
             {
                 LogBinMsg.getLog().writeError(ee);
-                // The disable here is overwritten below by is_filter_enabled, so it lasts only if
-                // that later read also gives something other than "Y".
+                // The disable here is kept by the is_filter_enabled read below.
                 is_filter_enabled = false;  //未知错误,禁用掉这个滤波器
             }
             // Runs even after a failed parse, converting whatever coefficients were read before
@@ -105,8 +104,8 @@ namespace WeldaRex.eq_tuning.filter
             }
 
             // Anything other than exactly "Y", including a missing attribute, leaves the filter
-            // disabled.
-            is_filter_enabled = xe.GetAttribute("is_filter_enabled").Equals("Y");
+            // disabled, and so does a coefficient that failed to parse above.
+            is_filter_enabled = is_filter_enabled && xe.GetAttribute("is_filter_enabled").Equals("Y");
 
             // The pole and zero values are taken only when all six attributes are present;
             // otherwise the defaults from the field initialisers stay.
