@@ -64,9 +64,11 @@ namespace WeldaRex.anc_tuning_2020.measure {
         }
 
         private void merge_mag_phase(List<double[]> list_mag, List<double[]> list_phase) {
-            // Phase is resampled onto the magnitude frequencies so each row pairs values at the
-            // same frequency.
-            list_phase = ChartUtil.interpolation(list_phase, list_mag)[1];
+            // Phase is resampled onto the magnitude frequencies, and both lists are cut to the
+            // range they share, so each row pairs values at the same frequency.
+            List<List<double[]>> tmp = ChartUtil.interpolation(list_phase, list_mag);
+            list_mag = tmp[0];
+            list_phase = tmp[1];
             //freq(300), mag(0.008272098), phase(-4.436827)
             StringBuilder msg = new StringBuilder();
             for(int a = 0; a < list_mag.Count; a++) {
