@@ -733,7 +733,7 @@ namespace WeldaRex.enum_struct {
 
             public List<List<AudioParams.DSP_param_witdh>> toDpwList() {
                 List<List<AudioParams.DSP_param_witdh>> list = new List<List<AudioParams.DSP_param_witdh>>();
-                for (int i = 0; i < _eq_data.Length; i++) {
+                for (int i = 0; i < _eq_data.Length && i < _name.Length; i++) {
                     if (_eq_data[i] == null || _eq_data[i].coef == null)
                         continue;
                     string name = _name[i];
