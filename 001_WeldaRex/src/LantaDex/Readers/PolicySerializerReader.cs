@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.IO;
 using System.Data;
@@ -165,7 +166,7 @@ namespace LantaDex.Readers
             List<List<ModelAdapter>> region = new List<List<ModelAdapter>>();
             region.AddRange(_ValSerializer);
             region.AddRange(addition_region);
-            collectionSerializer += addition_region.Count;
+            collectionSerializer = _ValSerializer.Sum(g => g.Count) + addition_region.Count;
             return region;
         }
         public AttrPageDeSerializer AddProcess()

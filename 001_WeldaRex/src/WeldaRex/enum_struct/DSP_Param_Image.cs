@@ -93,8 +93,8 @@ namespace WeldaRex.enum_struct
         }
 
         /// <summary>
-        /// Appends the EQ block's words after the table. Each call adds their count to _param_count
-        /// again, so repeated calls grow it.
+        /// Appends the EQ block's words after the table. _param_count becomes the table's entry
+        /// count plus the EQ words, recomputed on each call.
         /// </summary>
         public List<List<AudioParams.DSP_param_witdh>> getDspParamListOffsetEQ()
         {
@@ -103,7 +103,7 @@ namespace WeldaRex.enum_struct
             List<List<AudioParams.DSP_param_witdh>> output = new List<List<AudioParams.DSP_param_witdh>>();
             output.AddRange(_listDsp);
             output.AddRange(eq_list);
-            _param_count += eq_list.Count;
+            _param_count = _listDsp.Sum(g => g.Count) + eq_list.Count;
             return output;
         }
 
