@@ -137,10 +137,9 @@ namespace BarracudaXCFU
                     {
                         Common.updateInfo.ActHeadsetVer = fwver;
 
-                        // The device is outdated only when the target sorts after fwver as text.
-                        // An equal or later string counts as current; versions are not parsed into
-                        // numbers.
-                        if(string.Compare(Common.updateInfo.TargetFWVer, fwver) > 0)                            
+                        // The device is outdated only when the target comes after fwver, compared
+                        // part by part; an equal or later version counts as current.
+                        if(Common.CompareVersion(Common.updateInfo.TargetFWVer, fwver) > 0)                            
                         {
                             // The need flags are only recomputed before an update or after a
                             // failed one. During the reset states they keep their values from the
@@ -165,7 +164,7 @@ namespace BarracudaXCFU
                     {
                         Common.updateInfo.ActDongleVer = fwver;
                         
-                        if(string.Compare(Common.updateInfo.TargetFWVer, fwver) > 0)
+                        if(Common.CompareVersion(Common.updateInfo.TargetFWVer, fwver) > 0)
                         {
                             if (curstate == eState.STATE_NULL || curstate == eState.UPDATEFAIL)
                             {

@@ -292,18 +292,17 @@ namespace BarracudaXCFU
                     }
                 }
 
-                // String.Compare gives a negative, zero or positive value. Later code treats zero
-                // or more as current being equal to or past the new version. Strings are compared
-                // as text, not as numbers.
-                Common.updateInfo.AWDongleVerSame = String.Compare(Common.updateInfo.ActAWDongleVer, Common.updateInfo.AWDongleNewVer);
-                Common.updateInfo.AWHeadsetVerSame = String.Compare(Common.updateInfo.ActAWHeadsetVer, Common.updateInfo.AWHeadsetNewVer);
+                // Common.CompareVersion gives a negative, zero or positive value. Later code
+                // treats zero or more as current being equal to or past the new version.
+                Common.updateInfo.AWDongleVerSame = Common.CompareVersion(Common.updateInfo.ActAWDongleVer, Common.updateInfo.AWDongleNewVer);
+                Common.updateInfo.AWHeadsetVerSame = Common.CompareVersion(Common.updateInfo.ActAWHeadsetVer, Common.updateInfo.AWHeadsetNewVer);
                 // The "AP Device Cust" value wins over "AP Device Firmware". If the tool printed
                 // neither line, the USB version is the empty string.
                 if (!string.IsNullOrEmpty(curUSBcust))
                     Common.updateInfo.ActAWUSBVer = curUSBcust;
                 else
                     Common.updateInfo.ActAWUSBVer = curUSBFW;
-                Common.updateInfo.AWUSBVerSame = String.Compare(Common.updateInfo.ActAWUSBVer, Common.updateInfo.AWUSBNewVer);
+                Common.updateInfo.AWUSBVerSame = Common.CompareVersion(Common.updateInfo.ActAWUSBVer, Common.updateInfo.AWUSBNewVer);
                 e.Result = 1;
 
             }
