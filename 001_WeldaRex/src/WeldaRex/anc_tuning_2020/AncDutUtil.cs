@@ -1109,9 +1109,10 @@ namespace WeldaRex.anc_tuning_2020
             if (!double.IsNaN(gain_l))
             {
                 // Sign code 1 means positive and 2 means zero or negative. The magnitude is in 0.1
-                // dB steps, truncated. For example, -3.25 dB is sent as {2, 32}.
+                // dB steps, truncated, and divided in decimal so that 0.3 dB gives 3 steps. For
+                // example, -3.25 dB is sent as {2, 32}.
                 uint sign_l = gain_l > 0 ? 1u : 2u;
-                uint val_l = (uint)Math.Abs(gain_l / 0.1);//0.1dB as unit
+                uint val_l = (uint)Math.Abs((decimal)gain_l / 0.1m);//0.1dB as unit
                 uint[] cmd_l = new uint[] { sign_l, val_l };
                 if (!dev.send_DSP_Command("CMD_Adjust_IIR_Gain_Left_FF",
                     (byte)50, cmd_l))
@@ -1122,7 +1123,7 @@ namespace WeldaRex.anc_tuning_2020
             if (!double.IsNaN(gain_r))
             {
                 uint sign_r = gain_r > 0 ? 1u : 2u;
-                uint val_r = (uint)Math.Abs(gain_r / 0.1);//0.1dB as unit
+                uint val_r = (uint)Math.Abs((decimal)gain_r / 0.1m);//0.1dB as unit
                 uint[] cmd_r = new uint[] { sign_r, val_r };
                 if (!dev.send_DSP_Command("CMD_Adjust_IIR_Gain_Side_FB"
                             , (byte)51, cmd_r))
