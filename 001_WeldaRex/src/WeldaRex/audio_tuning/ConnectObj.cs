@@ -1177,8 +1177,9 @@ namespace WeldaRex.audio_tuning
             {
                 throw new Exception("No connection");
             }
-            // Unlike queueEqTable, a null right channel skips the update completely.
-            if (eq_data_l == null || eq_data_r == null)
+            // As in queueEqTable, a null left channel means there is nothing to send; the right
+            // channel is optional.
+            if (eq_data_l == null)
             {
                 return;
             }
