@@ -233,6 +233,7 @@ namespace dfu_utility
                     switch (GetDeviceState())
                     {
                         case DeviceState.NoDevicesFound:
+                            _deviceState = DeviceState.NoDevicesFound;
                             Utils.UpdateLabel(descriptionLabel, Strings.IDS_NO_DEVICE_FOUND);
                             break;
                         case DeviceState.SingleRealtek_HeadsetNotConnected:
