@@ -166,5 +166,29 @@ namespace Tests.Dfu
                 Assert.True(r.Arrival());
             });
         }
+
+        // Opened with the receiver, which is gone when CONTINUE is clicked: the click finds no
+        // device and leaves CONTINUE disabled; the receiver's return enables it again.
+        [Fact]
+        public void ArrivalAfterAClickFoundNoDeviceEnablesContinue()
+        {
+            string stubDir = AwImages.StubDir;
+            string empty = Path.Combine(Path.GetTempPath(), "no_receiver");
+            Directory.CreateDirectory(empty);
+            InDomain(r =>
+            {
+                Assert.EndsWith(" True", r.Open());
+                Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", empty);
+                try
+                {
+                    Assert.Equal("NOT FOUND! False", r.Continue());
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", stubDir);
+                }
+                Assert.True(r.Arrival());
+            });
+        }
     }
 }

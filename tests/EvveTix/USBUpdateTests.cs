@@ -66,5 +66,17 @@ namespace Tests
             var pages = RunUSBUpdate();
             Assert.Equal(new[] { "WelcomePage", "USBUpdate", "FormSummary" }, pages);
         }
+
+        /// <summary>
+        /// 1.10.00 is newer than the target 1.7.00, though it sorts before it as text: no flash.
+        /// </summary>
+        [Fact]
+        public void NewerDeviceWithATwoDigitPartIsNotFlashedBack()
+        {
+            string dev = Wizard.PlugDevice("1.10.00", "0410", "SN-STANDIN-0005");
+            var pages = RunUSBUpdate();
+            Assert.Equal(new[] { "WelcomePage", "USBUpdate", "FormSummary" }, pages);
+            Assert.Equal("1.10.00", File.ReadAllText(Path.Combine(dev, "fwversion")).Trim());
+        }
     }
 }

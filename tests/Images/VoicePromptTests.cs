@@ -83,6 +83,24 @@ namespace Tests.Images
             Assert.EndsWith(",File", rows[1]["content"]);
         }
 
+        // A second language with no number prompts of its own: its code is still read back.
+        [Fact]
+        public void SecondLanguageWithoutNumberPromptsIsReadBack()
+        {
+            header_media_fs_t fs = Project();
+            var german = new header_event_language { comment = "Deutsch" };
+            german._element.Add(new event_element_t { event_id = 0x10, prompt_type = 0x00, data_index = 1 });
+            german._element.ForEach(e => e.combinePromptIndex());
+            fs.EVENT_TABLE_LANGUAGE.Add(german);
+            fs.EVENT_TABLE_LANGUAGE_CODE.Add(Encoding.UTF8.GetBytes("de"));
+
+            byte[] image = new AudioDataWriter(fs, true, null).image_data;
+            image = OptionalInformation.changeImageVersion(FileSystemTable.ImageName.AUDIO_DATA, image, new byte[] { 2, 2, 0, 0, 0, 0 }).ToArray();
+
+            header_media_fs_t back = new AudioDataStruct(image)._header_media_fs;
+            Assert.Equal(new[] { "en", "de" }, back.EVENT_TABLE_LANGUAGE_CODE.Select(c => Encoding.UTF8.GetString(c)));
+        }
+
         [Fact]
         public void PromptDecodesToWavAndProjectSavesAndLoads()
         {
@@ -97,11 +115,13 @@ namespace Tests.Images
                 Assert.InRange(frame[0], -0.05f, 0.05f);
             }
 
+            fs.TONE_TABLE._element[0].comment = "Beep & <Low>";
             string apc = Path.Combine(Dir, "project.apc");
             new AudioDataAPC().save(fs, apc);
             var loaded = new header_media_fs_t { TONE_TABLE = new header_tone_table_t { _element = new System.Collections.Generic.List<tone_element_t>() }, AUDIO_TABLE = new header_media_table_t() };
             new AudioDataAPC().load(loaded, apc);
             Assert.Equal(fs.TONE_TABLE._element[0]._data, loaded.TONE_TABLE._element[0]._data);
+            Assert.Equal("Beep & <Low>", loaded.TONE_TABLE._element[0].comment);
             Assert.Equal(fs.AUDIO_TABLE._element[0]._data, loaded.AUDIO_TABLE._element[0]._data);
             Assert.Equal(0x11, loaded.EVENT_TABLE_LANGUAGE[0]._element[1].event_id);
             Assert.Equal("RIFF", Encoding.ASCII.GetString(loaded.AUDIO_TABLE._element[0]._wav_data, 0, 4));
