@@ -62,6 +62,7 @@ namespace dfu_utility
 
             if(m.Msg == UsbNotification.WmDevicechange &&
                m.WParam.ToInt32() == UsbNotification.DbcDevicearrival &&
+               _flasher != null &&
                _deviceState == DeviceState.NoDevicesFound)
             {
                 new Thread(() =>
@@ -232,6 +233,7 @@ namespace dfu_utility
                     switch (GetDeviceState())
                     {
                         case DeviceState.NoDevicesFound:
+                            _deviceState = DeviceState.NoDevicesFound;
                             Utils.UpdateLabel(descriptionLabel, Strings.IDS_NO_DEVICE_FOUND);
                             break;
                         case DeviceState.SingleRealtek_HeadsetNotConnected:

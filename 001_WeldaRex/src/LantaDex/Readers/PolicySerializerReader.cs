@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.IO;
 using System.Data;
@@ -165,7 +166,7 @@ namespace LantaDex.Readers
             List<List<ModelAdapter>> region = new List<List<ModelAdapter>>();
             region.AddRange(_ValSerializer);
             region.AddRange(addition_region);
-            collectionSerializer += addition_region.Count;
+            collectionSerializer = _ValSerializer.Sum(g => g.Count) + addition_region.Count;
             return region;
         }
         public AttrPageDeSerializer AddProcess()
@@ -207,12 +208,14 @@ namespace LantaDex.Readers
             return (context[0] & 0x02) > 0;
         }
         /// <summary>
-        /// Sets or clears only bit 0x02 under tag 0xC9 and keeps the other bits; a missing record
-        /// or tag starts from a single zero byte. 0xFD is the mask with just that bit cleared, e.g.
+        /// Sets or clears only bit 0x02 under tag 0xC9 and keeps the other bits; an empty record
+        /// or missing tag starts from a single zero byte, and with no header or record entry this
+        /// does nothing. 0xFD is the mask with just that bit cleared, e.g.
         /// 0x03 becomes 0x01.
         /// </summary>
         public void MoveInfo(bool isasset)
         {
+            if (m_PrinterSerializer == null || m_PrinterSerializer.ResetListener() == null) return;
             StrategyResolver ss = RevertProcess();
             if (ss == null) ss = new StrategyResolver();
 

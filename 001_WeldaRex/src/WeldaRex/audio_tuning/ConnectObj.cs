@@ -388,7 +388,7 @@ namespace WeldaRex.audio_tuning
 
         public void checkFromMMIV2()
         {
-            if (_is_from_mmi_v2)
+            if (_is_from_mmi_v2 && _listBuf_DSP1 != null)
             {
                 DSP_Param_Image img = new DSP_Param_Image(_listBuf_DSP1.ToArray());
                 uint chip_id = _dev1.getChipID();
@@ -1177,8 +1177,9 @@ namespace WeldaRex.audio_tuning
             {
                 throw new Exception("No connection");
             }
-            // Unlike queueEqTable, a null right channel skips the update completely.
-            if (eq_data_l == null || eq_data_r == null)
+            // As in queueEqTable, a null left channel means there is nothing to send; the right
+            // channel is optional.
+            if (eq_data_l == null)
             {
                 return;
             }

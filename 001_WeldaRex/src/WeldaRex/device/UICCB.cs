@@ -98,6 +98,7 @@ namespace WeldaRex.device
             if (len1 != len0)
             {
                 _log.writeText("[ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR][ERROR]" + len0 + " data, but read only " + len1);
+                Array.Resize(ref buf, len1);
             }
             _log.log("[RW]" + BitConverter.ToString(buf));
             Console.WriteLine("[RW]" + BitConverter.ToString(buf));
@@ -174,9 +175,8 @@ namespace WeldaRex.device
                 }
                 _log.log("[ERROR1]" + BitConverter.ToString((_listBuf.GetRange(0, i).ToArray())));
                 _listBuf.RemoveRange(0, i);
-                // Null stops readNext after a resync; the rest of the buffer is parsed on the next
-                // data event.
-                return null;
+                // After a resync the rest of the buffer is parsed straight away.
+                return fetchNext();
             }
             if (_listBuf.Count < 4)
             {

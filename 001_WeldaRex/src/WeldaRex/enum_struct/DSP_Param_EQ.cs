@@ -642,7 +642,8 @@ namespace WeldaRex.enum_struct {
             public List<byte> toImageData() {
                 List<byte> data = new List<byte>();
                 if (is_DSP_Table()) {
-                    data.AddRange(this._data); // for DSP_Table
+                    if (this._data != null)
+                        data.AddRange(this._data); // for DSP_Table
                     return data;
                 }
                 bool ff = (_parent._type == ICType.PRU327 && is_ANC());
@@ -732,7 +733,7 @@ namespace WeldaRex.enum_struct {
 
             public List<List<AudioParams.DSP_param_witdh>> toDpwList() {
                 List<List<AudioParams.DSP_param_witdh>> list = new List<List<AudioParams.DSP_param_witdh>>();
-                for (int i = 0; i < _eq_data.Length; i++) {
+                for (int i = 0; i < _eq_data.Length && i < _name.Length; i++) {
                     if (_eq_data[i] == null || _eq_data[i].coef == null)
                         continue;
                     string name = _name[i];

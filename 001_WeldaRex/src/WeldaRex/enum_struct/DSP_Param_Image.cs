@@ -93,8 +93,8 @@ namespace WeldaRex.enum_struct
         }
 
         /// <summary>
-        /// Appends the EQ block's words after the table. Each call adds their count to _param_count
-        /// again, so repeated calls grow it.
+        /// Appends the EQ block's words after the table. _param_count becomes the table's entry
+        /// count plus the EQ words, recomputed on each call.
         /// </summary>
         public List<List<AudioParams.DSP_param_witdh>> getDspParamListOffsetEQ()
         {
@@ -103,7 +103,7 @@ namespace WeldaRex.enum_struct
             List<List<AudioParams.DSP_param_witdh>> output = new List<List<AudioParams.DSP_param_witdh>>();
             output.AddRange(_listDsp);
             output.AddRange(eq_list);
-            _param_count += eq_list.Count;
+            _param_count = _listDsp.Sum(g => g.Count) + eq_list.Count;
             return output;
         }
 
@@ -231,7 +231,7 @@ namespace WeldaRex.enum_struct
         {
             anc_tuning_2020.manual.ICType icType = this.getICType();
 
-            // When ancfs is null or empty, the else branch indexes it anyway.
+            // When ancfs is null or empty, the else branch is still taken.
             if (ancfs != null && ancfs.Length != 0 && ancfs[0] != null && ancfs[0].anc_file_alltxt != null)
             {
                 //14.0 coef file for 350
@@ -243,7 +243,7 @@ namespace WeldaRex.enum_struct
                 //13.2 coef file
                 if (icType == anc_tuning_2020.manual.ICType.PRU327)
                 {
-                    for (int i = 0; i < DSP_Param_EQ.EQ_Names_ANC_FF.Length; i++)
+                    for (int i = 0; ancfs != null && i < ancfs.Length && i < DSP_Param_EQ.EQ_Names_ANC_FF.Length; i++)
                     {
                         if (ancfs[i] == null) continue;
                         if (ancfs[i].FF == null || ancfs[i].FB == null) continue;

@@ -82,8 +82,7 @@ namespace WeldaRex.eq_tuning.filter
             catch (Exception ee)
             {
                 LogBinMsg.getLog().writeError(ee);
-                // The disable here is overwritten below by is_filter_enabled, so it lasts only if
-                // that later read also gives something other than "Y".
+                // The disable here is kept by the is_filter_enabled read below.
                 is_filter_enabled = false;  //未知错误,禁用掉这个滤波器
             }
             // Runs even after a failed parse, converting whatever coefficients were read before
@@ -105,8 +104,8 @@ namespace WeldaRex.eq_tuning.filter
             }
 
             // Anything other than exactly "Y", including a missing attribute, leaves the filter
-            // disabled.
-            is_filter_enabled = xe.GetAttribute("is_filter_enabled").Equals("Y");
+            // disabled, and so does a coefficient that failed to parse above.
+            is_filter_enabled = is_filter_enabled && xe.GetAttribute("is_filter_enabled").Equals("Y");
 
             // The pole and zero values are taken only when all six attributes are present;
             // otherwise the defaults from the field initialisers stay.
@@ -170,8 +169,7 @@ namespace WeldaRex.eq_tuning.filter
         static bool IS_DEBUG = false;
 
         /// <summary>
-        /// Field-by-field copy. pole_zero_system_gain is not copied, so the copy takes the default
-        /// of 1.
+        /// Field-by-field copy.
         /// </summary>
         public t_FilterData copy()
         {
@@ -209,6 +207,7 @@ namespace WeldaRex.eq_tuning.filter
                 pole2 = pole2,
                 zero1 = zero1,
                 zero2 = zero2,
+                pole_zero_system_gain = pole_zero_system_gain,
                 shelving_frequency_low = shelving_frequency_low,
                 shelving_frequency_high = shelving_frequency_high,
                 shelving_gain_l = shelving_gain_l,
@@ -230,13 +229,13 @@ namespace WeldaRex.eq_tuning.filter
 
             if (is_pole_pair)
             {
-                // With complex poles, pole1 is the radius, so a radius of exactly 1 means the
-                // poles lie on the unit circle. Only exact equality counts.
-                return pole1 == 1;
+                // With complex poles, pole1 is the radius, so a radius of 1 or more means the
+                // poles lie on or outside the unit circle.
+                return pole1 >= 1;
             }
             else
             {
-                return pole1 == 1 || pole2 == 1;
+                return pole1 >= 1 || pole1 <= 0 || pole2 >= 1 || pole2 <= 0;
             }
         }
         
