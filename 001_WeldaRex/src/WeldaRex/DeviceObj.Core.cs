@@ -11,8 +11,9 @@ namespace WeldaRex
 {
     /// <summary>
     /// The device object's core: opening a transport (serial port, SPP, Bluetooth socket, HID, or
-    /// a BLE dongle connection), handing HID and BLE input to the receive path (DeviceObj.6), and
-    /// the OTA, DSP, HA and tracer command builders the other pieces call.
+    /// a BLE dongle connection), handing HID and BLE input to the receive path
+    /// (DeviceObj.Receive.cs), and the OTA, DSP, HA and tracer command builders the other pieces
+    /// call.
     /// </summary>
     public partial class DeviceObj : enum_struct.ICommonRW
     {
@@ -139,8 +140,8 @@ namespace WeldaRex
 
         /// <summary>
         /// Declared with the scrambled copy's other fields (Filters/Interpreter.cs), used by the
-        /// receive handler and dispatch (DeviceObj.6): events no caller names, the time of the last
-        /// bytes received, and flags that only that copy sets.
+        /// receive handler and dispatch (DeviceObj.Receive.cs): events no caller names, the time of
+        /// the last bytes received, and flags that only that copy sets.
         /// </summary>
         public event MMIStateEventHandler _Token;
         public event CF1MessageHandler m_Method;
@@ -154,8 +155,9 @@ namespace WeldaRex
         private List<string> m_ParamsResolver;
 
         /// <summary>
-        /// What PostAdvisor and close hand to their threads (DeviceObj.6 names them; no file holds
-        /// them): the attempt whose follow-up runs, and whether closing releases the logger.
+        /// What PostAdvisor and close hand to their threads (DeviceObj.Receive.cs names them; no
+        /// file holds them): the attempt whose follow-up runs, and whether closing releases the
+        /// logger.
         /// </summary>
         private class d
         {

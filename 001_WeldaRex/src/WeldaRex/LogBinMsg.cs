@@ -35,8 +35,9 @@ namespace WeldaRex
         }
 
         /// <summary>
-        /// Calls of the scrambled copies (HelperField) that the plain code never names (DeviceObj.6):
-        /// text goes to the log; raw frames, a key and a release have no file here to go to.
+        /// Calls of the scrambled copies (HelperField) that the plain code never names
+        /// (DeviceObj.Receive.cs): text goes to the log; raw frames, a key and a release have no
+        /// file here to go to.
         /// </summary>
         public void ReflectError(string msg)
         {

@@ -19,7 +19,7 @@ namespace WeldaRex
         public MMI_P2P_STATE state;
         public MMI_P2P_STATE[] state_profile;
         public MMI_P2P_STATE[] state_all_279;
-        public string threadField; // status text DeviceObj.reportMsg raises (DeviceObj.6)
+        public string threadField; // status text DeviceObj.reportMsg raises (DeviceObj.Receive.cs)
 
         /// <summary>
         /// The frame after its 10-byte prefix (task, level, then data), or null when nothing follows it.
