@@ -143,41 +143,40 @@ namespace WeldaRex
         /// receive handler and dispatch (DeviceObj.Receive.cs): events no caller names, the time of
         /// the last bytes received, and flags that only that copy sets.
         /// </summary>
-        public event MMIStateEventHandler _Token;
-        public event CF1MessageHandler m_Method;
-        public event TouchLiveReportHandler _Reponse;
-        public event HIDScanResultHandler registry;
-        public DateTime m_ThreadResolver;
+        public event MMIStateEventHandler onMMIStateNotify;
+        public event CF1MessageHandler onCF1MessageNotify;
+        public event TouchLiveReportHandler onTouchLiveReport;
+        public event HIDScanResultHandler onHIDScanResult;
+        public DateTime lastReceiveTime;
         private bool algo = false;
-        private bool _Request = false;
+        private bool _isTracerNvdswStarted = false;
         private bool _Mapper = false;
-        private bool _AdapterResolver;
-        private List<string> m_ParamsResolver;
+        private bool _isCaptureMode;
+        private List<string> _captureLines;
 
         /// <summary>
-        /// What PostAdvisor and close hand to their threads (DeviceObj.Receive.cs names them; no
-        /// file holds them): the attempt whose follow-up runs, and whether closing releases the
-        /// logger.
+        /// What retryRegisterMMI and close hand to their threads: the attempt whose follow-up
+        /// runs, and whether closing releases the logger.
         /// </summary>
-        private class d
+        private class RegisterMMIStep
         {
-            public DeviceObj _FacadeConsumer;
-            public int m_ProccesorConsumer;
+            public DeviceObj device;
+            public int attempt;
 
-            public void RevertTag()
+            public void run()
             {
-                _FacadeConsumer.RunAdvisor(m_ProccesorConsumer);
+                device.afterRegisterMMI(attempt);
             }
         }
 
-        private class f
+        private class PortClose
         {
-            public DeviceObj m_ManagerConsumer;
-            public bool tokenConsumer;
+            public DeviceObj device;
+            public bool releaseLog;
 
-            public void CancelProduct()
+            public void run()
             {
-                m_ManagerConsumer.ConcatAdvisor(tokenConsumer);
+                device.closePort(releaseLog);
             }
         }
 

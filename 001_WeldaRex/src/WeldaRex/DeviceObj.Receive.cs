@@ -36,7 +36,7 @@ namespace WeldaRex
 			}
 		}
 
-		public void ReflectAdvisor(string text)
+		public void error(string text)
 		{
 			if (_bleMode == DeviceObj.BLEMode.BLE112)
 			{
@@ -48,13 +48,13 @@ namespace WeldaRex
 			}
 		}
 
-		public void UpdateAdvisor(int num_key)
+		public void logKey(int num_key)
 		{
 			if (_log == null)
 			{
 				return;
 			}
-			_log.DestroyError(num_key);
+			_log.logKey(num_key);
 		}
 
 		public void log(string msg)
@@ -101,7 +101,7 @@ namespace WeldaRex
 				{
 					Thread.CurrentThread.Name = this._portname;
 				}
-				this.m_ThreadResolver = DateTime.Now;
+				this.lastReceiveTime = DateTime.Now;
 				if (this._isHC05_AT_mode)
 				{
 					this.processingAT(array);
@@ -132,7 +132,7 @@ namespace WeldaRex
 		/// 0, so the text is logged; header 0A 00 C0 gives kind 3, so the packet is ignored. If the
 		/// packet is short, ReadBytes returns fewer bytes instead of throwing.
 		/// </summary>
-		private void CallAdvisor(ResMessage spec)
+		private void logTextPacket(ResMessage spec)
 		{
 			try
 			{
@@ -148,7 +148,7 @@ namespace WeldaRex
 				{
 					return;
 				}
-				this._log.StartError(Encoding.ASCII.GetString(value2));
+				this._log.logPacketText(Encoding.ASCII.GetString(value2));
 			}
 			catch (Exception ex)
 			{
@@ -163,7 +163,7 @@ namespace WeldaRex
 		private bool parseData(byte[] config)
 		{
 			bool flag = false;
-			this._log.SearchError(config);
+			this._log.logRx(config);
 			this.rbParser.addBuf(config);
 			List<ResMessage> list = this.rbParser.readNextMsg(ref flag);
 			if (list.Count == 0)
@@ -181,7 +181,7 @@ namespace WeldaRex
 					{
 						if (current.msg_fixed_log == null)
 						{
-							this._log.ReflectError(text);
+							this._log.logFixedLog(text);
 						}
 						else
 						{
@@ -190,15 +190,15 @@ namespace WeldaRex
 							// That exception reaches the DataReceived handler's catch.
 							str = str.Remove(7, 1);
 							str = str.Insert(7, AnnotationAdvisorRule.AwakeSingleton(28658));
-							this._log.ReflectError(str + AnnotationAdvisorRule.AwakeSingleton(3580) + current.msg_fixed_log);
+							this._log.logFixedLog(str + AnnotationAdvisorRule.AwakeSingleton(3580) + current.msg_fixed_log);
 						}
 					}
 				}
-				// Type 16 also falls through to the m_Method branch below, so both handlers run
+				// Type 16 also falls through to the onCF1MessageNotify branch below, so both handlers run
 				// for it.
 				if (current.event_type == 16)
 				{
-					this.CallAdvisor(current);
+					this.logTextPacket(current);
 				}
 				if (current.event_type == 2)
 				{
@@ -213,33 +213,33 @@ namespace WeldaRex
 							ResMessage resMessage = new ResMessage();
 							resMessage.state = MMI_P2P_STATE.USER_MMI_FSM_STATE_POWER_OFF;
 							this._listLastState.Add(resMessage);
-							if (this._Token != null)
+							if (this.onMMIStateNotify != null)
 							{
-								this._Token(this, resMessage);
+								this.onMMIStateNotify(this, resMessage);
 							}
 						}
 					}
 					else
 					{
-						// This prefix starts reconnection off the receive thread: PostAdvisor when
-						// _isAutoRegMMI is set, otherwise NewAdvisor.
+						// This prefix starts reconnection off the receive thread: retryRegisterMMI when
+						// _isAutoRegMMI is set, otherwise retryWriteTracerNvdsw.
 						if (current.msg.StartsWith(AnnotationAdvisorRule.AwakeSingleton(28844)) && (this._isAutoRegMMI || this._isAutoWriteTracerNvdsw))
 						{
-							ThreadStart start = new ThreadStart(this.PostAdvisor);
+							ThreadStart start = new ThreadStart(this.retryRegisterMMI);
 							if (!this._isAutoRegMMI)
 							{
-								start = new ThreadStart(this.NewAdvisor);
+								start = new ThreadStart(this.retryWriteTracerNvdsw);
 							}
 							Thread thread = new Thread(start);
 							thread.Priority = ThreadPriority.Highest;
 							thread.Start();
 						}
 					}
-					// _Request is never reset in this class, so this start runs at most once.
-					if (this._isAutoWriteTracerNvdsw && !this._Request)
+					// _isTracerNvdswStarted is never reset in this class, so this start runs at most once.
+					if (this._isAutoWriteTracerNvdsw && !this._isTracerNvdswStarted)
 					{
-						this._Request = true;
-						Thread thread2 = new Thread(new ThreadStart(this.NewAdvisor));
+						this._isTracerNvdswStarted = true;
+						Thread thread2 = new Thread(new ThreadStart(this.retryWriteTracerNvdsw));
 						thread2.Start();
 					}
 				}
@@ -247,7 +247,7 @@ namespace WeldaRex
 				{
 					if (current.event_type == 4)
 					{
-						this._log.ViewError(current.raw_data);
+						this._log.logLiveReport(current.raw_data);
 						if (this._frontlineLiveReport != null)
 						{
 							this._frontlineLiveReport.sendFrame(current.raw_data);
@@ -262,10 +262,10 @@ namespace WeldaRex
 							{
 								this._listLastState.Add(current);
 							}
-							// Command responses are queued but not forwarded to _Token.
-							if (current.state != MMI_P2P_STATE.MMI_CMD_RESPONSE && this._Token != null)
+							// Command responses are queued but not forwarded to onMMIStateNotify.
+							if (current.state != MMI_P2P_STATE.MMI_CMD_RESPONSE && this.onMMIStateNotify != null)
 							{
-								this._Token(this, current);
+								this.onMMIStateNotify(this, current);
 							}
 							if (current.state == MMI_P2P_STATE.USER_MMI_FSM_STATE_POWER_OFF || current.state == MMI_P2P_STATE.TR_MMI_STATE_POWER_OFF)
 							{
@@ -279,31 +279,31 @@ namespace WeldaRex
 						{
 							if (current.event_type == 12)
 							{
-								if (this._Reponse != null)
+								if (this.onTouchLiveReport != null)
 								{
-									this._Reponse(this, current);
+									this.onTouchLiveReport(this, current);
 								}
 							}
 							else
 							{
 								if (current.event_type == 16)
 								{
-									if (this.m_Method != null)
+									if (this.onCF1MessageNotify != null)
 									{
-										this.m_Method(this, current);
+										this.onCF1MessageNotify(this, current);
 									}
 								}
 								else
 								{
 									if (current.event_type == 14)
 									{
-										if (this.registry != null)
+										if (this.onHIDScanResult != null)
 										{
 											T_GAP_INQUIRY_RESULT_INFO inquiryResult = T_GAP_INQUIRY_RESULT_INFO.read(current.getData());
 											if (inquiryResult != null)
 											{
 												this._log.log(AnnotationAdvisorRule.AwakeSingleton(28914) + inquiryResult.ToString());
-												this.registry(this, inquiryResult);
+												this.onHIDScanResult(this, inquiryResult);
 											}
 										}
 									}
@@ -333,9 +333,9 @@ namespace WeldaRex
 						}
 					}
 				}
-				if (this._AdapterResolver && current.event_type != 2)
+				if (this._isCaptureMode && current.event_type != 2)
 				{
-					this.m_ParamsResolver.Add(AnnotationAdvisorRule.AwakeSingleton(28970) + BitConverter.ToString(current.raw_data).Replace(AnnotationAdvisorRule.AwakeSingleton(3580), AnnotationAdvisorRule.AwakeSingleton(2094)));
+					this._captureLines.Add(AnnotationAdvisorRule.AwakeSingleton(28970) + BitConverter.ToString(current.raw_data).Replace(AnnotationAdvisorRule.AwakeSingleton(3580), AnnotationAdvisorRule.AwakeSingleton(2094)));
 				}
 			}
 			// Subscribers get the whole batch once, after every packet has been handled.
@@ -346,7 +346,7 @@ namespace WeldaRex
 			return flag;
 		}
 
-		private void NewAdvisor()
+		private void retryWriteTracerNvdsw()
 		{
 			try
 			{
@@ -381,16 +381,16 @@ namespace WeldaRex
 			}
 		}
 
-		private void PostAdvisor()
+		private void retryRegisterMMI()
 		{
 			try
 			{
-				DeviceObj.d d = new DeviceObj.d();
-				d._FacadeConsumer = this;
-				d.m_ProccesorConsumer = 0;
+				DeviceObj.RegisterMMIStep step = new DeviceObj.RegisterMMIStep();
+				step.device = this;
+				step.attempt = 0;
 				// Makes up to 10 handshakes of up to 2000 ms each. On success, _is_reg_MMI is set before
 				// the follow-up thread starts.
-				while (d.m_ProccesorConsumer < 10)
+				while (step.attempt < 10)
 				{
 					if (!this.registerMMI(true, 2000))
 					{
@@ -400,11 +400,11 @@ namespace WeldaRex
 					{
 						this._log.log(AnnotationAdvisorRule.AwakeSingleton(29094));
 						this._is_reg_MMI = true;
-						Thread thread = new Thread(new ThreadStart(d.RevertTag));
+						Thread thread = new Thread(new ThreadStart(step.run));
 						thread.Start();
 						break;
 					}
-					d.m_ProccesorConsumer++;
+					step.attempt++;
 				}
 			}
 			catch (Exception ex)
@@ -416,7 +416,7 @@ namespace WeldaRex
 			}
 		}
 
-		private void RunAdvisor(int flags_info)
+		private void afterRegisterMMI(int flags_info)
 		{
 			try
 			{
@@ -436,18 +436,18 @@ namespace WeldaRex
 		}
 
 		/// <summary>
-		/// Status text travels to _Token as a synthetic object. Nothing happens without
+		/// Status text travels to onMMIStateNotify as a synthetic object. Nothing happens without
 		/// subscribers.
 		/// </summary>
 		private void reportMsg(string res)
 		{
-			if (this._Token == null)
+			if (this.onMMIStateNotify == null)
 			{
 				return;
 			}
 			ResMessage resMessage = new ResMessage();
 			resMessage.threadField = res;
-			this._Token(this, resMessage);
+			this.onMMIStateNotify(this, resMessage);
 		}
 
 		/// <summary>
@@ -456,9 +456,9 @@ namespace WeldaRex
 		/// </summary>
 		public void close(bool allowfirst = false)
 		{
-			DeviceObj.f f = new DeviceObj.f();
-			f.m_ManagerConsumer = this;
-			f.tokenConsumer = allowfirst;
+			DeviceObj.PortClose closing = new DeviceObj.PortClose();
+			closing.device = this;
+			closing.releaseLog = allowfirst;
 			this.clearCacheData();
 			ResReadInfo.DefaultTimeout = -1;
 			try
@@ -496,7 +496,7 @@ namespace WeldaRex
 			DateTime now = DateTime.Now;
 			// Close runs on its own thread and is joined for at most 1 s, so a hung close cannot
 			// block the caller longer. The elapsed time is logged.
-			Thread thread = new Thread(new ThreadStart(f.CancelProduct));
+			Thread thread = new Thread(new ThreadStart(closing.run));
 			thread.Start();
 			thread.Join(1000);
 			ConsoleX.WriteLine(AnnotationAdvisorRule.AwakeSingleton(16496) + this._portname + AnnotationAdvisorRule.AwakeSingleton(29150) + DateTime.Now.Subtract(now).TotalSeconds.ToString());
@@ -506,7 +506,7 @@ namespace WeldaRex
 			}
 		}
 
-		private void ConcatAdvisor(bool usekey)
+		private void closePort(bool usekey)
 		{
 			// The handler is detached before Close so no new DataReceived reaches a port being
 			// torn down.
@@ -522,7 +522,7 @@ namespace WeldaRex
 			{
 				if (this._log != null)
 				{
-					this._log.PostError();
+					this._log.release();
 				}
 				this._log = null;
 			}
@@ -621,13 +621,13 @@ namespace WeldaRex
 				}
 				// In capture mode, a blank line separates each sent command from the previous one.
 				// Received packets are appended by parseData.
-				if (this._AdapterResolver)
+				if (this._isCaptureMode)
 				{
-					if (this.m_ParamsResolver.Count > 0)
+					if (this._captureLines.Count > 0)
 					{
-						this.m_ParamsResolver.Add("");
+						this._captureLines.Add("");
 					}
-					this.m_ParamsResolver.Add(AnnotationAdvisorRule.AwakeSingleton(29444) + BitConverter.ToString(item).Replace(AnnotationAdvisorRule.AwakeSingleton(3580), AnnotationAdvisorRule.AwakeSingleton(2094)));
+					this._captureLines.Add(AnnotationAdvisorRule.AwakeSingleton(29444) + BitConverter.ToString(item).Replace(AnnotationAdvisorRule.AwakeSingleton(3580), AnnotationAdvisorRule.AwakeSingleton(2094)));
 				}
 				result = true;
 			}

@@ -39,29 +39,29 @@ namespace WeldaRex
         /// (DeviceObj.Receive.cs): text goes to the log; raw frames, a key and a release have no
         /// file here to go to.
         /// </summary>
-        public void ReflectError(string msg)
+        public void logFixedLog(string msg)
         {
             log(msg);
         }
 
-        public void StartError(string msg)
+        public void logPacketText(string msg)
         {
             log(msg);
         }
 
-        public void SearchError(byte[] data)
+        public void logRx(byte[] data)
         {
         }
 
-        public void ViewError(byte[] data)
+        public void logLiveReport(byte[] data)
         {
         }
 
-        public void DestroyError(int num_key)
+        public void logKey(int num_key)
         {
         }
 
-        public void PostError()
+        public void release()
         {
         }
     }
