@@ -6,10 +6,10 @@
  * Its versions follow what is flashed: a CM image's first two bytes (little-endian) become
  * cmversion; the main flash image's first bytes (NUL-terminated text) become fwversion when
  * the bootloader is left. Entering the bootloader clears the serial number of a speaker whose
- * firmware is "1.6.10" or lower or whose CM version is below 0409 (those USBUpdate backs up). After
- * a CM update or leaving the bootloader the device restarts: it is unplugged for 1.5 s. A speaker
- * plugged in ROM mode (plug.sh ... rom) holds its normal ids in normalVendor/normalProduct and
- * comes back under them.
+ * firmware is 1.6.10 or lower (compared part by part) or whose CM version is below 0409 (those
+ * USBUpdate backs up). After a CM update or leaving the bootloader the device restarts: it is
+ * unplugged for 1.5 s. A speaker plugged in ROM mode (plug.sh ... rom) holds its normal ids in
+ * normalVendor/normalProduct and comes back under them.
  */
 #include <pthread.h>
 #include <stdio.h>
@@ -30,6 +30,19 @@ typedef void (*cm_progress)(int remaining, int total);
 static unsigned char flash[REGION_SIZE];
 static int bootloader;
 static int handle_token = 1;
+
+/* Compares dot-separated version texts part by part, as numbers. */
+static int version_cmp(const char *a, const char *b)
+{
+    while (*a || *b) {
+        char *ea, *eb;
+        unsigned long na = strtoul(a, &ea, 10), nb = strtoul(b, &eb, 10);
+        if (na != nb) return na < nb ? -1 : 1;
+        a = *ea ? ea + 1 : ea;
+        b = *eb ? eb + 1 : eb;
+    }
+    return 0;
+}
 
 static void dev_path(char *buf, size_t len, const char *file)
 {
@@ -153,7 +166,7 @@ int SendCmd(void *handle, unsigned short cmdclass, unsigned short cmdid, unsigne
         read_file("cmversion", cm, sizeof cm);
         bootloader = 1;
         memset(flash, 0xFF, sizeof flash);
-        if (strcmp(fw, "1.6.10") <= 0 || strtoul(cm, NULL, 16) < 0x409)
+        if (version_cmp(fw, "1.6.10") <= 0 || strtoul(cm, NULL, 16) < 0x409)
             write_file("serial", "");
         return ST_SUCCESS;
     }
