@@ -222,25 +222,5 @@ namespace BarracudaXCFU
 
             return 0xFF; //not Avnera
         }
-
-        /// <summary>
-        /// Compares dot-separated versions part by part, as numbers where both parts are numeric,
-        /// and a missing part counts as 0. For example "1.6.9" comes before "1.6.10".
-        /// </summary>
-        public static int CompareVersion(string a, string b)
-        {
-            if (a == null || b == null) return string.Compare(a, b);
-            string[] pa = a.Split('.');
-            string[] pb = b.Split('.');
-            for (int k = 0; k < Math.Max(pa.Length, pb.Length); k++)
-            {
-                string sa = k < pa.Length ? pa[k].Trim() : "0";
-                string sb = k < pb.Length ? pb[k].Trim() : "0";
-                long na, nb;
-                int c = (long.TryParse(sa, out na) && long.TryParse(sb, out nb)) ? na.CompareTo(nb) : string.Compare(sa, sb);
-                if (c != 0) return c;
-            }
-            return 0;
-        }
     }
 }

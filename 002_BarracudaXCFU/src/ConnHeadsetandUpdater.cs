@@ -139,7 +139,7 @@ namespace BarracudaXCFU
 
                         // The device is outdated only when the target comes after fwver, compared
                         // part by part; an equal or later version counts as current.
-                        if(Common.CompareVersion(Common.updateInfo.TargetFWVer, fwver) > 0)                            
+                        if(WeldaRex.Utils.compareVersion(Common.updateInfo.TargetFWVer, fwver) > 0)                            
                         {
                             // The need flags are only recomputed before an update or after a
                             // failed one. During the reset states they keep their values from the
@@ -164,7 +164,7 @@ namespace BarracudaXCFU
                     {
                         Common.updateInfo.ActDongleVer = fwver;
                         
-                        if(Common.CompareVersion(Common.updateInfo.TargetFWVer, fwver) > 0)
+                        if(WeldaRex.Utils.compareVersion(Common.updateInfo.TargetFWVer, fwver) > 0)
                         {
                             if (curstate == eState.STATE_NULL || curstate == eState.UPDATEFAIL)
                             {

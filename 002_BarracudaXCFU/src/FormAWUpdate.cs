@@ -425,12 +425,12 @@ namespace BarracudaXCFU
 
 
 
-                    // Common.CompareVersion compares the versions part by part, as numbers where
+                    // Utils.compareVersion compares the versions part by part, as numbers where
                     // both parts are numeric. A negative result means the installed version comes
                     // before the bundled one. Every "Same < 0" test in this form reads as "needs
                     // update", e.g. "1.2" against "1.3" gives a negative value.
-                    Common.updateInfo.AWDongleVerSame = Common.CompareVersion(Common.updateInfo.ActAWDongleVer, Common.updateInfo.AWDongleNewVer);
-                    Common.updateInfo.AWHeadsetVerSame = Common.CompareVersion(Common.updateInfo.ActAWHeadsetVer, Common.updateInfo.AWHeadsetNewVer);
+                    Common.updateInfo.AWDongleVerSame = WeldaRex.Utils.compareVersion(Common.updateInfo.ActAWDongleVer, Common.updateInfo.AWDongleNewVer);
+                    Common.updateInfo.AWHeadsetVerSame = WeldaRex.Utils.compareVersion(Common.updateInfo.ActAWHeadsetVer, Common.updateInfo.AWHeadsetNewVer);
 
                     if (ver != null)
                     {
@@ -438,7 +438,7 @@ namespace BarracudaXCFU
                     }
                     else
                         Common.updateInfo.ActAWUSBVer = fw_ver;
-                    Common.updateInfo.AWUSBVerSame = Common.CompareVersion(Common.updateInfo.ActAWUSBVer, Common.updateInfo.AWUSBNewVer);
+                    Common.updateInfo.AWUSBVerSame = WeldaRex.Utils.compareVersion(Common.updateInfo.ActAWUSBVer, Common.updateInfo.AWUSBNewVer);
 
                     System.Threading.Thread.Sleep(3000);
                     e.Result = 1;

@@ -292,17 +292,17 @@ namespace BarracudaXCFU
                     }
                 }
 
-                // Common.CompareVersion gives a negative, zero or positive value. Later code
+                // Utils.compareVersion gives a negative, zero or positive value. Later code
                 // treats zero or more as current being equal to or past the new version.
-                Common.updateInfo.AWDongleVerSame = Common.CompareVersion(Common.updateInfo.ActAWDongleVer, Common.updateInfo.AWDongleNewVer);
-                Common.updateInfo.AWHeadsetVerSame = Common.CompareVersion(Common.updateInfo.ActAWHeadsetVer, Common.updateInfo.AWHeadsetNewVer);
+                Common.updateInfo.AWDongleVerSame = WeldaRex.Utils.compareVersion(Common.updateInfo.ActAWDongleVer, Common.updateInfo.AWDongleNewVer);
+                Common.updateInfo.AWHeadsetVerSame = WeldaRex.Utils.compareVersion(Common.updateInfo.ActAWHeadsetVer, Common.updateInfo.AWHeadsetNewVer);
                 // The "AP Device Cust" value wins over "AP Device Firmware". If the tool printed
                 // neither line, the USB version is the empty string.
                 if (!string.IsNullOrEmpty(curUSBcust))
                     Common.updateInfo.ActAWUSBVer = curUSBcust;
                 else
                     Common.updateInfo.ActAWUSBVer = curUSBFW;
-                Common.updateInfo.AWUSBVerSame = Common.CompareVersion(Common.updateInfo.ActAWUSBVer, Common.updateInfo.AWUSBNewVer);
+                Common.updateInfo.AWUSBVerSame = WeldaRex.Utils.compareVersion(Common.updateInfo.ActAWUSBVer, Common.updateInfo.AWUSBNewVer);
                 e.Result = 1;
 
             }

@@ -279,7 +279,7 @@ namespace EvveTix
             version = version.Substring(0, last);
             // Dot-separated components are compared numerically where possible. A negative result
             // means the device version is before the target.
-            int i = Common.CompareVersion(version, Common.updateInfo.strTarBTFWVer);
+            int i = WeldaRex.Utils.compareVersion(version, Common.updateInfo.strTarBTFWVer);
             if (i < 0)
             {
                 // A negative iSameBTVer is what the completion handler reads as "update required".

@@ -723,7 +723,7 @@ namespace EvveTix
                         Common.updateInfo.strActFlashFWVer = strVal;
                         // Versions are compared component by component. The main firmware needs an
                         // update only when the device's version sorts before the target version.
-                        if (Common.CompareVersion(strVal, Common.updateInfo.strTarFlashFWVer) < 0)
+                        if (WeldaRex.Utils.compareVersion(strVal, Common.updateInfo.strTarFlashFWVer) < 0)
                         {
                             Common.FlashFWNeedUpdate = true;
                             Common.updateInfo.iSameFlashVer = false;
@@ -785,7 +785,7 @@ namespace EvveTix
                 // (compared component by component) and the audio-chip version is at least 1033.
                 // In every other case the current serial is read now so it can be written back
                 // after flashing.
-                if (Common.CompareVersion(strVal, "1.6.10") > 0 && Common.updateInfo.uActCMFWVer >= 1033)
+                if (WeldaRex.Utils.compareVersion(strVal, "1.6.10") > 0 && Common.updateInfo.uActCMFWVer >= 1033)
                 {
                     Common.SNNeedWrite = false;
                     Common.sn = "";
