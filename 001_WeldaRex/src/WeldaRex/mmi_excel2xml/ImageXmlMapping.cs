@@ -235,7 +235,7 @@ namespace WeldaRex.mmi_excel2xml
             }
             else
             {
-                mi_near = copyItem(mi_near);
+                mi_near = mi_near.copy();
                 string filename = mmi_db.DB2StructUtil.getDspParamXmlFilename(mi.dsp_tbl_version);
                 if (File.Exists(filename))
                 {
@@ -296,28 +296,6 @@ namespace WeldaRex.mmi_excel2xml
                 }
             }
             return false;
-        }
-
-        private static MappingItem copyItem(MappingItem src)
-        {
-            MappingItem c = new MappingItem();
-            c.project_id = src.project_id;
-            c.PA = src.PA;
-            c.PA_NAME = src.PA_NAME;
-            c.ECO = src.ECO;
-            c.ECO_NAME = src.ECO_NAME;
-            c.mcu_version_info = src.mcu_version_info;
-            c.dsp_version_info = src.dsp_version_info;
-            c.dha_version_info = src.dha_version_info;
-            c.cust_data_version = src.cust_data_version;
-            c.dsp_param_version = src.dsp_param_version;
-            c.time_stamp = src.time_stamp;
-            c.dsp_tbl_version = src.dsp_tbl_version;
-            c.xml_filename = src.xml_filename;
-            c.xml = src.xml;
-            c.xml_full_dsp_param = src.xml_full_dsp_param;
-            c.sha256 = src.sha256;
-            return c;
         }
 
         private MappingItem findLastByCustDataVersion2(MappingItem mi, List<MappingItem> list)
@@ -662,6 +640,11 @@ namespace WeldaRex.mmi_excel2xml
             public string xml = "";
             public string xml_full_dsp_param;
             public string sha256 = "";
+
+            public MappingItem copy()
+            {
+                return (MappingItem)MemberwiseClone();
+            }
 
             public string getKey()
             {
