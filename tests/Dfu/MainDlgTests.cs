@@ -145,24 +145,30 @@ namespace Tests.Dfu
             }
         }
 
-        // Opened with no receiver, CONTINUE is disabled; the receiver's arrival enables it.
-        [Fact]
-        public void UsbArrivalEnablesContinue()
+        /// <summary>Runs f while the stand-in's receivers are out of sight (no receiver plugged).</summary>
+        private static string Unplugged(Func<string> f)
         {
             string stubDir = AwImages.StubDir;
             string empty = Path.Combine(Path.GetTempPath(), "no_receiver");
             Directory.CreateDirectory(empty);
+            Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", empty);
+            try
+            {
+                return f();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", stubDir);
+            }
+        }
+
+        // Opened with no receiver, CONTINUE is disabled; the receiver's arrival enables it.
+        [Fact]
+        public void UsbArrivalEnablesContinue()
+        {
             InDomain(r =>
             {
-                Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", empty);
-                try
-                {
-                    Assert.Equal("NoDevicesFound False", r.Open());
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", stubDir);
-                }
+                Assert.Equal("NoDevicesFound False", Unplugged(r.Open));
                 Assert.True(r.Arrival());
             });
         }
@@ -172,21 +178,10 @@ namespace Tests.Dfu
         [Fact]
         public void ArrivalAfterAClickFoundNoDeviceEnablesContinue()
         {
-            string stubDir = AwImages.StubDir;
-            string empty = Path.Combine(Path.GetTempPath(), "no_receiver");
-            Directory.CreateDirectory(empty);
             InDomain(r =>
             {
                 Assert.EndsWith(" True", r.Open());
-                Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", empty);
-                try
-                {
-                    Assert.Equal("NOT FOUND! False", r.Continue());
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("DEVICE_STUB_DIR", stubDir);
-                }
+                Assert.Equal("NOT FOUND! False", Unplugged(r.Continue));
                 Assert.True(r.Arrival());
             });
         }
