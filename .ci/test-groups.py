@@ -1,5 +1,5 @@
 """Test groups for .ci/test: one group a folder under tests/ (root files form the group 'root').
-list: the groups; classes GROUP: xunit -class options for its test classes; summary: totals of the results."""
+list: the groups; classes GROUP: xunit -class options for its test classes; summary: totals of the results, and the tests that failed."""
 import glob, os, re, sys
 import xml.etree.ElementTree as ET
 
@@ -28,4 +28,7 @@ else:
     for f in glob.glob("tests/bin/results-*.xml"):
         for a in ET.parse(f).getroot().iter("assembly"):
             passed += int(a.get("passed")); failed += int(a.get("failed")); skipped += int(a.get("skipped"))
+        for t in ET.parse(f).getroot().iter("test"):
+            if t.get("result") == "Fail":
+                print("failed:", t.get("name"), (t.findtext("failure/message") or "").strip()[:300])
     print(f"{passed} passed, {failed} failed, {skipped} skipped")

@@ -148,8 +148,11 @@ namespace Tests
                         // Run outside the tick, so that a page's modal loop still gets timer ticks.
                         Action act = () =>
                         {
-                            // A message box ends the run: its text is the last page name.
-                            if (top == null || DateTime.Now > end || top.GetType().Name == "MessageBoxForm" || step(top))
+                            // A message box ends the run: its text is the last page name. So does a
+                            // step that throws, and Run throws its exception.
+                            bool last = top == null || DateTime.Now > end || top.GetType().Name == "MessageBoxForm";
+                            try { last = last || step(top); } catch (Exception ex) { error = ex; last = true; }
+                            if (last)
                             {
                                 stopping = true;
                                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())

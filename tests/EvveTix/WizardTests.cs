@@ -17,11 +17,12 @@ namespace Tests
 
         /// <summary>
         /// Lists the headset of the device stand-in (.ci/start-devicestub.sh) as the paired speaker,
-        /// connected or not.
+        /// connected or not. Each state has a file of its own: the page's worker reads the list all
+        /// the time, and Mono refuses a write to a file that another thread has open.
         /// </summary>
         private static void Pair(bool connected)
         {
-            AW_WIN_SPP.PairedDevicesFile = PairedFile;
+            AW_WIN_SPP.PairedDevicesFile = PairedFile + (connected ? ".on" : ".off");
             File.WriteAllText(AW_WIN_SPP.PairedDevicesFile, "Ixtelin Leviathan V2=" + (connected ? Path.Combine(Environment.GetEnvironmentVariable("DEVICE_STUB_DIR") ?? "/tmp/devicestub", "ttyHeadset") : "/nonexistent/ttyGone") + "\n");
         }
 
