@@ -214,7 +214,6 @@ namespace DeviceStub
                         break;
                     case 'O':
                         if (dev == null) { Reply(s, false, new byte[0]); break; }
-                        Reply(s, true, new byte[0]);
                         Stream(s, dev);
                         break;
                     default:
@@ -229,16 +228,24 @@ namespace DeviceStub
             }
         }
 
+        /// <summary>
+        /// Attaches the connection before it answers: the host writes its first report as soon as
+        /// CreateFile returns, and the answer to it must not go to the stream of an earlier handle.
+        /// </summary>
         static void Stream(NetworkStream s, HidDevice dev)
         {
-            dev.Attach(r =>
+            lock (s)
             {
-                lock (s)
+                dev.Attach(r =>
                 {
-                    s.Write(BitConverter.GetBytes((ushort)r.Length), 0, 2);
-                    s.Write(r, 0, r.Length);
-                }
-            });
+                    lock (s)
+                    {
+                        s.Write(BitConverter.GetBytes((ushort)r.Length), 0, 2);
+                        s.Write(r, 0, r.Length);
+                    }
+                });
+                Reply(s, true, new byte[0]);
+            }
             // The host only reads this connection; it ends when the host closes the handle.
             s.ReadByte();
         }
