@@ -1101,6 +1101,7 @@ namespace BarracudaXCFU
                         this.labelPromptMessage.ForeColor = Color.Red;
                         this.buttonCancel.Enabled = true;
                     }
+                    return;
                 }
 
                 // The dongle takes precedence: the headset is named only when the dongle is
@@ -1892,8 +1893,8 @@ namespace BarracudaXCFU
                     {
                         fs.Close();
                         br.Close();
-                        device.ResetDevice(device.avdonglehandle);
-                        device.CloseHandle(device.avdonglehandle);
+                        device.ResetDevice(dev);
+                        device.CloseHandle(dev);
                         e.Result = e.Argument + " " + 0;//details: write error
                         return;
                     }
@@ -1986,8 +1987,8 @@ namespace BarracudaXCFU
             {
                 fs.Close();
                 br.Close();
-                device.ResetDevice(device.avdonglehandle);
-                device.CloseHandle(device.avdonglehandle);
+                device.ResetDevice(dev);
+                device.CloseHandle(dev);
                 e.Result = e.Argument + " " + 0;//details: write error
                 return;
             }
@@ -2460,7 +2461,9 @@ namespace BarracudaXCFU
                 }
                
                 // Polls once a second, up to 10 tries. A device that cannot be opened or read just
-                // uses up one try.
+                // uses up one try. Only the connected state counts as paired, not an accepted
+                // command.
+                issued = false;
                 for (int n = 0; n < 10 && Common.dongleconnected && Common.headsetconnected; n++)
                 {
                     Thread.Sleep(1000);

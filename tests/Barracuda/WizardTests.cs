@@ -114,6 +114,23 @@ namespace Tests.Barracuda
         }
 
         [Fact]
+        public void PairingThatNeverConnectsEndsInTheRetryPrompt()
+        {
+            Plug("dongle", "1532", "0536", "1532", "0A36", "1.10", "300");
+            Plug("headset", "1532", "0537", "1532", "0A37", "1.10");
+            // The headset takes the pair command but cannot keep its dongle's id, so the link never comes up.
+            Directory.CreateDirectory(Path.Combine(bus, "headset/paired"));
+            var pages = Run(page =>
+            {
+                if (page is FormGuider) Click(page, "buttonNext");
+                else if (page is ConnHeadsetandUpdater) Click(page, "buttonPair");
+            }, 90);
+            Assert.Equal(3, pages.Count);
+            Assert.Equal("ConnHeadsetandUpdater", pages[1]);
+            Assert.StartsWith("MessageBox: ", pages[2]);
+        }
+
+        [Fact]
         public void MissingDongleLandsOnConnDongleAndCancelEndsTheWizard()
         {
             Plug("headset", "1532", "0537", "1532", "0A37", "1.05");
