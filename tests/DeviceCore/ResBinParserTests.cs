@@ -25,5 +25,25 @@ namespace Tests.DeviceCore
             Assert.True(rri.isOTACmdOK(10));
             Assert.Equal(new byte[] { 0xAA, 0xBB }, rri.result.Skip(13));
         }
+
+        [Fact]
+        public void ConnectionCreateEventReportsItsResult()
+        {
+            bool was279 = MMI_Commands.IS_279;
+            MMI_Commands.IS_279 = false;
+            try
+            {
+                // Event code 5 at bytes 10-11, its result at byte 12.
+                byte[] ev = new byte[13];
+                ev[10] = 0x05;
+                Assert.Equal(MMI_P2P_STATE.USER_PTP_CREATE_CONN_OK, WeldaRex.enum_struct.MMI_CALLBACK_STATE.toMMIState(ev));
+                ev[12] = 1;
+                Assert.Equal(MMI_P2P_STATE.USER_PTP_CREATE_CONN_FAIL, WeldaRex.enum_struct.MMI_CALLBACK_STATE.toMMIState(ev));
+            }
+            finally
+            {
+                MMI_Commands.IS_279 = was279;
+            }
+        }
     }
 }

@@ -313,7 +313,7 @@ namespace LantaDex.Stubs
                 if (response == 0x00)
                     return WeldaRex.Watchers.MapFieldWatcher.USER_PTP_CREATE_CONN_OK;
                 else
-                    return WeldaRex.Watchers.MapFieldWatcher.USER_PTP_CREATE_CONN_OK;
+                    return WeldaRex.Watchers.MapFieldWatcher.USER_PTP_CREATE_CONN_FAIL;
             }
             else if (rsp == 0x06)
             {

@@ -376,8 +376,7 @@ namespace WeldaRex.enum_struct
             }
             else if (cmd == 0x05)
             {
-                // The value byte is ignored for this code; it always reports success.
-                return MMI_P2P_STATE.USER_PTP_CREATE_CONN_OK;
+                return state == 0 ? MMI_P2P_STATE.USER_PTP_CREATE_CONN_OK : MMI_P2P_STATE.USER_PTP_CREATE_CONN_FAIL;
             }
             else if (cmd == 0x06)
             {
