@@ -43,5 +43,19 @@ namespace Tests.Transports
                 host.Dev.close();
             }
         }
+
+        [Fact]
+        public void UserPatternReadFromFlashWritesBackTheSameRecordEachTime()
+        {
+            byte crc = System.BitConverter.GetBytes(WeldaRex.Crc16.ComputeCRC16(new byte[] { 1, 2, 3 }))[0];
+            // Three command bytes with the CRC appended (0x80 | 4) and a five-letter description.
+            var raw = new List<byte> { 0, 10, 0, 20, 0, 0, 0x84, 5, CBC_USER_PATTERN.CBC_CMD_OPT_1, 1, 2, 3, crc, 0, 0, 0, 0 };
+            raw.AddRange(System.Text.Encoding.ASCII.GetBytes("HELLO"));
+            raw.AddRange(new byte[19]);
+
+            var pattern = new CBC_USER_PATTERN(raw.ToArray());
+            Assert.Equal(raw, pattern.toBytes());
+            Assert.Equal(raw, pattern.toBytes());
+        }
     }
 }

@@ -50,7 +50,7 @@ namespace WeldaRex.cbc
         /// </summary>
         public byte[] cbc_cmd=new byte[8];
         /// <summary>
-        /// Byte[40:17] CBC Description;fix length=24 bytes
+        /// Byte[40:17] CBC Description;written padded to the fixed length of 24 bytes
         /// </summary>
         public byte[] cbc_description=new byte[24];
         /// <summary>
@@ -84,6 +84,8 @@ namespace WeldaRex.cbc
                 cmd_option = reader.ReadByte();
                 cbc_cmd= reader.ReadBytes(8);
                 cbc_description = reader.ReadBytes(24);
+                // The field is padded to 24 bytes; the description is its first cmd_desc_len.
+                Array.Resize(ref cbc_description, cmd_desc_len);
                 // Only the two known options are accepted, matching CBC_CMD_OPT_1 and
                 // CBC_CMD_OPT_2. Anything else, such as erased flash, is treated as no record.
                 if(cmd_option!=0xA2&&cmd_option!=0xC2) {
@@ -116,19 +118,21 @@ namespace WeldaRex.cbc
         public byte[] toBytes()
         {
             List<byte> FirstListData = new List<byte>();
+            // The CRC and the padding go into local copies, so the fields keep what was set and
+            // toBytes can be called again.
+            byte[] cbc_cmd = this.cbc_cmd;
+            byte[] cbc_description = this.cbc_description;
             //if append crc, please append after this statement
             if(this.is_append_crc)
             {
                 // Only the low byte of the CRC16 is kept, taken as the first byte of
                 // BitConverter's little-endian output.
-                UInt16 ret = Crc16.ComputeCRC16(this.cbc_cmd);
+                UInt16 ret = Crc16.ComputeCRC16(cbc_cmd);
                 crc8 = BitConverter.GetBytes(ret)[0];
                 List<byte> lisdata = new List<byte>();
-                lisdata.AddRange(this.cbc_cmd);
+                lisdata.AddRange(cbc_cmd);
                 lisdata.Add(crc8);
-                // cbc_cmd is replaced with the CRC appended. Calling toBytes again on the same
-                // object appends a further CRC byte.
-                this.cbc_cmd = lisdata.ToArray();
+                cbc_cmd = lisdata.ToArray();
             }
             
             if(cbc_cmd.Length==0)
