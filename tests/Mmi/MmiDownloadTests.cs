@@ -61,6 +61,8 @@ namespace Tests.Mmi
             using (new OutputBase())
             {
                 FullImageFindXML.checkFolderExist();
+                // A package already here from an earlier download is replaced by the served one.
+                File.WriteAllText(FullImageFindXML.output_dir_config_dsp + "DSP_PARAM_21.xml.enc", "old");
                 using (var server = new ZipServer(name =>
                     name == DownloadDspParamHTTP.Filename ? Zip("DSP_PARAM_21.xml.enc", "dsp", "notes.txt", "skip")
                     : name == DownloadVPEventXMLHTTP.Filename ? Zip("vp_event_4.csv", "1,POWER_ON")

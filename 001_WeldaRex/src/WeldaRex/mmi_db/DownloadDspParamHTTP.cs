@@ -30,10 +30,7 @@ namespace WeldaRex.mmi_db
                         {
                             continue;
                         }
-                        if (!System.IO.File.Exists(destinationPath))
-                        {
-                            entry.ExtractToFile(destinationPath);
-                        }
+                        entry.ExtractToFile(destinationPath, true);
                     }
                 }
             }
