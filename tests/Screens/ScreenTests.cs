@@ -79,6 +79,17 @@ namespace Tests.Screens
             Assert.Equal(DialogResult.Yes, result);
             Assert.Equal("typed text", WatcherObserver.parameterObserver);
             Assert.Equal("YES", yesCaption);
+
+            // The next dialog, closed from its title bar, answers nothing.
+            OnUiThread(() =>
+            {
+                WhenShown(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Caption"), f => f.Close());
+                result = WatcherObserver.PushRole(null, "Question text", "Caption",
+                    WatcherObserver.DataGridViewColumnSortMode.Question, WatcherObserver.ValidationState.YesNo,
+                    WatcherObserver.InternalGCCollectionMode.Text, new[] { "default" });
+            });
+            Assert.Equal(DialogResult.None, result);
+            Assert.Equal("", WatcherObserver.parameterObserver);
         }
 
         [Fact]

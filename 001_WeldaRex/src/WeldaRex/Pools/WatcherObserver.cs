@@ -29,6 +29,8 @@ namespace WeldaRex.Pools
         {
             workerObserver.Controls.Clear();
             parameterObserver = "";
+            // A dialog closed from its title bar answers None, not the previous dialog's button.
+            m_ComposerObserver = DialogResult.None;
             workerObserver.MaximizeBox = false;
             workerObserver.MinimizeBox = false;
             workerObserver.FormBorderStyle = FormBorderStyle.FixedDialog;
