@@ -778,6 +778,8 @@ namespace WeldaRex.hid
                 bridgeDatabase = VendorType.AWTXm;
                 return true;
             }
+            // The other mode connects anew on the same path, so this handle and its read go.
+            DestroyParams(_MessageDatabase);
             return false;
         }
         private bool tryConnect_AWTXh(string path)
@@ -791,6 +793,7 @@ namespace WeldaRex.hid
                 bridgeDatabase = VendorType.AWTXh;
                 return true;
             }
+            DestroyParams(_MessageDatabase);
             return false;
         }
         private bool CompareParams()
@@ -941,6 +944,9 @@ namespace WeldaRex.hid
             HID_WIN.CloseHandleX(last);
             _ProccesorDatabase = false;
             modelDatabase = null;
+            // The closed value is forgotten, so close cannot close it again after the system
+            // has handed it to another open.
+            _MessageDatabase = IntPtr.Zero;
         }
 
         /// <summary>
@@ -2402,9 +2408,10 @@ namespace WeldaRex.hid
                     {
                         // With facadeDatabase true, the wait also ends after 1000 ms, so input is
                         // polled even without a pulse. Otherwise only SortDecorator or close
-                        // wakes it. A pulse sent while this thread is not waiting is not kept.
+                        // wakes it. A pulse sent while this thread is not waiting is not kept, so
+                        // the flag is checked again here, under the lock that close pulses with.
                         if (facadeDatabase) Monitor.Wait(_TokenDatabase, 1000);
-                        else Monitor.Wait(_TokenDatabase);
+                        else if (managerDatabase) Monitor.Wait(_TokenDatabase);
                     }
                     if (managerDatabase)
                     {
