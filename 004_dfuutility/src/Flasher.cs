@@ -76,7 +76,7 @@ namespace dfu_utility
 
         private int GetMajorFirmwareVersion()
         {
-            init();
+            m_hidOta.open(vid, rtPid);
             uint fwVersion = m_hidOta.AW_GET_CUST_VERSION_SMALLEST_UINT(false);
             // The top byte of the receiver's version is the major number; e.g. 0x0A01010C gives
             // 10, 0x0301010E gives 3.
@@ -116,8 +116,8 @@ namespace dfu_utility
                     if (detectedPid == rtPid)
                     {
                         // rtPid and mgrPid share one product ID, so the major version of the
-                        // opened receiver is what separates the two chip families. Majors other
-                        // than 3 and 10 are not counted.
+                        // receiver, opened by that ID, is what separates the two chip families.
+                        // Majors other than 3 and 10 are not counted.
                         int fwVersionNum = GetMajorFirmwareVersion();
                         if (fwVersionNum == 3)
                         { 
