@@ -912,15 +912,17 @@ namespace WeldaRex.Common
                 StrategyAdapter s = null;
                 MockAdapter m = null;
 
+                // The eight fields carry names of their own, so they are reset by position.
                 for (int i = 1; i <= 8; i++)
                 {
-                    m = this.PatchComparator("GlobalLapID" + i.ToString()) as MockAdapter;
+                    m = this.m_ContainerAdapter[i - 1] as MockAdapter;
                     m.UpdateBroadcaster(0);
 
                 }
 
+                // No MachineID field is among the eight bytes.
                 s = this.PatchComparator("MachineID") as StrategyAdapter;
-                s.ChangeBroadcaster(0);
+                s?.ChangeBroadcaster(0);
             }
             #endregion
         }

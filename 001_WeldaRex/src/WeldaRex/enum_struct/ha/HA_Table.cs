@@ -993,7 +993,8 @@ namespace WeldaRex.enum_struct.ha
                 {
                     (this.FindElement("Level PEQ Band_" + i.ToString()) as HA_Element_SB).SetValueS(0);
                 }
-                (this.FindElement("Reserved") as HA_Element_UB).SetValue(0);
+                // The 8-byte group holds no Reserved entry; the WDRCT 198-byte form does.
+                (this.FindElement("Reserved") as HA_Element_UB)?.SetValue(0);
             }
         }
 
