@@ -75,8 +75,8 @@ namespace WeldaRex.Filters
                 buffer.AddRange(PrototypeObserverService.FlushPublisher(bridgeCandidate));
                 foreach (var MapperItem in _MapperCandidate)
                 {
-                    // Each entry is cast to UInt32 before writing, so bits above 32 are dropped.
-                    var aMapperItem = (UInt32)MapperItem;
+                    // Each entry is written in the 6 bytes it was read from.
+                    var aMapperItem = MapperItem;
                     buffer.AddRange(PrototypeObserverService.InstantiatePublisher(aMapperItem));
                 }
 
