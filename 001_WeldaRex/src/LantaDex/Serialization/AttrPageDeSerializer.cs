@@ -320,10 +320,10 @@ namespace LantaDex.Serialization
             "NATION LIBRARY",
             "越えて　探し 続けゆく光へ",
             "還ってきた紅の果実と『白百合の君達・夜想曲(CONTINUED)』",
-            "UNKNOWN_ENTRY_36",
-            "UNKNOWN_ENTRY_37",
-            "UNKNOWN_ENTRY_38",
-            "UNKNOWN_ENTRY_39",
+            "UNKNOWN_ENTRY_36_",
+            "UNKNOWN_ENTRY_37_",
+            "UNKNOWN_ENTRY_38_",
+            "UNKNOWN_ENTRY_39_",
             "UNKNOWN_ENTRY_40",
         };
         public static string[] m_InterceptorError = new string[]{
