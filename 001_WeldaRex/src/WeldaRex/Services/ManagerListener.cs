@@ -410,7 +410,7 @@ namespace WeldaRex.Services
             StringBuilder SQL = new StringBuilder();
             SQL.Append("INSERT INTO AM_STA (");
             SQL.Append("version_item, data_order, item_pos, item_val, item_type, item_limit, rec, hex_str,ui_opt1,ui_opt2, content, body_str) ");
-            SQL.Append("VALUES(0, @version_item, @data_order, @item_pos, @item_val, @item_type, @item_limit, @rec, @hex_str,@ui_opt1,@ui_opt2, '', @body_str)");
+            SQL.Append("VALUES(0, @data_order, @item_pos, @item_val, @item_type, @item_limit, @rec, @hex_str,@ui_opt1,@ui_opt2, '', @body_str)");
             // An existing row keeps every column except body_str.
             SQL.Append("ON DUPLICATE KEY UPDATE ");
             SQL.Append("body_str = @body_str ");
@@ -423,6 +423,10 @@ namespace WeldaRex.Services
             foreach (var item in pol)
             {
                 sqlCmd.Parameters.Clear();
+                // These rows are written for version_item 0, with data_order -1 as in InitCandidate.
+                sqlCmd.Parameters.AddWithValue("@data_order", -1);
+                sqlCmd.Parameters.AddWithValue("@item_pos", item._ProcHelper);
+                sqlCmd.Parameters.AddWithValue("@item_val", item.observerCandidate);
                 sqlCmd.Parameters.AddWithValue("@item_type", item.m_AdvisorCandidate);
                 sqlCmd.Parameters.AddWithValue("@item_limit", item._IssuerCandidate);
                 sqlCmd.Parameters.AddWithValue("@rec", item._PageCandidate);
