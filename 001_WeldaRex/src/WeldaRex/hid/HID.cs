@@ -1045,6 +1045,8 @@ namespace WeldaRex.hid
             try
             {
                 HID_WIN.CloseHandleX(_MessageDatabase);
+                // Forgotten as in DestroyParams, so a second close does not close the value again.
+                _MessageDatabase = IntPtr.Zero;
                 _AuthenticationDatabase.log("Release Handle.");
             }
             catch (SEHException lf)
