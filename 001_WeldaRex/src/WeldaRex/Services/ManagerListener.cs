@@ -2476,8 +2476,8 @@ namespace WeldaRex.Services
             int cv_min = ValidateState(spec, b, comp, attr2, flagsresult3);
             StringBuilder SQL = new StringBuilder();
             SQL.Append("INSERT INTO m_exception ( ");
-            SQL.Append("version_item, class_type, last_end,class_type,sw_item,sw_item2,remark) ");
-            SQL.Append("VALUES (@version_item, @class_type, @last_end,@class_type,@sw_item,@sw_item2,@remark) ");
+            SQL.Append("version_item, class_type, last_end,class_type2,sw_item,sw_item2,remark) ");
+            SQL.Append("VALUES (@version_item, @class_type, @last_end,@class_type2,@sw_item,@sw_item2,@remark) ");
 
             MySqlCommand sqlCmd = new MySqlCommand();
             sqlCmd.CommandText = SQL.ToString();
@@ -2493,6 +2493,9 @@ namespace WeldaRex.Services
                 sqlCmd.Parameters.AddWithValue("@sw_item", index);
                 sqlCmd.Parameters.AddWithValue("@class_type2", p.Key);
                 sqlCmd.Parameters.AddWithValue("@sw_item2", p.Value);
+                // The caller gives no end or remark for these rows, so both are written as NULL.
+                sqlCmd.Parameters.AddWithValue("@last_end", null);
+                sqlCmd.Parameters.AddWithValue("@remark", null);
                 sqlCmd.ExecuteNonQuery();
             }
         }
@@ -2583,6 +2586,11 @@ namespace WeldaRex.Services
                 sqlCmd.Parameters.AddWithValue("@class_type", index);
                 sqlCmd.Parameters.AddWithValue("@sw_item", p.Key);
                 sqlCmd.Parameters.AddWithValue("@sw_item2", p.Value);
+                // The caller gives none of these four for the rows, so they are written as NULL.
+                sqlCmd.Parameters.AddWithValue("@item_val", null);
+                sqlCmd.Parameters.AddWithValue("@last_end", null);
+                sqlCmd.Parameters.AddWithValue("@class_type2", null);
+                sqlCmd.Parameters.AddWithValue("@remark", null);
                 sqlCmd.ExecuteNonQuery();
             }
         }
@@ -2620,7 +2628,7 @@ namespace WeldaRex.Services
             sqlCmd.Parameters.AddWithValue("@rule_id", col);
             sqlCmd.Parameters.AddWithValue("@category", temp);
             sqlCmd.Parameters.AddWithValue("@category_count", spec2);
-            sqlCmd.Parameters.AddWithValue("@version_item", cfg3);
+            sqlCmd.Parameters.AddWithValue("@prod_id", cfg3);
             sqlCmd.ExecuteNonQuery();
             return FindState(res);
         }
